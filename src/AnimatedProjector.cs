@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// Repeats every 1/fps seconds, so 30 fps advances about every 0.033 s.
+/// </summary>
+[ExecuteInEditMode]
+public class AnimatedProjector : MonoBehaviour
+{
+	
+	public Texture2D[] frames;
+	public float fps = 30;
+	private int frameIndex;
+	private Light l;
+	
+	// Use this for initialization
+	void Start ()
+	{
+		l = GetComponent<Light> ();
+		NextFrame ();
+		InvokeRepeating ("NextFrame", 1 / fps, 1 / fps);
+	}
+	
+	
+	void NextFrame ()
+	{
+		l.cookie = frames [frameIndex];
+		frameIndex = (frameIndex + 1) % frames.Length;
+	}
+}

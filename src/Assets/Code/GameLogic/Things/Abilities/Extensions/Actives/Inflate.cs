@@ -1,0 +1,28 @@
+using Assets.Code.GameLogic.Things.Control;
+using Assets.Code.GameLogic.Things.SpecialFishes;
+
+namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Actives
+{
+    using Control;
+
+    /// <summary>
+    /// Requires the entity to be a Fugu. Any other type fails on the cast result.
+    /// </summary>
+    public class Inflate : Active
+    {
+        public override float Cooldown
+        {
+            get { return 10; }
+        }
+
+        public override void Activate(LivingEntity e)
+        {
+            base.Activate(e);
+
+            var redpalm = e as Fugu;
+            redpalm.OnActiveCast();
+            // Each cast adds 1 to PassiveValue with no cap here.
+            e.PassiveValue += 1;
+        }
+    }
+}

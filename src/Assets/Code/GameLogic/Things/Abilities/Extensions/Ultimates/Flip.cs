@@ -1,0 +1,16 @@
+using UnityEngine;
+using Assets.Code.Maps;
+using Group = Assets.Code.GameLogic.Multiplayer.RPGGroup;
+
+namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Ultimates
+{
+	/// <summary>
+	/// Has no behaviour of its own; it only inherits Ultimate.
+	/// </summary>
+	public class Flip : Ultimate 
+	{
+		public Flip()
+		{
+		}
+	}
+}

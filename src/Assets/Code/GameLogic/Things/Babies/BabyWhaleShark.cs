@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Assets.Code.GameLogic.Things.Babies
+{
+    /// <summary>
+    /// Takes all of its behaviour from BabyOrca and adds no networked state.
+    /// </summary>
+    public class BabyWhaleShark : BabyOrca
+    {
+        private void UNetVersion()
+        {
+        }
+
+        public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+        {
+            bool flag = false;
+            bool flag2 = base.OnSerialize(writer, forceAll);
+            return flag || flag2;
+        }
+
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            base.OnDeserialize(reader, initialState);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using Assets.Code.GameLogic.Living.ActiveThingFSM;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Assets.Code.GameLogic.Things.Crabs
+{
+    public class ColosalCrab : Crab
+    {
+        /// <summary>
+        /// Sideways walking (|GoVector.x| above 0.9) uses 2.5 times the leg speed; for example
+        /// CurrentSpeed 1 gives 2.0 leg time and force 1.0 per call.
+        /// </summary>
+        protected override void AddWalkForce()
+        {
+            float m = 0.8f*CurrentSpeed;
+            if(Mathf.Abs(GoVector.x)>0.9)
+            {
+                m *= 2.5f;
+            }
+            LegTime += m;
+            rigidbody.AddRelativeForce(GoVector*m/2, ForceMode.Acceleration);
+
+        }
+        private void UNetVersion()
+        {
+        }
+
+        public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+        {
+            bool flag = false;
+            bool flag2 = base.OnSerialize(writer, forceAll);
+            return flag || flag2;
+        }
+
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            base.OnDeserialize(reader, initialState);
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.Networking;
+using Assets.Code.Things;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    /// <summary>
+    /// Shark with no behaviour of its own; only the network hooks that defer to the base.
+    /// </summary>
+    public class BlacktipShark : Shark
+    {
+        private void UNetVersion()
+        {
+        }
+
+        public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+        {
+            bool flag = false;
+            bool flag2 = base.OnSerialize(writer, forceAll);
+            return flag || flag2;
+        }
+
+        /// <summary>
+        /// Reads nothing extra, so it must stay in step with OnSerialize, which writes nothing
+        /// extra.
+        /// </summary>
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            base.OnDeserialize(reader, initialState);
+        }
+    }
+}

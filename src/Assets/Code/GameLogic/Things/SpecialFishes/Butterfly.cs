@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.Networking;
+using Random = UnityEngine.Random;
+using Assets.Code.Things;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    /// <summary>
+    /// Variant of Dory with no behaviour of its own; the network hooks pass through.
+    /// </summary>
+    public class Butterfly : Dory
+    {
+        private void UNetVersion()
+        {
+        }
+
+        public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+        {
+            bool flag = false;
+            bool flag2 = base.OnSerialize(writer, forceAll);
+            return flag || flag2;
+        }
+
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            base.OnDeserialize(reader, initialState);
+        }
+    }
+}

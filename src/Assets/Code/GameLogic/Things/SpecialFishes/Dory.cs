@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.Networking;
+using Random = UnityEngine.Random;
+using Assets.Code.Things.SpecialFishes;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    /// <summary>
+    /// Blue with no changes; the empty constructor and the network hooks add nothing.
+    /// </summary>
+    public class Dory : Blue
+    {
+        public Dory()
+        {
+
+        }
+
+        private void UNetVersion()
+        {
+        }
+
+        public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+        {
+            bool flag = false;
+            bool flag2 = base.OnSerialize(writer, forceAll);
+            return flag || flag2;
+        }
+
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            base.OnDeserialize(reader, initialState);
+        }
+    }
+}

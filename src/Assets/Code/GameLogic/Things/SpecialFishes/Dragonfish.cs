@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.Networking;
+using Assets.Code.Things;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    public class Dragonfish : Predator
+    {
+        private void UNetVersion()
+        {
+        }
+
+        public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+        {
+            bool flag = false;
+            bool flag2 = base.OnSerialize(writer, forceAll);
+            return flag || flag2;
+        }
+
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            base.OnDeserialize(reader, initialState);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    /// <summary>
+    /// Variant of Dory with no behaviour of its own.
+    /// </summary>
+    public class Mongo : Dory
+    {
+        public Mongo()
+            : base()
+        {
+        }
+        #region UNET Serialization/Deserialization
+
+        void UNetVersion()
+        {
+        }
+
+        /// <summary>
+        /// Adds no fields; only base state is synced.
+        /// </summary>
+        public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+        {
+            bool retVal = false;
+
+            retVal = retVal || base.OnSerialize(writer, forceAll);
+            return retVal;
+        }
+
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            base.OnDeserialize(reader, initialState);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+	/// <summary>
+	/// Predator that hunts back any smaller, weaker attacker.
+	/// </summary>
+	public class Nilin : Predator
+	{
+		public override void TakeDamage(float damage, LivingEntity Attacker, DamageType type)
+		{
+			base.TakeDamage(damage, Attacker, type);
+			// Retaliates only above a third of max health, when not fleeing, and when the attacker
+			// is at most half its scale with less health.
+			if (Health > MaxHealth / 3 && state != States.FLEEING && Attacker.Scale <= Scale / 2 && Attacker.Health < Health)
+			{
+				StartHunting(Attacker);
+			}
+		}
+
+		#region UNetVersion
+
+		private void UNetVersion() {}
+
+		public override bool OnSerialize(NetworkWriter writer, bool forceAll) {
+			bool retVal = false;
+			bool retVal2 = base.OnSerialize(writer, forceAll);
+			return retVal || retVal2;
+		}
+
+		public override void OnDeserialize(NetworkReader reader, bool initialState) {
+			base.OnDeserialize(reader, initialState);
+		}
+
+		#endregion
+	}
+}

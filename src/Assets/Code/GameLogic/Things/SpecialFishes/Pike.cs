@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+	/// <summary>
+	/// Predator using only the base behaviour and adds no networked state.
+	/// </summary>
+	public class Pike : Predator
+	{
+		#region UNetVersion
+
+		private void UNetVersion() {}
+
+		public override bool OnSerialize(NetworkWriter writer, bool forceAll) {
+			bool retVal = false;
+			bool retVal2 = base.OnSerialize(writer, forceAll);
+			return retVal || retVal2;
+		}
+
+		public override void OnDeserialize(NetworkReader reader, bool initialState) {
+			base.OnDeserialize(reader, initialState);
+		}
+
+		#endregion
+	}
+}

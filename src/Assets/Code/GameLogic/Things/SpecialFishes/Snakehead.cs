@@ -1,0 +1,9 @@
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    /// <summary>
+    /// Uses Predator behaviour unchanged.
+    /// </summary>
+    public class Snakehead : Predator
+    {
+    }
+}

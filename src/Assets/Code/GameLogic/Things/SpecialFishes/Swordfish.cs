@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    /// <summary>
+    /// Uses the Predator behaviour with no changes.
+    /// </summary>
+    public class Swordfish : Predator
+    {
+    }
+}

@@ -1,0 +1,59 @@
+using Assets.Code.GameLogic;
+using Assets.Code.Generic;
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Assets.Code.Shaders {
+	public class RenderAfterImageEffects : MonoBehaviour {
+		public static Dictionary<object, RenderAfterImageEffects> 	Alls = new Dictionary<object, RenderAfterImageEffects>();
+		object				key;
+		Renderer			_renderer;
+		
+		void	Start() {
+			key = new object();
+			// A fresh object key gives every instance its own entry, which OnDestroy removes.
+			Alls.Add( key, this );
+			
+			if ( Monosingleton<InGameCamera>.Instance == null ) {
+				// With no camera yet, the draw is retried after 15 seconds.
+				StartCoroutine( Later(15) );
+			} else {
+				DoIt();
+			}
+		}
+
+		public void DoIt() {
+			if ( _renderer == null ) {
+				_renderer = GetComponent<Renderer>();
+				_renderer.gameObject.layer = 12;
+			}
+			// Runs at start and again on every water entry.
+			InGameCamera.CommandBufferAfterImageEffects.DrawRenderer( _renderer, _renderer.material );
+		}
+
+		void	OnEnable() {
+			if ( Monosingleton<InGameCamera>.Instance != null )
+				Monosingleton<InGameCamera>.Instance.OnEnterWater += OnEnterWater;
+		}
+		
+		void	OnDisable() {
+			if ( Monosingleton<InGameCamera>.Instance != null )
+				Monosingleton<InGameCamera>.Instance.OnEnterWater -= OnEnterWater;
+		}
+		
+		void	OnDestroy() {
+			if ( key != null )
+				Alls.Remove( key );
+		}
+
+		void	OnEnterWater () {
+			DoIt();
+		}
+
+		IEnumerator Later ( float time ) {
+			yield return new WaitForSeconds( time );
+			DoIt();
+		}
+	}
+}

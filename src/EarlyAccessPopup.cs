@@ -1,0 +1,16 @@
+using Assets.Code.UI;
+using UnityEngine;
+
+
+public class EarlyAccessPopup : MonoBehaviour
+{
+    private void Update()
+    {
+        // Shrinks away while the middle panel is open and regrows when it closes, using unscaled
+        // time.
+        if (Button.MiddlePanelOpened)
+            transform.localScale = Vector3.MoveTowards(transform.localScale, Vector3.zero, Time.unscaledDeltaTime * 3);
+        else
+            transform.localScale = Vector3.MoveTowards(transform.localScale, Vector3.one, Time.unscaledDeltaTime * 3);
+    }
+}

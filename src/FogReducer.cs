@@ -1,0 +1,43 @@
+using Assets.Code.Generic;
+using Assets.Code.GameLogic.InGame;
+using UnityEngine;
+
+/// <summary>
+/// While the camera is inside this collider, the camera fog reduction eases toward FogReduce.
+/// </summary>
+public class FogReducer : MonoBehaviour
+{
+    public float FogReduce = 0.5f;
+
+    private void FixedUpdate()
+    {
+        if (Monosingleton<Assets.Code.GameLogic.InGameCamera>.Exists)
+        {
+            // Uses the axis-aligned bounds, so rotated or non-box colliders cover more space than
+            // their shape.
+            if (GetComponent<Collider>().bounds.Contains(Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.transform.position))
+            {
+                Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.FogReduce =
+
+                    Mathf.Lerp(Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.FogReduce, FogReduce,
+                        Time.fixedDeltaTime * 2);
+
+                Debug.Log("Reducing");
+            }
+            else
+            {
+                // Every reducer the camera is outside of pulls toward 0, so overlapping reducers
+                // work against each other.
+                Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.FogReduce = Mathf.Lerp(Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.FogReduce, 0,
+                    Time.fixedDeltaTime * 2);
+            }
+        }
+    }
+
+    void OnDisable()
+    {
+        // Resets the shared value at once, even if another zone still holds the camera.
+        if (Monosingleton<Assets.Code.GameLogic.InGameCamera>.Exists)
+            Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.FogReduce = 0;
+    }
+}

@@ -1,0 +1,67 @@
+using UnityEngine;
+using Code.Core.Client.UI.Scripts;
+using Assets.Code;
+using Assets.Code.GameLogic.Managers;
+using Assets.Code.Maps.Blocks;
+using Code.Core.Client.Char;
+
+/// <summary>
+/// Cooldown bar for the player's active ability, showing its icon and hotkey.
+/// </summary>
+public class MyActive : MonoBehaviour
+{
+    public tk2dSlicedSprite slided;
+    public Icon icon;
+    public static MyActive Instance;
+
+    public tk2dTextMesh HotKey;
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    Vector2 maxTile;
+
+    // Use this for initialization
+    void Start()
+    {
+        // Full width is taken from the sprite's starting dimensions.
+        maxTile = slided.dimensions;
+    }
+
+    void OnEnable()
+    {
+        if (PlayerController.Instance != null)
+        {
+            var l = PlayerController.Instance.CurrentLivingEntity;
+            // Shows the key bound to Action2 as the hotkey label.
+            HotKey.text = ((KeyCode)Assets.Code.Generic.Monosingleton<Assets.Code.UI.Settings.Controls>.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Action2)).ToString();
+            if (l != null && l.Active != null)
+            {
+                icon.Texture = l.Active.Icon;
+            }
+        }
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (PlayerController.Instance != null)
+        {
+            var l = PlayerController.Instance.CurrentLivingEntity;
+
+            if (l != null)
+            {
+                // Width grows as the cooldown drains, e.g. cooldown 10 with 4 remaining gives 60%
+                // of the full width. l.Active must be set here.
+                slided.dimensions = new Vector2((l.Active.Cooldown - l.ActiveCooldown) / l.Active.Cooldown * maxTile.x, maxTile.y);
+            }
+        }
+    }
+
+    public void WasActivated()
+    {
+    }
+
+}
