@@ -1,0 +1,60 @@
+// Stand-in for Steamworks.SteamAPI (Steamworks.NET): the callback queue of the in-memory Steam stand-in.
+using System;
+using System.Collections.Generic;
+
+namespace Steamworks
+{
+    /// <summary>
+    /// Holds the callbacks and call results that the stand-in's Steam methods queue. They are
+    /// delivered on the next call of any stand-in Steam method (including <c>SteamManager.Initialized</c>)
+    /// or by <see cref="RunCallbacks"/>; never inside the call that queued them.
+    /// </summary>
+    public static class SteamAPI
+    {
+        private static readonly Queue<Action> _pending = new Queue<Action>();
+        private static bool _dispatching;
+        private static ulong _lastCall;
+
+        /// <summary>
+        /// Host-only (src/ never calls it): delivers the queued callbacks and call results. Every
+        /// stand-in Steam method does the same on entry; callbacks queued during delivery wait
+        /// for the next call.
+        /// </summary>
+        public static void RunCallbacks()
+        {
+            if (_dispatching)
+            {
+                return;
+            }
+            _dispatching = true;
+            try
+            {
+                for (int n = _pending.Count; n > 0 && _pending.Count > 0; n--)
+                {
+                    _pending.Dequeue()();
+                }
+            }
+            finally
+            {
+                _dispatching = false;
+            }
+        }
+
+        internal static void Post<T>(T data) where T : struct
+        {
+            _pending.Enqueue(() => Callback<T>.Dispatch(data));
+        }
+
+        internal static SteamAPICall_t PostCall<T>(T data) where T : struct
+        {
+            var call = new SteamAPICall_t(++_lastCall);
+            _pending.Enqueue(() => CallResult<T>.Complete(call, data));
+            return call;
+        }
+
+        internal static void ClearPending()
+        {
+            _pending.Clear();
+        }
+    }
+}

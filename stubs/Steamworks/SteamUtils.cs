@@ -1,0 +1,12 @@
+// Stand-in for Steamworks.SteamUtils (Steamworks.NET): the running app's id.
+namespace Steamworks
+{
+    public static class SteamUtils
+    {
+        public static AppId_t GetAppID()
+        {
+            SteamAPI.RunCallbacks();
+            return AppId_t.FeedAndGrowFish;
+        }
+    }
+}

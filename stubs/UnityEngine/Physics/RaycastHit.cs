@@ -1,0 +1,19 @@
+// Stand-in for UnityEngine.RaycastHit (Unity engine): what a physics query hit.
+namespace UnityEngine
+{
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+
+        public Vector3 normal { get; set; }
+
+        public float distance { get; set; }
+
+        public Collider collider { get; internal set; }
+
+        public Rigidbody rigidbody
+        {
+            get { return collider != null ? collider.attachedRigidbody : null; }
+        }
+    }
+}

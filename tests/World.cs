@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Each test starts from an empty world in a folder of its own (PlayerPrefs file, Settings/).
+    /// </summary>
+    public abstract class World : IDisposable
+    {
+        protected readonly string Folder;
+
+        protected World()
+        {
+            Engine.Reset();
+            Folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(Folder, "Settings"));
+            Directory.SetCurrentDirectory(Folder);
+            PlayerPrefs.FilePath = Path.Combine(Folder, "PlayerPrefs.json");
+        }
+
+        /// <summary>A new start of the program: the world is emptied and PlayerPrefs read from its file.</summary>
+        protected void Restart()
+        {
+            Engine.Reset();
+            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
+        }
+
+        public virtual void Dispose()
+        {
+            Engine.Reset();
+        }
+    }
+}
