@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Assets.Code;
 using Assets.Code.GameLogic.UI.Dialogues;
 using Assets.Code.GameLogic.UI.Server;
-using Assets.Code.GameLogic.UI.Settings.Gameplay;
+using static Assets.Code.GameLogic.UI.Settings.Gameplay;
 using Assets.Code.Generic;
 using Assets.Code.Libaries.Generic;
 using Assets.Code.Maps;
@@ -378,7 +378,7 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 		
 	}
 
-    public override void OnServerRemovePlayer(NetworkConnection conn, PlayerController player)
+    public override void OnServerRemovePlayer(NetworkConnection conn, UnityEngine.Networking.PlayerController player)
     {
 	    if (Players.ContainsKey(conn))
 	    {

@@ -3,7 +3,6 @@ using System;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.GameLogic.Things.Crabs;
-using Assets.Code.GameLogic.Things.Others;
 
 /// <summary>
 /// Drink action for pirate crabs. Any other Thing holding rum would fail the cast.

@@ -6,7 +6,6 @@ using Assets.Code.GameLogic;
 using Assets.Code.Generic;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.UI;
-using Assets.Code.Generic.Assets;
 using Assets.Code.Things.Extensions;
 using UnityEngine;
 using Random = UnityEngine.Random;

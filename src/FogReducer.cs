@@ -1,5 +1,4 @@
 using Assets.Code.Generic;
-using Assets.Code.GameLogic.InGame;
 using UnityEngine;
 
 /// <summary>

@@ -5,11 +5,11 @@ using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.Libaries.Generic;
 using Assets.Code.Scenarios.Tutorial;
 using Assets.Code.UI;
-using Server;
 using UnityEngine;
 using UnityEngine.Networking;
 using Settings = Assets.Code.GameLogic.UI.Server.ServerSettings;
 using GameplaySettings = Assets.Code.GameLogic.UI.Settings.Gameplay;
+using PlayerController = Assets.Code.PlayerController;
 
 public class MiscButton : MonoBehaviour
 {

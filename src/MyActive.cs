@@ -1,9 +1,6 @@
 using UnityEngine;
 using Code.Core.Client.UI.Scripts;
 using Assets.Code;
-using Assets.Code.GameLogic.Managers;
-using Assets.Code.Maps.Blocks;
-using Code.Core.Client.Char;
 
 /// <summary>
 /// Cooldown bar for the player's active ability, showing its icon and hotkey.

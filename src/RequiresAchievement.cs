@@ -1,4 +1,4 @@
-using SteamStatsAndAchievements;
+using static SteamStatsAndAchievements;
 using UnityEngine;
 
 /// <summary>

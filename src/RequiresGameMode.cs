@@ -1,4 +1,4 @@
-using Assets.Code.GameLogic.UI.Settings.Gameplay;
+using static Assets.Code.GameLogic.UI.Settings.Gameplay;
 using UnityEngine;
 
 /// <summary>

@@ -1,16 +1,11 @@
 using UnityEngine;
 using System;
-using Assets.Code.Achievements;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.Abilities;
-using Assets.Code.GameLogic.Things.Factions;
-using Assets.Code.GameLogic.Things.LivingAi;
 using Assets.Code.GameLogic.Things.Referencing;
 using Assets.Code.Generic;
-using Assets.Code.Tools;
 using Random = UnityEngine.Random;
-using Assets.Code.Things.InputBehavior;
 
 
 public class SeaTurtle : Assets.Code.Things.Fish {

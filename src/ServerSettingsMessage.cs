@@ -42,8 +42,8 @@ public class ServerSettingsMessage : MessageBase
 	    ExperienceRate = ServerSettings.Instance[Assets.Code.GameLogic.UI.Server.ServerSettings.F.ExperienceRate];
 	    writer.Write(ServerSettings.Instance[Assets.Code.GameLogic.UI.Server.ServerSettings.F.ExperienceRate]);
 	    writer.Write(MaxLevel);
-	    writer.Write(_fishSpawnsEnabled.Count);
-	    foreach (var kvp in _fishSpawnsEnabled)
+	    writer.Write(FishSpawnsEnabled.Count);
+	    foreach (var kvp in FishSpawnsEnabled)
 	    {
 		    writer.Write(kvp.Key);
 		    writer.Write(kvp.Value.AllowBotSpawn? (byte)1 : (byte)0);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Code;
-using Assets.Code.GameLogic.Managers;
 
 public class SpectateButton : MonoBehaviour
 {

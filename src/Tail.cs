@@ -1,8 +1,6 @@
-using Abilities;
 using Assets.Code;
 using Assets.Code.GameLogic.Things.Abilities.Extensions.Passives;
 using Assets.Code.GameLogic.Things.Group;
-using GUI;
 using UnityEngine;
 
 /// <summary>

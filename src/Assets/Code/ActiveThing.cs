@@ -229,6 +229,7 @@ namespace Assets.Code
         {
             BreakIntoMeat();
         }
+        void CallCmdBreakIntoMeat() { CmdBreakIntoMeat(); }
 
         public virtual void BreakIntoMeat()
         {
@@ -342,6 +343,8 @@ namespace Assets.Code
             if (caster == null || target == null) return;
             CallRpcEvent(caster, target, type);
         }
+        public void CallCmdEvent(NetworkIdentity caster, NetworkIdentity target, ThingAction.Type type) { CmdEvent(caster, target, type); }
+        void CallRpcEvent(NetworkIdentity caster, NetworkIdentity target, ThingAction.Type type) { RpcEvent(caster, target, type); }
 
         [ClientRpc (channel = 1)]
         void RpcEvent(NetworkIdentity caster, NetworkIdentity target, ThingAction.Type type)

@@ -21,9 +21,7 @@ using Assets.Code.GameLogic.UI.Dialogues.Chat;
 using UnityEngine.Networking;
 using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.GameLogic.UI;
-using Assets.Code.GameLogic.UI.Dialogues.Shop;
 using Assets.Code.Libaries.Generic;
-using Assets.Code.GameLogic.Things.Connections;
 using Graphics = Assets.Code.GameLogic.UI.Settings.Graphics;
 namespace Assets.Code
 {
@@ -45,6 +43,10 @@ namespace Assets.Code
 		public float MinTemp = -30f;
 		public float MaxTemp = 30f;
 		public float GroupRange = 7f;
+		/// <summary>
+		/// Layer 8, the ground and rocks, which the obstacle and ground rays of the creatures hit.
+		/// </summary>
+		protected const int layerMask = 1 << 8;
 		[Range(0f, 0.5f)]
 		public float Noisiness;
 		[Range(0f, 0.3f)]
@@ -110,7 +112,7 @@ namespace Assets.Code
 		[System.Serializable]
 		public enum State
 		{
-			Escaping, SeekingFood, Killing, Idle, FindingNest, Nesting, LeavingNest, FollowingPath, Grouping, Mating
+			Escaping, SeekingFood, Killing, Idle, FindingNest, Nesting, LeavingNest, FollowingPath, Grouping, Mating, None, Resting, Eating, Dead
 		}
 		private bool _openMouth;
 		private Dictionary<ThingAction.Type, ThingAction> _actions = new Dictionary<ThingAction.Type, ThingAction>();
@@ -1533,7 +1535,7 @@ namespace Assets.Code
 			float multiplier = 1;
 			if (defender is Placoderm)
 			{
-				if (mouth == ActiveThing.MouthType.Brush)
+				if (mouth == ActiveThing.MouthType.Teeth)
 				{
 					float angle = 10 + Vector3.Angle(attackAngle, defender.Forward);
 					angle /= 120.0f;
@@ -1548,7 +1550,7 @@ namespace Assets.Code
 			}
 			else if (defender is Lobster || defender is Crab)
 			{
-				if (mouth == ActiveThing.MouthType.Brush)
+				if (mouth == ActiveThing.MouthType.Teeth)
 				{
 					float angle = 10 + Vector3.Angle(attackAngle, defender.transform.up);
 					angle /= 120.0f;
@@ -1565,7 +1567,7 @@ namespace Assets.Code
 						{
 							return multiplier * 0.85f;
 						}
-						else if (mouth == LivingEntity.MouthType.Brush)
+						else if (mouth == LivingEntity.MouthType.Teeth)
 						{
 							return multiplier * 1.3f;
 						}
@@ -1577,7 +1579,7 @@ namespace Assets.Code
 						{
 							return multiplier * 2.3f;
 						}
-						else if (mouth == LivingEntity.MouthType.Brush || mouth == LivingEntity.MouthType.Empty)
+						else if (mouth == LivingEntity.MouthType.Teeth || mouth == LivingEntity.MouthType.Empty)
 						{
 							return multiplier * 0.4f;
 						}
@@ -2330,7 +2332,7 @@ namespace Assets.Code
 				IsSprinting = false;
 			}
 		}
-		public void Cast(ThingAction.Type t, bool start)
+		public void Cast(ThingAction.Type t, bool start = true)
 		{
 			if (t == ThingAction.Type.Eat && Mouth == MouthType.Beak)
 			{
@@ -2422,6 +2424,7 @@ namespace Assets.Code
 		{
 			RpcSayMessage(s);
 		}
+		public void CallCmdSendChatMessage(string s) { CmdSendChatMessage(s); }
 
 		[ClientRpc]
 		public void RpcSayMessage(string s)

@@ -914,9 +914,9 @@ namespace Assets.Code
                         // The popup grows by 1.5× and brightens when the mouth/skin pairing is
                         // effective. It shrinks to 0.75× and dims to half when the pairing is
                         // ineffective.
-                        var effective = CurrentLivingEntity.Mouth == ActiveThing.MouthType.NONE && thing.Skin == ActiveThing.SkinType.NONE ||
+                        var effective = CurrentLivingEntity.Mouth == ActiveThing.MouthType.Teeth && thing.Skin == ActiveThing.SkinType.Leather ||
                                         (CurrentLivingEntity.Mouth == ActiveThing.MouthType.Beak && thing.Skin == ActiveThing.SkinType.Plate);
-                        var unEffective = CurrentLivingEntity.Mouth == ActiveThing.MouthType.NONE && thing.Skin == ActiveThing.SkinType.Plate;
+                        var unEffective = CurrentLivingEntity.Mouth == ActiveThing.MouthType.Teeth && thing.Skin == ActiveThing.SkinType.Plate;
                         BonusROOT.Instance.Show(((color + Color.yellow) / 2f + (!effective ? Color.black : (Color.white / 4f))) * (!unEffective ? 1 : 0.5f), dam, thing, true,
                             (!effective ? 1 : 1.5f) * (!unEffective ? 1 : 0.75f));
                     }
@@ -967,9 +967,9 @@ namespace Assets.Code
             if (attacker is LivingEntity)
             {
                 var livingEntity = attacker as LivingEntity;
-                var strongerAction = (livingEntity.Mouth == ActiveThing.MouthType.NONE && CurrentLivingEntity.Skin == ActiveThing.SkinType.NONE) ||
+                var strongerAction = (livingEntity.Mouth == ActiveThing.MouthType.Teeth && CurrentLivingEntity.Skin == ActiveThing.SkinType.Leather) ||
                                      (CurrentLivingEntity.Mouth == ActiveThing.MouthType.Beak && CurrentLivingEntity.Skin == ActiveThing.SkinType.Plate);;
-                var unEffective = (livingEntity.Mouth == ActiveThing.MouthType.NONE && CurrentLivingEntity.Skin == ActiveThing.SkinType.Plate);
+                var unEffective = (livingEntity.Mouth == ActiveThing.MouthType.Teeth && CurrentLivingEntity.Skin == ActiveThing.SkinType.Plate);
                 BonusROOT.Instance.Show((color + (!strongerAction ? Color.black : (Color.white / 4f))) * (!unEffective ? 1 : 0.5f), dam, attacker,
                     false, (!strongerAction ? 1 : 1.5f)*(!unEffective ? 1 : 0.75f));
             }

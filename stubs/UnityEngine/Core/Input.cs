@@ -47,6 +47,12 @@ namespace UnityEngine
             return _held.Contains(key);
         }
 
+        /// <summary>A key by its input name, such as "space", "left shift" or "joystick button 3".</summary>
+        public static bool GetKey(string name)
+        {
+            return System.Enum.TryParse(name.Replace(" ", ""), true, out KeyCode key) && GetKey(key);
+        }
+
         public static bool GetKeyDown(KeyCode key)
         {
             return _down.Contains(key);

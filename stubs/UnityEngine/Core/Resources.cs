@@ -32,8 +32,15 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            Object asset = Load(path);
-            return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+            return As(Load(path), systemTypeInstance);
+        }
+
+        /// <summary>The asset as that type; for a component type, that component of a prefab.</summary>
+        private static Object As(Object asset, Type type)
+        {
+            if (asset is GameObject go && typeof(Component).IsAssignableFrom(type))
+                return go.GetComponent(type);
+            return asset != null && type.IsInstanceOfType(asset) ? asset : null;
         }
 
         public static T Load<T>(string path) where T : Object
@@ -50,12 +57,12 @@ namespace UnityEngine
 
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
-            return LoadAll(path).Where(systemTypeInstance.IsInstanceOfType).ToArray();
+            return LoadAll(path).Select(a => As(a, systemTypeInstance)).Where(a => a != null).ToArray();
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
-            return LoadAll(path).OfType<T>().ToArray();
+            return LoadAll(path, typeof(T)).Cast<T>().ToArray();
         }
     }
 }

@@ -157,7 +157,7 @@ namespace Assets.Code.Maps
           if(spawn == null) continue;
           // Spawns set to Always are kept in every game mode, and the rest only in the matching
           // one.
-          if (spawn.Mode != Mode.Always && spawn.Mode != Gameplay.Instance.GameMode) continue;
+          if (spawn.Mode != Gameplay.Mode.ALL && spawn.Mode != Gameplay.Instance.GameMode) continue;
 
           // Spawns are grouped by their fish, with one list per fish.
           if(!ActiveSpawns.ContainsKey(spawn.fish)) ActiveSpawns.Add(spawn.fish, new List<NPCSpawn>());

@@ -65,7 +65,7 @@ namespace Assets.Code.Maps {
                             bool adult = true;
                             // In survival, SurvivalDifficulty sets the adult chance: 0 gives 50
                             // percent, 0.5 gives 75, and 1 or more always gives adults.
-                            if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival && entity.SpawnType != LivingEntity.SurvivalSpawnType.None) {
+                            if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival && entity.SpawnType != LivingEntity.SurvivalSpawnType.NONE) {
                                 adult = UnityEngine.Random.Range(0, 100) < 50 + 50 * AutoSerializedAsset<GameLogic.GameConfig>.Asset.SurvivalDifficulty;
                             }
 
@@ -160,7 +160,7 @@ namespace Assets.Code.Maps {
         /// </summary>
         private ActiveThing SpawnStatic(LivingEntity entity, Vector3 pos, bool adult = true) {
             ActiveThing res = null;
-            if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival && entity is Fish && !adult && entity.SpawnType != LivingEntity.SurvivalSpawnType.None) {
+            if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival && entity is Fish && !adult && entity.SpawnType != LivingEntity.SurvivalSpawnType.NONE) {
                 var y = SpawnFinal(entity.SpecialBaby != null ? entity.SpecialBaby as LivingEntity : BabyPrefab, pos, false, entity.SpecialBaby != null ? entity.SpecialBaby.MinSize : Mathf.Clamp(entity.MinSize * 0.5f, 0.2f, 1.5f)) as Baby;
                 y.AdultFish = entity as Fish;
                 if (entity.SpawnType == LivingEntity.SurvivalSpawnType.Egg) {

@@ -73,7 +73,7 @@ namespace Assets.Code.GameLogic.Audio
             return effect;
         }
 
-        public AudioSoundEffect PlaySoundEffect(string name, Vector3 pos, float volume, bool loop = false)
+        public AudioSoundEffect PlaySoundEffect(string name, Vector3 pos, float volume = 1, bool loop = false)
         {
             AudioSoundEffect effect = null;
 

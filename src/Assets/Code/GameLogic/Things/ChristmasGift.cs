@@ -1,6 +1,3 @@
-using Assets.Code.GameLogic.Level;
-using Assets.Code.GameLogic.Living;
-using Assets.Code.GameLogic.Living.ActiveThingFSM.Predators;
 using Assets.Code.Maps;
 using Assets.Code.Things;
 using UnityEngine;

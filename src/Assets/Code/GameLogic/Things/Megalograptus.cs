@@ -3,7 +3,6 @@ using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.Libaries.Generic;
 using Assets.Code.Maps;
 using Assets.Game.Code.Entities.Display;
-using Assets.Game.Code.Libaries.Extensions;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Code.GameLogic.Entitys;
 using Assets.Code.Maps;
 using UnityEngine;
 using UnityEngine.Networking;

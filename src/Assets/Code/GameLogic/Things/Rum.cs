@@ -2,7 +2,6 @@ using System;
 using Assets.Code.GameLogic.Things;
 using UnityEngine;
 using UnityEngine.Networking;
-using Weather;
 namespace Assets.Code.GameLogic.Things
 {
   /// <summary>

@@ -3,8 +3,6 @@ using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.Abilities;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.Things;
-using Assets.Code.Things.InputBehavior;
-using Assets.Code.Tools;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,19 +1,12 @@
 using UnityEngine;
 using System;
-using Assets.Code.Achievements;
 using Assets.Code.GameLogic;
-using Assets.Code.GameLogic.Creation;
-using Assets.Code.GameLogic.Saving.EntityExtensions;
 using Assets.Code.Generic;
-using Assets.Code.Tools;
 using Random= UnityEngine.Random;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.Abilities;
-using Assets.Code.GameLogic.Things.LivingAi;
-using Assets.Code.GameLogic.Things.LivingAi.Behavior;
 using Assets.Code.GameLogic.Things.Referencing;
 using Assets.Code.GameLogic.Things.SpecialFishes;
-using Assets.Code.Things.InputBehavior;
 
 namespace Assets.Code.GameLogic.Things
 {

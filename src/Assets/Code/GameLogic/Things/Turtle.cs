@@ -7,6 +7,7 @@ using Assets.Code.Generic;
 using UnityEngine.Networking;
 using System.Linq;
 using Assets.Code.GameLogic.UI.Settings;
+using Assets.Code.GameLogic.Things.SpecialFishes;
 namespace Assets.Code.GameLogic.Things
 {
     /// <summary>
@@ -279,7 +280,7 @@ namespace Assets.Code.GameLogic.Things
                 if (TargetToEat != null)
                 {
                     // In Sandbox mode the target is sometimes dropped at random.
-                    if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Mode.Sandbox && Chance(3))
+                    if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Sandbox && Chance(3))
                     {
                         TargetToEat = null;
                         return;

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.UI;
+using Settings = Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Libaries.Generic;
-using Assets.Code.Scenes.MainLogic;
 using UnityEngine;
 using UnityEngine.Rendering;
 

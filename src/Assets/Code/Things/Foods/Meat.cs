@@ -1,4 +1,3 @@
-using Assets.Code.Cemetery;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.Generic;
 using UnityEngine;

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Code.GameLogic.Audio;
-using Assets.Code.GameLogic.Entities.Entities.LoadBalancingDisplay;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.GameLogic.Things.Extensions;
@@ -317,7 +316,7 @@ namespace Assets.Code.UI.Extensions
         {
             if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival)
             {
-                return fish.SpawnType != Thing.Repoduction.NonSpawnable && fish.IsPlayable;
+                return fish.SpawnType != LivingEntity.SurvivalSpawnType.NONE && fish.IsPlayable;
             }
             else
             {
@@ -863,7 +862,7 @@ namespace Assets.Code.UI.Extensions
                     if (PlayerController.Instance != null)
                     {
                         if (PlayerController.Instance.CurrentLivingEntity != null)
-                            PlayerController.Instance.CurrentLivingEntity.TakeDamage(1000000, PlayerController.Instance.CurrentLivingEntity);
+                            PlayerController.Instance.CurrentLivingEntity.TakeDamage(1000000, PlayerController.Instance.CurrentLivingEntity, LivingEntity.DamageType.Normal);
                         Destroy(PlayerController.Instance);
                     }
                 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Code.GameLogic.Multiplayer;
 
 namespace Assets.Code.GameLogic.Things.Abilities
 {

@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Things.Control;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic.Things.Abilities

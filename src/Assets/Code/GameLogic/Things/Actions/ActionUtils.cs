@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.Things.Crabs;
-using Assets.Code.GameLogic.Things.Others;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Generic;
@@ -32,7 +31,7 @@ namespace Assets.Code.GameLogic.Things.Actions
         /// entry, and the bite is released after ten seconds unless an externally controlled squid
         /// holds food or a dead thing.
         /// </summary>
-        public static void CreateTentacleJoint(Squid bitter, ActiveThing bittenThing, Extensions.Eater _eater, List<ActiveThing> Bitten, out Joint _joint, bool mediumDetail, ref Vector3[] vector3s)
+        public static void CreateTentacleJoint(Squid bitter, ActiveThing bittenThing, Assets.Code.Things.Extensions.Eater _eater, List<ActiveThing> Bitten, out Joint _joint, bool mediumDetail, ref Vector3[] vector3s)
         {
             float minimalStrenght = 0.2f;
 
@@ -116,7 +115,7 @@ namespace Assets.Code.GameLogic.Things.Actions
         /// mouth and skin type, then type bonuses are added. Example: normal mouth on scale skin
         /// with no bonus gives 3 * 0.75 = 2.25 s, and a crab adds 5 for 7.25 s.
         /// </summary>
-        public static void CreateBiteJoint(LivingEntity bitter, ActiveThing bittenThing, Extensions.Eater _eater, List<ActiveThing> Bitten, out Joint _joint, bool mediumDetail)
+        public static void CreateBiteJoint(LivingEntity bitter, ActiveThing bittenThing, Assets.Code.Things.Extensions.Eater _eater, List<ActiveThing> Bitten, out Joint _joint, bool mediumDetail)
         {
             float minimalStrenght = 0.2f;
 
@@ -129,7 +128,7 @@ namespace Assets.Code.GameLogic.Things.Actions
             {
                 bittenTime *= 0.5f;
             }
-            if (bitter.Mouth == ActiveThing.MouthType.Normal && bittenThing.Skin == ActiveThing.SkinType.Normal)
+            if (bitter.Mouth == ActiveThing.MouthType.Teeth && bittenThing.Skin == ActiveThing.SkinType.Leather)
             {
                 sound += 0.3f;
             }
@@ -153,7 +152,7 @@ namespace Assets.Code.GameLogic.Things.Actions
                 }
             }
 
-            if (bittenThing.Skin == ActiveThing.SkinType.Scale && bitter.Mouth == ActiveThing.MouthType.Normal)
+            if (bittenThing.Skin == ActiveThing.SkinType.Scale && bitter.Mouth == ActiveThing.MouthType.Teeth)
             {
                 // Scale skin lowers minimalStrenght to -0.1, which widens the hinge limits below
                 // to 45 * 1.1 = 49.5 degrees each way.
@@ -161,7 +160,7 @@ namespace Assets.Code.GameLogic.Things.Actions
                 bittenTime *= 0.75f;
             }
 
-            if (bittenThing.Skin == ActiveThing.SkinType.Plate && bitter.Mouth == ActiveThing.MouthType.Normal)
+            if (bittenThing.Skin == ActiveThing.SkinType.Plate && bitter.Mouth == ActiveThing.MouthType.Teeth)
             {
                 // Against plate skin, a biter less than 0.6 larger has about a 49% chance (roll 51
                 // to 99) of the hold dropping to 0.7 before the third. That case gives about 0.23
@@ -331,7 +330,7 @@ namespace Assets.Code.GameLogic.Things.Actions
         /// Local anchors for both joint ends. The biter anchor is the mouth position in the biter's
         /// local space, divided by Scale because the joint works in unscaled local units.
         /// </summary>
-        public static HitResult GetHitResult(LivingEntity bitter, ActiveThing bittenThing, Extensions.Eater _eater)
+        public static HitResult GetHitResult(LivingEntity bitter, ActiveThing bittenThing, Assets.Code.Things.Extensions.Eater _eater)
         {
             var result = new HitResult();
 

@@ -6,11 +6,9 @@ using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.Generic;
 using Assets.Code.Things;
 using Assets.Code.Maps;
-using Assets.Code.GameLogic.UI.Graph2;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.GameLogic.Things.SpecialFishes;
-using Assets.Code.GameLogic.Things.Others;
 using Assets.Code.GameLogic.Things.Abilities.Extensions.Passives;
 using Assets.Code.GameLogic.Things.Abilities.Extensions;
 

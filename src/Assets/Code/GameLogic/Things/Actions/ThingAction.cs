@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Assets.Code.Physics.Networking;
 
 namespace Assets.Code.GameLogic.Things.Actions
 {

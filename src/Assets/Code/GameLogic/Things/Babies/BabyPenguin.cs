@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Death;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.Things;
 using System;

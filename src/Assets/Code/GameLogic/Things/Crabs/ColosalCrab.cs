@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Living.ActiveThingFSM;
 using UnityEngine;
 using UnityEngine.Networking;
 

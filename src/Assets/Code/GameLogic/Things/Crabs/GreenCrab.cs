@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.GameModes;
 using Assets.Code.Things;
 using UnityEngine;
 using UnityEngine.Networking;

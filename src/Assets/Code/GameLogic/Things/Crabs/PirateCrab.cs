@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.Generic;
-using Assets.Code.Land;
-using Assets.Code.Land.Projectiles;
-using Assets.Code.Land.Projectiles.Food;
 using Assets.Code.Maps;
 using Assets.Code.Things;
 using Assets.Code.Things.Extensions;
@@ -61,7 +58,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
                     _hasSword = value;
                     Sabre.gameObject.SetActive(value);
 
-                    DamageAction = value ? Actions.ThingAction.Type.Sword : Actions.ThingAction.Type.Bite;
+                    DamageAction = value ? Actions.ThingAction.Type.Swing : Actions.ThingAction.Type.Bite;
 
                     Cast(Actions.ThingAction.Type.Claw, false);
                 }

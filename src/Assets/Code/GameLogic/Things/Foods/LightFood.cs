@@ -3,7 +3,6 @@ using Assets.Code.Generic;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.Libaries;
 using Assets.Code.Maps;
-using Assets.Code.MiniMaps;
 using Assets.Code.Things;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -1,5 +1,4 @@
 using System;
-using Assets.Code.Cemetery;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.Generic;
 using Assets.Code.Things;

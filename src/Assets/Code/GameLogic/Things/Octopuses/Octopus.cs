@@ -1,5 +1,4 @@
 using System;
-using Assets.Code.Libaries.Extensions;
 using UnityEngine;
 using UnityEngine.Networking;
 

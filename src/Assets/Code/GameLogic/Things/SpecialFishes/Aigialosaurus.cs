@@ -3,11 +3,8 @@ using UnityEngine;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.Abilities;
-using Assets.Code.GameLogic.Things.LivingAi;
 using Assets.Code.GameLogic.Things.Referencing;
-using Assets.Code.Game;
 using Assets.Code.Generic;
-using Assets.Code.Things.InputBehavior;
 
 
 namespace Assets.Code.GameLogic.Things.SpecialFishes

@@ -1,11 +1,9 @@
-using Assets.Code.GameLogic.Living.ActiveThingFSM;
 using Assets.Code.Maps;
 using Assets.Code.Things;
 using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking;
-using ThingType = Assets.Code.Things.ActiveThing.ThingType;
 
 namespace Assets.Code.GameLogic.Things.SpecialFishes
 {

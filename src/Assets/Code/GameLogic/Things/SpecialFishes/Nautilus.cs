@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Code.GameLogic.Things.Activations;
 using Assets.Code.Things;
 using UnityEngine;
 using UnityEngine.Networking;

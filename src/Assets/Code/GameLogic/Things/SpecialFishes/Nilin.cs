@@ -13,7 +13,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 			base.TakeDamage(damage, Attacker, type);
 			// Retaliates only above a third of max health, when not fleeing, and when the attacker
 			// is at most half its scale with less health.
-			if (Health > MaxHealth / 3 && state != States.FLEEING && Attacker.Scale <= Scale / 2 && Attacker.Health < Health)
+			if (Health > MaxHealth / 3 && state != State.Escaping && Attacker.Scale <= Scale / 2 && Attacker.Health < Health)
 			{
 				StartHunting(Attacker);
 			}

@@ -1,5 +1,4 @@
 using Assets.Code.GameLogic.Audio;
-using Assets.Code.GameLogic.Things.Fluids;
 using Assets.Code.Generic;
 using Assets.Code.UI;
 using UnityEngine;

@@ -91,7 +91,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 		protected override void FixedUpdate()
 		{
 			base.FixedUpdate();
-			if (state != States.FLEEING)
+			if (state != State.Escaping)
 			{
 				// Forward thrust is the default outside fleeing, undoing the reverse set in
 				// Escape.

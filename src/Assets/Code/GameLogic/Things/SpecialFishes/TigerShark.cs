@@ -1,8 +1,6 @@
 using System;
-using Assets.Code.Generic.Variables;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.GameLogic.Things.Foods;
-using Assets.Code.GameLogic.Things.Interfaces;
 using Assets.Code.Things;
 using Assets.Code.Things.SpecialFishes;
 using JetBrains.Annotations;

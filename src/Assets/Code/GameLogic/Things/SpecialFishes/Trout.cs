@@ -1,4 +1,5 @@
 using UnityEngine;
+using Assets.Code.Things.SpecialFishes;
 
 namespace Assets.Code.GameLogic.Things.SpecialFishes
 {

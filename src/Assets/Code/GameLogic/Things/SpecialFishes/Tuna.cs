@@ -1,7 +1,5 @@
 using System;
-using Assets.Code.Generic.Variables;
 using Assets.Code.Things.Foods;
-using Assets.Code.GameLogic.Utilities;
 using Assets.Code.Things;
 using Assets.Code.Things.SpecialFishes;
 using JetBrains.Annotations;

@@ -1,3 +1,5 @@
+using Assets.Code.Things.SpecialFishes;
+
 namespace Assets.Code.GameLogic.Things.SpecialFishes
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Assets.Code.Generic.Variables;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.Things;
 using Assets.Code.Things.Foods;

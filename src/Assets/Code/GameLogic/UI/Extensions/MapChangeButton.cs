@@ -1,8 +1,6 @@
 using Assets.Code.Libaries.Generic;
-using Assets.Code.Startup;
-using Server;
 using UnityEngine;
-using Settings = Assets.Code.GameLogic.UI.Server.ServerSettings;
+using ServerSettings = Assets.Code.GameLogic.UI.Server.ServerSettings;
 using System;
 
 namespace Assets.Code.GameLogic.UI.Extensions
@@ -16,14 +14,14 @@ namespace Assets.Code.GameLogic.UI.Extensions
         {
             GetComponent<tk2dUIItem>().OnClick += Click;
             // Restores the saved map; an unknown name gives -1 and falls back to the first entry.
-            ptr = Array.IndexOf(SceneNames, Settings.Instance[Settings.S.Map]);
+            ptr = Array.IndexOf(SceneNames, ServerSettings.Instance[ServerSettings.S.Map]);
             if (ptr >= SceneNames.Length || ptr < 0)
             {
                 ptr = 0;
             }
             GetComponent<tk2dTextMesh>().text = SceneNamesVisual[ptr];
             // Writing back keeps the settings valid when the saved map was unknown.
-            Settings.Instance[Settings.S.Map] = SceneNames[ptr];
+            ServerSettings.Instance[ServerSettings.S.Map] = SceneNames[ptr];
         }
 
         private int ptr;
@@ -40,7 +38,7 @@ namespace Assets.Code.GameLogic.UI.Extensions
                 ptr = 0;
             }
             GetComponent<tk2dTextMesh>().text = SceneNamesVisual[ptr];
-            Settings.Instance[Settings.S.Map] = SceneNames[ptr];
+            ServerSettings.Instance[ServerSettings.S.Map] = SceneNames[ptr];
         }
     }
 }

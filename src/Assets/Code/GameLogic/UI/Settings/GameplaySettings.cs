@@ -32,7 +32,11 @@ namespace Assets.Code.GameLogic.UI.Settings
 
             Hard = 7,
 
-            Harmonic = -1
+            Harmonic = -1,
+
+            Medium = 6,
+
+            Health = 8
         }
         public enum F
         {
@@ -56,7 +60,9 @@ namespace Assets.Code.GameLogic.UI.Settings
 
             Halloween,
 
-            Survival
+            Survival,
+
+            Sandbox
         }
 
         private Difficult _difficulty;

@@ -1,9 +1,7 @@
-using Assets.Code.GameLogic.Things.Control;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 
 namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Actives
 {
-    using Control;
 
     /// <summary>
     /// Requires the entity to be a Fugu. Any other type fails on the cast result.

@@ -3,7 +3,6 @@ using Assets.Code.Maps;
 
 namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Actives
 {
-    using Control;
     using Generic;
     using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Assets.Code.Generic;
-using Assets.Code.GameLogic.Things.Control;
 using System.Collections.ObjectModel;
 using Assets.Code.GameLogic.Things.Extensions;
 

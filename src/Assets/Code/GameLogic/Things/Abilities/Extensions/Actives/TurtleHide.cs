@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Things.Control;
 
 namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Actives
 {

@@ -1,4 +1,5 @@
 using Assets.Code.GameLogic.Things.SpecialFishes;
+using Assets.Code.GameLogic.Things.Extensions;
 
 namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
 {

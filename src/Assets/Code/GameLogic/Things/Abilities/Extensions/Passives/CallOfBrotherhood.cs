@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Assets.Code.GameLogic.Things.Actions;
-using Group = Assets.Code.GameLogic.Multiplayer.RPGGroup;
 
 namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
 {

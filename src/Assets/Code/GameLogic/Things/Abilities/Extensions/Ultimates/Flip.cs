@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Code.Maps;
-using Group = Assets.Code.GameLogic.Multiplayer.RPGGroup;
 
 namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Ultimates
 {

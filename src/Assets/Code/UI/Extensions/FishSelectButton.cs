@@ -1,0 +1,49 @@
+using UnityEngine;
+
+namespace Assets.Code.UI.Extensions
+{
+    /// <summary>
+    /// One creature in the creature carousel; clicking it selects it in its FishSelectFilterButton.
+    /// Built by FishSelectFilterButton from a template.
+    /// </summary>
+    public class FishSelectButton : MonoBehaviour
+    {
+        /// <summary>
+        /// The creature the player chose to play, set when the player spawns from the carousel and
+        /// read when the player is spawned; null until chosen, and again after a server's new rules.
+        /// </summary>
+        public static LivingEntity CurrentlySelectedLivingEntity;
+
+        /// <summary>
+        /// Skin index of the chosen creature, -1 for the base creature.
+        /// </summary>
+        public static int SkinId = -1;
+
+        public FishSelectFilterButton Filter;
+        public LivingEntity ThisLivingEntity;
+
+        /// <summary>
+        /// Shown over creatures that are still locked.
+        /// </summary>
+        public tk2dSprite LockedSprite;
+
+        /// <summary>
+        /// The thumbnail model's animation.
+        /// </summary>
+        public Animation Animation;
+
+        /// <summary>
+        /// The creature's name label on this button.
+        /// </summary>
+        public tk2dTextMesh Text
+        {
+            get { return GetComponent<tk2dTextMesh>(); }
+        }
+
+        private void Start()
+        {
+            // Hooked in Start, as clones get no subscriptions from their template.
+            GetComponent<tk2dUIItem>().OnClick += () => this.Filter.OnClicked(this);
+        }
+    }
+}
