@@ -8,7 +8,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Each test starts from an empty world in a folder of its own (PlayerPrefs file, Settings/).
+    /// Each test starts from an empty world in a folder of its own (PlayerPrefs file, Settings/),
+    /// with the example's scenes and prefabs.
     /// </summary>
     public abstract class World : IDisposable
     {
@@ -21,6 +22,7 @@ namespace Game.Tests
             Directory.CreateDirectory(Path.Combine(Folder, "Settings"));
             Directory.SetCurrentDirectory(Folder);
             PlayerPrefs.FilePath = Path.Combine(Folder, "PlayerPrefs.json");
+            Example.Setup.Install();
         }
 
         /// <summary>A new start of the program: the world is emptied and PlayerPrefs read from its file.</summary>
