@@ -30,6 +30,8 @@ namespace Example
                 new GameObject("Launcher").AddComponent<Launcher>();
                 // The first scene holds the key bindings; the Launcher's patches set them.
                 new GameObject("#Controls").AddComponent<Controls>();
+                // And the network manager, which outlives every scene.
+                new GameObject("CustomNetworkManager").AddComponent<CustomNetworkManager>();
             });
             Menus.Register();
             Maps.Register();

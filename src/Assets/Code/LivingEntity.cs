@@ -1721,7 +1721,7 @@ namespace Assets.Code
 
 		public void DestroyBite()
 		{
-			if (_joint.connectedBody != null)
+			if (_joint != null && _joint.connectedBody != null)
 			{
 				BittenInto = null;
 				ActiveThing at = _joint.connectedBody.GetComponent<ActiveThing>();

@@ -35,6 +35,8 @@ namespace Assets.Code.UI
 
         IEnumerator load(string sceneName)
         {
+            // Taken now: a Load made while this screen still runs must not hand it its callback.
+            System.Action onLoad = OnLoad;
             SceneManager.LoadScene(sceneName);
             // Waits two frames so the new scene's objects exist before the camera and map are
             // looked up.
@@ -103,9 +105,9 @@ namespace Assets.Code.UI
                 InGameCamera.Instance.PositionToMap();
             }
 
-            if (OnLoad != null)
+            if (onLoad != null)
             {
-                OnLoad();
+                onLoad();
             }
         }
 
