@@ -6,6 +6,7 @@ using System.Reflection;
 using Assets.Code;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.Audio;
+using Assets.Code.GameLogic.Maps;
 using Assets.Code.GameLogic.Things.Abilities;
 using Assets.Code.GameLogic.Things.Abilities.Extensions.Actives;
 using Assets.Code.GameLogic.Things.Abilities.Extensions.Passives;
@@ -18,10 +19,13 @@ using Assets.Code.GameLogic.Things.Referencing;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.GameLogic.Things.Water;
 using Assets.Code.Maps;
+using Assets.Code.Shaders;
 using Assets.Code.Things;
 using Assets.Code.Things.Extensions;
 using Assets.Code.Things.Foods;
+using Assets.Game.Code.Entities.Display;
 using Edelweiss.DecalSystem;
+using NeoFurUnityPlugin;
 using PlayWay.Water;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -126,10 +130,30 @@ namespace Example
 
             WaterLevel water = Setup.Fill(Setup.Part<WaterLevel>(map, "WaterLevel"));
             water.Bottom.AddComponent<Water>();
+            // The surface splashes what crosses it: a trigger over the map's area, on the Ignore
+            // Raycast layer (2) as triggers are kept out of rays.
+            water.gameObject.layer = 2;
+            BoxCollider surface = water.gameObject.AddComponent<BoxCollider>();
+            surface.isTrigger = true;
+            surface.center = new Vector3(Size / 2, 0f, Size / 2);
+            surface.size = new Vector3(Size, 1f, Size);
             BoxCollider floor = Setup.Part<BoxCollider>(map, "Terrain");
             floor.gameObject.layer = 8;
             floor.center = new Vector3(Size / 2, -Depth, Size / 2);
             floor.size = new Vector3(Size, 1f, Size);
+            // Its sand lookup (sand is splat layer 4), and the map's lights, probes and fog zone.
+            floor.gameObject.AddComponent<Terrain>().terrainData = new TerrainData { size = new Vector3(Size, Depth, Size), alphamapLayers = 5 };
+            floor.gameObject.AddComponent<TerrainUtilities>();
+            Setup.Part<Light>(map, "Lamp").gameObject.AddComponent<LightInstance>();
+            Setup.Part<Light>(map, "Caustics").gameObject.AddComponent<AnimatedProjector>().frames = new[] { new Texture2D { name = "Caustics0" }, new Texture2D { name = "Caustics1" } };
+            Reflectionligting probes = (Reflectionligting)Serialized(Setup.Part<Reflectionligting>(map, "Reflections"));
+            probes.map = map;
+            probes.Step = Mathf.Sqrt(Size * Size / probes.Reflections);
+            BoxCollider fogZone = Setup.Part<BoxCollider>(map, "FogReducer");
+            fogZone.isTrigger = true;
+            fogZone.center = new Vector3(Size / 4, -Depth + 5f, Size / 4);
+            fogZone.size = new Vector3(20f, 10f, 20f);
+            fogZone.gameObject.AddComponent<FogReducer>();
 
             map.NpcSpawns = new List<NPCSpawn>();
             int side = (int)Math.Ceiling(Math.Sqrt(Creatures.Count));
@@ -144,17 +168,41 @@ namespace Example
             return map;
         }
 
-        /// <summary>The active abilities of the species whose scripts use one without a check.</summary>
-        private static readonly Dictionary<Type, Type> Actives = new Dictionary<Type, Type>
+        /// <summary>The passive and active abilities that the code ties to a species: the ability
+        /// casts the creature to it, or the species' script uses the ability or reads its meter.</summary>
+        private static readonly Dictionary<Type, Type[]> Abilities = new Dictionary<Type, Type[]>
         {
-            { typeof(Fugu), typeof(Inflate) }, { typeof(CuttleFish), typeof(InkB) }, { typeof(Turtle), typeof(TurtleHide) }, { typeof(EvilKingCrab), typeof(CallOfBrotherhood) }
+            { typeof(Fugu), new[] { typeof(Inflated), typeof(Inflate) } }, { typeof(CuttleFish), new[] { typeof(Hypnose), typeof(InkB) } },
+            { typeof(Turtle), new[] { typeof(AirBreather), typeof(TurtleHide) } }, { typeof(EvilKingCrab), new[] { typeof(CrabLeader), typeof(Pop) } },
+            { typeof(PirateCrab), new[] { typeof(Alcoholism) } }, { typeof(AnglerFish), new[] { typeof(Attraction) } }, { typeof(MarineLizardWalkable), new[] { typeof(ColdBlood) } },
+            { typeof(Megalograptus), new[] { typeof(Sting) } }, { typeof(Trilobite), new[] { typeof(SandHide) } }
+        };
+
+        /// <summary>The damage actions of the species whose code names one other than a bite.</summary>
+        private static readonly Dictionary<Type, ThingAction.Type> DamageActions = new Dictionary<Type, ThingAction.Type>
+        {
+            { typeof(Squid), ThingAction.Type.TentacleGrab }, { typeof(MantisShrimp), ThingAction.Type.Punch }
+        };
+
+        /// <summary>The display scripts on a creature's model bones by species; those of LivingEntity
+        /// are on every species' bones that its own entries do not name.</summary>
+        private static readonly Dictionary<Type, (string Bone, Type Script)[]> Display = new Dictionary<Type, (string, Type)[]>
+        {
+            { typeof(LivingEntity), new[] { ("Neck", typeof(FollowTargetRotation)), ("Tail", typeof(Tail)) } },
+            { typeof(Placoderm), new[] { ("Tail", typeof(PlacedoermTail)) } },
+            { typeof(Bibos), new[] { ("Tail", typeof(BibosRobotTail)) } },
+            { typeof(MorayEel), new[] { ("Tail", typeof(SmoothTail)) } },
+            { typeof(Pliosaurus), new[] { ("Neck", typeof(FollowTargetRotation2)), ("ChestFin", typeof(FollowTargetRotation3)) } },
+            { typeof(Jellyfish), new[] { ("Body", typeof(RenderAfterImageEffects)) } },
+            { typeof(Penguin), new[] { ("Body", typeof(NeoFurAsset)), ("Body", typeof(NeoFurFix)) } },
+            { typeof(Mosasaurus), new[] { ((string)null, typeof(Sail)) } }
         };
 
         /// <summary>
         /// A creature prefab: its component on a Rigidbody with a collider, the model (child 0)
         /// with its Animation, skinned body and head bones with the Jaw and eyes, the Eater (mouth), the
-        /// ViewRadius, its active ability where its script needs one, and a part for each part-field
-        /// of the species (AirBreathing on the creature itself, as the scripts get it).
+        /// ViewRadius, the abilities and damage action the code ties to its species, and a part for
+        /// each part-field of the species (AirBreathing on the creature itself, as the scripts get it).
         /// </summary>
         public static GameObject Creature(Type type)
         {
@@ -173,14 +221,27 @@ namespace Example
             {
                 eyes.Add(Setup.Part<Eye>(head, "Eye" + side));
                 eyes[eyes.Count - 1].Type = side;
-                Setup.Part<MeshRenderer>(eyes[eyes.Count - 1], "Ball");
+                Setup.Part<MeshRenderer>(eyes[eyes.Count - 1], "Ball").sharedMaterial = EyeMaterial();
             }
             Eater eater = Setup.Part<Eater>(entity, "Eater");
             eater.transform.localPosition = Vector3.forward * 0.5f;
             eater.gameObject.AddComponent<SphereCollider>().isTrigger = true;
             Setup.Part<ViewRadius>(entity, "View");
-            if (Actives.TryGetValue(type, out Type active))
-                entity.Active = (Active)Part(entity.gameObject, "Active", active);
+            // The display scripts on its bones (a null bone: the creature itself).
+            (string Bone, Type Script)[] own = Display.TryGetValue(type, out var parts) ? parts : new (string, Type)[0];
+            foreach ((string bone, Type script) in own.Concat(Display[typeof(LivingEntity)].Where(d => own.All(o => o.Bone != d.Bone))))
+                (bone == null ? entity.transform : model.transform.Find(bone) ?? Setup.Part<Transform>(model, bone)).gameObject.AddComponent(script);
+            foreach (Type ability in Abilities.TryGetValue(type, out Type[] abilities) ? abilities : Type.EmptyTypes)
+            {
+                Component part = Part(entity.gameObject, ability.Name, ability);
+                entity.Passive = part as Passive ?? entity.Passive;
+                entity.Active = part as Active ?? entity.Active;
+            }
+            // The king's Pop spawns followers of its base kind.
+            if (entity.Active is Pop pop)
+                pop.PrefabToSpawn = Resources.Load<LivingEntity>("NPCS/" + type.BaseType.Name);
+            if (DamageActions.TryGetValue(type, out ThingAction.Type damageAction))
+                entity.DamageAction = damageAction;
             for (Type t = type; t != typeof(LivingEntity); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -191,11 +252,21 @@ namespace Example
                     else if (f.FieldType == typeof(AutoTailSwim) || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == type.Assembly)
                         f.SetValue(entity, f.Name.EndsWith("Prefab") ? Engine.BuildAsset(() => Thing(f.FieldType, f.FieldType.Name).GetComponent(f.FieldType)) : Part(entity.gameObject, f.Name, f.FieldType));
                 }
+            // A procedural tail's bones: two, a unit apart, behind the creature (a bone's axis is
+            // its -x, which the tail script turns toward the curve).
+            foreach (AutoTailSwim swim in entity.GetComponentsInChildren<AutoTailSwim>(true))
+            {
+                Transform bone = Setup.Part<Transform>(swim, "Bone0"), tip = Setup.Part<Transform>(bone, "Bone1");
+                bone.localPosition = Vector3.back;
+                tip.localPosition = Vector3.left;
+                Menus.Field(swim, "_children").SetValue(swim, new List<Transform> { bone, tip });
+                Menus.Field(swim, "_distances").SetValue(swim, new List<float> { 1f, 1f });
+            }
             Setup.Fill(entity, LivingEntityFields);
             foreach (MonoBehaviour part in entity.GetComponentsInChildren<MonoBehaviour>(true).Where(p => p != entity && !(p is ResourceReference)))
             {
                 Setup.Fill(Serialized(part), LivingEntityFields);
-                foreach (FieldInfo f in part.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => f.FieldType == typeof(LivingEntity) && f.GetValue(part) == null))
+                foreach (FieldInfo f in part.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => typeof(LivingEntity).IsAssignableFrom(f.FieldType) && f.FieldType.IsInstanceOfType(entity) && f.GetValue(part) == null))
                     f.SetValue(part, entity);
             }
             foreach (Renderer renderer in entity.GetComponentsInChildren<Renderer>(true).Where(r => r.sharedMaterial == null))
@@ -223,7 +294,7 @@ namespace Example
 
         /// <summary>An ActiveThing of the type on a Rigidbody (no gravity: the scripts apply it)
         /// with a sphere collider and its ResourceReference; a food also has its Animation.</summary>
-        private static GameObject Thing(Type type, string name)
+        public static GameObject Thing(Type type, string name)
         {
             GameObject go = new GameObject(name);
             go.AddComponent<Rigidbody>().useGravity = false;
@@ -279,9 +350,23 @@ namespace Example
             return manager;
         }
 
+        /// <summary>An eye's material with the eye shader's lid slide, iris offset, eye size and white.</summary>
+        private static Material EyeMaterial()
+        {
+            Material eye = Material("Eye");
+            eye.SetFloat("_vieckoSlide", 0f);
+            eye.SetVector("_duhovkaOffset", new Vector4(0f, 0f, 0f, 0f));
+            eye.SetFloat("_eyeScale", 1f);
+            eye.SetColor("_bielkoColor", Color.white);
+            return eye;
+        }
+
+        /// <summary>A Standard material: it has a main texture (the camouflage copies it).</summary>
         private static Material Material(string name)
         {
-            return new Material(Shader.Find("Standard")) { name = name };
+            Material material = new Material(Shader.Find("Standard")) { name = name };
+            material.SetTexture("_MainTex", null);
+            return material;
         }
 
         /// <summary>As Unity's serialization leaves them: no list or array field of the

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.UI.Dialogues;
@@ -31,7 +32,9 @@ namespace Example
             DialoguePrefab<Dialogue>("ServerlistDialogue", d => Setup.Part<ServerList>(d, "ServerList"));
             DialoguePrefab<Dialogue>("ServerCreateDialogue", d =>
             {
-                Click<MapChangeButton>(d, "Map");
+                // The maps a server can run, in the order a click cycles through them.
+                MapChangeButton map = Click<MapChangeButton>(d, "Map");
+                map.SceneNames = map.SceneNamesVisual = Maps.Names;
                 Click<MiscButton>(d, "Create", "StartNewServerUnity");
             });
             DialoguePrefab<Dialogue>("ServerSettingDialogue", d => Click<MiscButton>(d, "Save", "SaveServerSettings"));
@@ -59,6 +62,8 @@ namespace Example
                 new GameObject("#Controls").AddComponent<Controls>();
             if (CustomNetworkManager.Instance == null)
                 new GameObject("CustomNetworkManager").AddComponent<CustomNetworkManager>();
+            if (!Audiomanager.Exists)
+                Audiomanager.Create();
 
             // The content shown while no column panel is open: a tab each for single- and multiplayer.
             DefaultContent content = Setup.Fill(new GameObject("DefaultContent").AddComponent<DefaultContent>());
@@ -92,7 +97,7 @@ namespace Example
             }
             foreach (ControlsSlider.Setting s in Enum.GetValues(typeof(ControlsSlider.Setting)))
                 Part<ControlsSlider>(controls, s.ToString()).setting = s;
-            Click<DifficultyButton>(MenuButton(settings.NextAnchor, "Gameplay", Button.Position.Middle, true).NextAnchor, "Difficulty");
+            Click<DifficultyButton>(MenuButton(settings.NextAnchor, "Gameplay", Button.Position.Middle, true).NextAnchor, "Difficulty", "Click");
             Click<MiscButton>(MenuButton(column.transform, "Exit", Button.Position.Left, false), null, "ExitToDesktop");
 
             MainMenuImage image = new GameObject("MainMenuImage").AddComponent<MainMenuImage>();

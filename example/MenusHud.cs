@@ -59,6 +59,8 @@ namespace Example
             MultiplayerTable table = Setup.Part<MultiplayerTable>(ui, "MultiplayerTable");
             table.container = Setup.Part<Transform>(table, "container");
             table.Example = Part<MultiplayerTableUnit>(table.container, "Example");
+            // The row's highlight shows only on the player's own row.
+            table.Example.sprite.gameObject.SetActive(false);
 
             PlaytimeMenu playtime = Part<PlaytimeMenu>(ui, "PlaytimeMenu");
             Transform menu = playtime.Menu.transform;
@@ -88,6 +90,7 @@ namespace Example
             foreach (AllowedToSpawnToggleButton toggle in filter.GetComponentsInChildren<AllowedToSpawnToggleButton>(true))
             {
                 toggle.gameObject.AddComponent<tk2dSprite>();
+                toggle.gameObject.AddComponent<tk2dUIItem>();
                 toggle.Bots = toggle.name == "AllowBotSpawn";
             }
             tk2dUIItem play = filter.PlayButton.gameObject.AddComponent<tk2dUIItem>();

@@ -22,6 +22,7 @@ namespace Example
             Setup.Install();
             Setup.StartFirstScene();
             Engine.Run(frames);
+            Engine.Quit();
             Console.WriteLine("Ran " + Time.frameCount + " frames" + (Engine.QuitRequested ? "; the program quit." : "."));
             return 0;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Assets.Code.GameLogic;
+using Assets.Code.GameLogic.Audio;
 using Assets.Code.UI.Settings;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -32,6 +33,8 @@ namespace Example
                 new GameObject("#Controls").AddComponent<Controls>();
                 // And the network manager, which outlives every scene.
                 new GameObject("CustomNetworkManager").AddComponent<CustomNetworkManager>();
+                // The sound manager too: it reads the saved volumes before the Launcher's patches set theirs.
+                Audiomanager.Create();
             });
             Menus.Register();
             Maps.Register();

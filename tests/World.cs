@@ -25,9 +25,11 @@ namespace Game.Tests
             Example.Setup.Install();
         }
 
-        /// <summary>A new start of the program: the world is emptied and PlayerPrefs read from its file.</summary>
+        /// <summary>A new start of the program: the player quits (PlayerPrefs written), the world is
+        /// emptied and PlayerPrefs read from its file.</summary>
         protected void Restart()
         {
+            Engine.Quit();
             Engine.Reset();
             PlayerPrefs.FilePath = PlayerPrefs.FilePath;
         }

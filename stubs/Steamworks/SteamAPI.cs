@@ -6,8 +6,9 @@ namespace Steamworks
 {
     /// <summary>
     /// Holds the callbacks and call results that the stand-in's Steam methods queue. They are
-    /// delivered on the next call of any stand-in Steam method (including <c>SteamManager.Initialized</c>)
-    /// or by <see cref="RunCallbacks"/>; never inside the call that queued them.
+    /// delivered once a frame, where the game asks <c>SteamManager.Initialized</c> (as the real
+    /// SteamManager runs the callbacks in its Update), or by <see cref="RunCallbacks"/>; never
+    /// inside the call that queued them.
     /// </summary>
     public static class SteamAPI
     {
@@ -16,9 +17,8 @@ namespace Steamworks
         private static ulong _lastCall;
 
         /// <summary>
-        /// Host-only (src/ never calls it): delivers the queued callbacks and call results. Every
-        /// stand-in Steam method does the same on entry; callbacks queued during delivery wait
-        /// for the next call.
+        /// Delivers the queued callbacks and call results; callbacks queued during delivery wait
+        /// for the next run.
         /// </summary>
         public static void RunCallbacks()
         {

@@ -8,7 +8,6 @@ namespace Steamworks
         /// <summary>The environment variable STEAM_PERSONA, or "Player" when it is unset or blank.</summary>
         public static string GetPersonaName()
         {
-            SteamAPI.RunCallbacks();
             string name = Environment.GetEnvironmentVariable("STEAM_PERSONA");
             return string.IsNullOrWhiteSpace(name) ? "Player" : name;
         }

@@ -22,7 +22,6 @@ namespace Steamworks
 
         public static CSteamID GetSteamID()
         {
-            SteamAPI.RunCallbacks();
             return _steamId;
         }
 
@@ -32,7 +31,6 @@ namespace Steamworks
         /// </summary>
         public static HAuthTicket GetAuthSessionTicket(byte[] pTicket, int cbMaxTicket, out uint pcbTicket)
         {
-            SteamAPI.RunCallbacks();
             if (pTicket == null || Math.Min(cbMaxTicket, pTicket.Length) < TicketSize)
             {
                 pcbTicket = 0;
@@ -47,13 +45,11 @@ namespace Steamworks
 
         public static EBeginAuthSessionResult BeginAuthSession(byte[] pAuthTicket, int cbAuthTicket, CSteamID steamID)
         {
-            SteamAPI.RunCallbacks();
             return EBeginAuthSessionResult.k_EBeginAuthSessionResultOK;
         }
 
         public static void EndAuthSession(CSteamID steamID)
         {
-            SteamAPI.RunCallbacks();
         }
 
         /// <summary>
@@ -61,7 +57,6 @@ namespace Steamworks
         /// </summary>
         public static EUserHasLicenseForAppResult UserHasLicenseForApp(CSteamID steamID, AppId_t appID)
         {
-            SteamAPI.RunCallbacks();
             return EUserHasLicenseForAppResult.k_EUserHasLicenseResultDoesNotHaveLicense;
         }
     }

@@ -18,14 +18,12 @@ namespace Steamworks
         /// <summary>Queues a successful <see cref="UserStatsReceived_t"/> for this app.</summary>
         public static bool RequestCurrentStats()
         {
-            SteamAPI.RunCallbacks();
             SteamAPI.Post(new UserStatsReceived_t { m_nGameID = GameId(), m_eResult = EResult.k_EResultOK });
             return true;
         }
 
         public static bool GetAchievement(string pchName, out bool pbAchieved)
         {
-            SteamAPI.RunCallbacks();
             pbAchieved = _achieved.Contains(pchName);
             return true;
         }
@@ -33,7 +31,6 @@ namespace Steamworks
         /// <summary>Unlocks the achievement; <see cref="StoreStats"/> reports it.</summary>
         public static bool SetAchievement(string pchName)
         {
-            SteamAPI.RunCallbacks();
             if (_achieved.Add(pchName))
             {
                 _unstored.Add(pchName);
@@ -47,7 +44,6 @@ namespace Steamworks
         /// </summary>
         public static bool StoreStats()
         {
-            SteamAPI.RunCallbacks();
             ulong gameId = GameId();
             SteamAPI.Post(new UserStatsStored_t { m_nGameID = gameId, m_eResult = EResult.k_EResultOK });
             foreach (string name in _unstored)
@@ -61,7 +57,6 @@ namespace Steamworks
         /// <summary>Its call result reports success and the players signed in here (1).</summary>
         public static SteamAPICall_t GetNumberOfCurrentPlayers()
         {
-            SteamAPI.RunCallbacks();
             return SteamAPI.PostCall(new NumberOfCurrentPlayers_t { m_bSuccess = 1, m_cPlayers = SignedInPlayers });
         }
 

@@ -5,7 +5,6 @@ namespace Steamworks
     {
         public static AppId_t GetAppID()
         {
-            SteamAPI.RunCallbacks();
             return AppId_t.FeedAndGrowFish;
         }
     }

@@ -148,9 +148,7 @@ namespace UnityEngine
         /// test starts from an empty world.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in _objects.ToArray())
-                if (go.transform.parent == null)
-                    DestroyNow(go);
+            DestroyAll();
             _objects.Clear();
             _behaviours.Clear();
             _pending.Clear();
@@ -164,6 +162,26 @@ namespace UnityEngine
             Coroutines.Clear();
             Time.Reset();
             Input.Reset();
+        }
+
+        /// <summary>Host only: the player quits, as the engine ends a run: every behaviour gets
+        /// OnApplicationQuit, every object is destroyed, and PlayerPrefs are written.</summary>
+        public static void Quit()
+        {
+            foreach (MonoBehaviour b in _behaviours.ToArray())
+                if (!b.Destroyed && b.Awoken)
+                    Messages.Send(b, "OnApplicationQuit", null);
+            DestroyAll();
+            PlayerPrefs.Save();
+        }
+
+        /// <summary>Destroys every scene object, also those made while others are torn down.</summary>
+        private static void DestroyAll()
+        {
+            for (int i = 0; i < 10 && _objects.Count > 0; i++)
+                foreach (GameObject go in _objects.ToArray())
+                    if (go.transform.parent == null || go.transform.parent.Destroyed)
+                        DestroyNow(go);
         }
 
         private static void CallStarts()
@@ -285,10 +303,11 @@ namespace UnityEngine
                 return;
             if (obj is GameObject go)
             {
-                foreach (Transform child in go.transform.Children.ToArray())
-                    DestroyNow(child.gameObject);
+                // The object's own components go first, while its children still stand.
                 foreach (Component c in go.Components.ToArray().Reverse())
                     DestroyComponent(c);
+                foreach (Transform child in go.transform.Children.ToArray())
+                    DestroyNow(child.gameObject);
                 go.transform.parent?.Children.Remove(go.transform);
                 go.Destroyed = true;
                 _objects.Remove(go);

@@ -20,12 +20,13 @@ namespace Assets.Code.GameLogic
             string s = "MainMenu";
             Action a = null;
 
-            // Any argument starting with "-server" loads the configured server map in place of the
-            // main menu.
+            // Any argument starting with "-server" hosts the configured server map and loads it in place
+            // of the main menu.
             foreach (string arg in Environment.GetCommandLineArgs())
                 if (arg.StartsWith("-server"))
                 {
                     s = JsonMonoSingleton<ServerSettings, ServerSettings.B, ServerSettings.S, ServerSettings.I, ServerSettings.F>.Instance[ServerSettings.S.Map];
+                    CustomNetworkManager.Instance.CustomHost(ServerSettings.Instance[ServerSettings.S.ServerName].Replace('#', ' '), (uint)(ServerSettings.Instance[ServerSettings.F.MaxPlayers] * 32f), s, GLUISettings.Instance.GameMode, ServerSettings.Instance[ServerSettings.S.Password]);
                     a = () =>
                     {
                         // The UI camera's listener is removed so it does not compete with the

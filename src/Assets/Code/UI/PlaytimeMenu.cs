@@ -1,5 +1,6 @@
 using Assets.Code.Generic;
 using Assets.Code.GameLogic.UI.Dialogues.Chat;
+using Assets.Code.UI.Extensions;
 using Assets.Code.UI.Settings;
 using UnityEngine;
 
@@ -71,6 +72,12 @@ namespace Assets.Code.UI
             {
                 Time.timeScale = _timeScale;
                 _paused = false;
+            }
+
+            // Play turned on from the creature select (not spectating) spawns the chosen creature.
+            if (play && !SpectateButton.IsSpectating)
+            {
+                StartCoroutine(FishSelectButton.SpawnSelected());
             }
 
             // SpectateController removes itself once spectating ends.

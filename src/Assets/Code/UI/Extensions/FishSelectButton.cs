@@ -1,4 +1,7 @@
+using System.Collections;
+using Assets.Code.Maps;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace Assets.Code.UI.Extensions
 {
@@ -38,6 +41,30 @@ namespace Assets.Code.UI.Extensions
         public tk2dTextMesh Text
         {
             get { return GetComponent<tk2dTextMesh>(); }
+        }
+
+        /// <summary>
+        /// Spawns the chosen creature and skin as the player's at one of its spawns, a frame after
+        /// play is turned on (the creature select kills a creature it replaces after that), unless
+        /// a living creature is played. Offline it gets its PlayerController here; hosted or joined
+        /// the server is asked (OnServerAddPlayer), and the local player gets it in
+        /// OnStartLocalPlayer.
+        /// </summary>
+        public static IEnumerator SpawnSelected()
+        {
+            yield return null;
+            if ((PlayerController.Instance != null && !PlayerController.Instance.CurrentLivingEntity.Dead) || CurrentlySelectedLivingEntity == null)
+            {
+                yield break;
+            }
+            if (CustomNetworkManager.IsServer || CustomNetworkManager.IsClient)
+            {
+                ClientScene.AddPlayer(CustomNetworkManager.Instance.LocalClientToServerConnection, 0, new FishSpawnRequestMessage { livingEntityPath = "NPCS/" + CurrentlySelectedLivingEntity.name, skin = SkinId });
+            }
+            else
+            {
+                NpcGenerator.Instance.Spawn(CurrentlySelectedLivingEntity, true, SkinId).gameObject.AddComponent<PlayerController>();
+            }
         }
 
         private void Start()

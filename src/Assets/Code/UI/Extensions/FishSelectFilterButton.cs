@@ -151,8 +151,8 @@ namespace Assets.Code.UI.Extensions
                         for (var index1 = 0; index1 < achieveCheck.Length; index1++)
                         {
                             var a = achieveCheck[index1];
-                            SteamStatsAndAchievements.IsAchieved(a.Achievement);
-                            break;
+                            shouldBeenabled = SteamStatsAndAchievements.IsAchieved(a.Achievement);
+                            if (!shouldBeenabled) break;
                         }
                         fish.LockedSprite.gameObject.SetActive(!shouldBeenabled);
                     }
@@ -411,12 +411,13 @@ namespace Assets.Code.UI.Extensions
         {
             // Selected must be a valid index into Buttons.
             var l = Buttons[Selected].ThisLivingEntity;
-            // SelectedSkin -1 means the base creature. Moving past the last skin wraps back to -1.
+            // SelectedSkin -1 means the base creature. Moving past the last skin wraps back to -1,
+            // and back from -1 to the last skin.
             if (l.Skins.Count > 0)
             {
                 if (SelectedSkin < -1)
                 {
-                    SelectedSkin = l.Skins.Count;
+                    SelectedSkin = l.Skins.Count - 1;
                 }
 
                 if (SelectedSkin >= l.Skins.Count)
@@ -450,6 +451,8 @@ namespace Assets.Code.UI.Extensions
                 {
                     if (!SteamStatsAndAchievements.IsAchieved(achievementComponent[aaaa].Achievement))
                     {
+                        isUnlockedViaSteam = false;
+                        selectedAchievement = achievementComponent[aaaa];
                         break;
                     }
                 }

@@ -24,9 +24,8 @@ namespace Assets.Code.GameLogic.Things.Abilities
 
 		public virtual void Apply(LivingEntity e)
 		{
-			// Assumes PlayerController.Instance exists; only the locally controlled entity shows
-			// the ultimate UI.
-			if (e == PlayerController.Instance.CurrentLivingEntity)
+			// Only the locally controlled entity shows the ultimate UI.
+			if (PlayerController.Instance != null && e == PlayerController.Instance.CurrentLivingEntity)
             {
                 MyUltimate.Instance.gameObject.SetActive(true);
             }

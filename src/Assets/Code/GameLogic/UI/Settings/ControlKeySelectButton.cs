@@ -1,3 +1,6 @@
+using System;
+using System.Collections;
+using System.Linq;
 using Assets.Code.Generic;
 using Assets.Code.UI.Settings;
 using UnityEngine;
@@ -43,6 +46,8 @@ namespace Assets.Code.GameLogic.UI.Settings
             // Clicking the selected button again only deselects it.
             if (_inselect != this)
                 this.Select();
+            else
+                _inselect = null;
         }
 
         Coroutine _current;
@@ -51,10 +56,30 @@ namespace Assets.Code.GameLogic.UI.Settings
         {
             _inselect = this;
             Label.text = "*press key*";
+            _current = StartCoroutine(TakeNextKey());
+        }
+
+        /// <summary>
+        /// Binds the next key pressed, from the frame after the click that selected the button.
+        /// </summary>
+        private IEnumerator TakeNextKey()
+        {
+            KeyCode key = KeyCode.None;
+            while (key == KeyCode.None)
+            {
+                yield return null;
+                key = Enum.GetValues(typeof(KeyCode)).Cast<KeyCode>().FirstOrDefault(Input.GetKeyDown);
+            }
+            _current = null;
+            _inselect = null;
+            Value = (int)key;
+            Deselect();
         }
 
         private void Deselect()
         {
+            if (_current != null)
+                StopCoroutine(_current);
             // Mouse buttons, shifts and Escape get readable names; others use the KeyCode name.
             if (Value == (int)KeyCode.Mouse0)
             {

@@ -21,14 +21,13 @@ namespace Assets.Code.GameLogic.UI.Settings
         public Setting setting;
 
         /// <summary>
-        /// Uses MouseIntensity for the start position whatever the setting is, so a CameraDynamics
-        /// slider starts at the mouse value.
+        /// Puts the knob at the saved value of its setting.
         /// </summary>
         private void Start()
         {
             // Track length is background width times scale divided by 20; with width 200 and scale
             // 1 it is 10, so 0.5 puts the knob at x = 5.
-            this.Slider.transform.localPosition = new Vector3(this.background.dimensions.x * this.background.scale.x / 20 * Controls.Instance.MouseIntensity, 0, 0);
+            this.Slider.transform.localPosition = new Vector3(this.background.dimensions.x * this.background.scale.x / 20 * (this.setting == Setting.MouseIntensity ? Controls.Instance.MouseIntensity : Controls.Instance.CameraDynamics), 0, 0);
         }
 
         private void LateUpdate()
