@@ -497,19 +497,13 @@ namespace Game.Tests
             return row;
         }
 
-        /// <summary>The user holds the button down for the frames, then lets go (tk2dUIItem's stand-in
-        /// only clicks, so its down and release events are raised here).</summary>
+        /// <summary>The user holds the button down for the frames, then lets go.</summary>
         private static void Hold(tk2dUIItem button, int frames)
         {
-            Raise(button, "OnDown");
+            button.SimulatePress();
             Engine.Run(frames);
-            Raise(button, "OnRelease");
+            button.SimulateRelease();
             Engine.Step();
-        }
-
-        private static void Raise(tk2dUIItem button, string name)
-        {
-            ((System.Action)typeof(tk2dUIItem).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(button))();
         }
     }
 }

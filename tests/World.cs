@@ -18,6 +18,8 @@ namespace Game.Tests
         protected World()
         {
             Engine.Reset();
+            // Every test rolls the same dice, so a run is repeatable.
+            UnityEngine.Random.InitState(7);
             Folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Folder, "Settings"));
             Directory.SetCurrentDirectory(Folder);

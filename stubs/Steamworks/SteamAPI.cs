@@ -6,9 +6,8 @@ namespace Steamworks
 {
     /// <summary>
     /// Holds the callbacks and call results that the stand-in's Steam methods queue. They are
-    /// delivered once a frame, where the game asks <c>SteamManager.Initialized</c> (as the real
-    /// SteamManager runs the callbacks in its Update), or by <see cref="RunCallbacks"/>; never
-    /// inside the call that queued them.
+    /// delivered by <see cref="RunCallbacks"/>, which the SteamManager stand-in runs once a frame;
+    /// never inside the call that queued them.
     /// </summary>
     public static class SteamAPI
     {

@@ -29,12 +29,27 @@ public class tk2dUIItem : MonoBehaviour
     /// </summary>
     public bool SimulateClick()
     {
+        if (!SimulatePress())
+            return false;
+        SimulateRelease();
+        return true;
+    }
+
+    /// <summary>Host only (not in tk2d): the pointer goes down on a live item: OnDown and its message.</summary>
+    public bool SimulatePress()
+    {
         if (!isActiveAndEnabled)
             return false;
         Raise(OnDown, SendMessageOnDownMethodName);
+        return true;
+    }
+
+    /// <summary>Host only (not in tk2d): the pointer comes up on the item after a press: OnRelease,
+    /// then OnClick, each followed by its message.</summary>
+    public void SimulateRelease()
+    {
         Raise(OnRelease, SendMessageOnReleaseMethodName);
         Raise(OnClick, SendMessageOnClickMethodName);
-        return true;
     }
 
     /// <summary>Host only (not in tk2d): the pointer enters the item; raises OnHoverOver once.</summary>

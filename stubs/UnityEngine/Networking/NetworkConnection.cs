@@ -108,8 +108,10 @@ namespace UnityEngine.Networking
                 Debug.LogError("Unknown message ID " + msgType + " connId:" + connectionId);
         }
 
+        /// <summary>The live player of that id; a destroyed player object frees its id.</summary>
         internal PlayerController FindPlayer(short playerControllerId)
         {
+            playerControllers.RemoveAll(p => p.gameObject == null);
             return playerControllers.Find(p => p.playerControllerId == playerControllerId);
         }
 
