@@ -278,13 +278,11 @@ namespace Example
         /// is let go later) has its component and collider off.</summary>
         private static Component Part(GameObject parent, string name, Type type)
         {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            Component part = child.AddComponent(type);
+            Component part = Setup.Part(parent, name, type);
             if (part is ActiveThing held)
             {
                 held.enabled = false;
-                child.AddComponent<SphereCollider>().enabled = false;
+                part.gameObject.AddComponent<SphereCollider>().enabled = false;
             }
             return part;
         }

@@ -158,11 +158,7 @@ namespace Example
         {
             foreach (FieldInfo f in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 if (types.Contains(f.FieldType) && f.GetValue(component) as Object == null)
-                {
-                    GameObject child = new GameObject(f.Name);
-                    child.transform.SetParent(component.transform, false);
-                    f.SetValue(component, child.AddComponent(f.FieldType));
-                }
+                    f.SetValue(component, Setup.Part(component.gameObject, f.Name, f.FieldType));
             return Setup.Fill(component);
         }
 

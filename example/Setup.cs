@@ -62,9 +62,7 @@ namespace Example
 
         public static T Part<T>(GameObject parent, string name) where T : Component
         {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child.GetComponent<T>() ?? child.AddComponent<T>();
+            return (T)Part(parent, name, typeof(T));
         }
 
         /// <summary>
@@ -88,7 +86,8 @@ namespace Example
             return component;
         }
 
-        private static Component Part(GameObject parent, string name, Type type)
+        /// <summary>A child GameObject of the parent holding a component of the type.</summary>
+        public static Component Part(GameObject parent, string name, Type type)
         {
             GameObject child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);

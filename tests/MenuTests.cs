@@ -34,15 +34,9 @@ namespace Game.Tests
     {
         private readonly Resolution[] _resolutions = Screen.resolutions;
 
-        public MenuTests()
-        {
-            ForgetLeftoverSettings();
-        }
-
         public override void Dispose()
         {
             base.Dispose();
-            ForgetLeftoverSettings();
             // The statics and shared prefabs these tests change.
             foreach (LivingEntity creature in Maps.Creatures)
             {
@@ -54,26 +48,11 @@ namespace Game.Tests
             Steamworks.SteamUserStats.ResetForTests();
             Screen.resolutions = _resolutions;
             NewGameClick.SinglePlayerScenename = "River map";
-            FishSelectButton.CurrentlySelectedLivingEntity = null;
-            FishSelectButton.SkinId = -1;
-            SpectateButton.IsSpectating = true;
-            PlayerCurrency.Amount = 0;
             PlayerCurrency.SurvivalAmount = -1f;
             LoadingScreen.SceneName = "MainMenu";
             // The graphics settings of a new install.
             PlayerPrefs.DeleteAll();
             NewProcess();
-        }
-
-        /// <summary>
-        /// Forgets settings objects that outlived the last Engine.Reset: a script's OnDisable
-        /// (Button's) makes one anew through Instance while the world is torn down, after the
-        /// reset has gathered what to destroy.
-        /// </summary>
-        private static void ForgetLeftoverSettings()
-        {
-            foreach (Type type in new[] { typeof(Gameplay), typeof(ServerSettings) })
-                type.BaseType.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
         /// <summary>The main menu scene as behind the licence check, after its first frame.</summary>
@@ -118,8 +97,6 @@ namespace Game.Tests
         /// </summary>
         private void QuitAndStart()
         {
-            Engine.Reset();
-            PlayerPrefs.Save();
             Restart();
             NewProcess();
         }

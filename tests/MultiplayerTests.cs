@@ -35,15 +35,6 @@ namespace Game.Tests
     /// </summary>
     public class MultiplayerTests : World
     {
-        public override void Dispose()
-        {
-            base.Dispose();
-            FishSelectButton.CurrentlySelectedLivingEntity = null;
-            FishSelectButton.SkinId = -1;
-            SpectateButton.IsSpectating = true;
-            PlayerCurrency.Amount = 0;
-        }
-
         /// <summary>
         /// Another player's game on the network: its client connects to the given address, logs in
         /// with its name and becomes ready, as OnClientConnect does, and keeps what the server sends.

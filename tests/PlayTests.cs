@@ -73,15 +73,6 @@ namespace Game.Tests
 
     public class PlayTests : World
     {
-        /// <summary>The choice and the spectating flag are statics; the next test starts without them.</summary>
-        public override void Dispose()
-        {
-            base.Dispose();
-            FishSelectButton.CurrentlySelectedLivingEntity = null;
-            FishSelectButton.SkinId = -1;
-            SpectateButton.IsSpectating = true;
-        }
-
         [Fact]
         public void SpawnPlaysThePickedCreatureAtOneOfItsSpawns()
         {

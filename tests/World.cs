@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Assets.Code.UI.Extensions;
 using UnityEngine;
 using Xunit;
 
@@ -36,9 +37,15 @@ namespace Game.Tests
             PlayerPrefs.FilePath = PlayerPrefs.FilePath;
         }
 
+        /// <summary>The world is emptied, and the game's statics that a new process starts
+        /// without are cleared: the picked creature, the spectating flag, the session's currency.</summary>
         public virtual void Dispose()
         {
             Engine.Reset();
+            FishSelectButton.CurrentlySelectedLivingEntity = null;
+            FishSelectButton.SkinId = -1;
+            SpectateButton.IsSpectating = true;
+            PlayerCurrency.Amount = 0;
         }
     }
 }
