@@ -211,6 +211,9 @@ namespace Example
             // drag that the swimmers' scripts replace with their own.
             entity.rarity = 1;
             entity.GetComponent<Rigidbody>().drag = 1f;
+            // Every species may be played; in Survival it starts from an egg, a shark live-born.
+            typeof(LivingEntity).GetField("_isPlayable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(entity, true);
+            entity.SpawnType = entity is Shark ? LivingEntity.SurvivalSpawnType.LiveBirth : LivingEntity.SurvivalSpawnType.Egg;
             Animation model = Setup.Part<Animation>(entity, "Model");
             model.clip = new AnimationClip { name = "Idle" };
             Setup.Part<SkinnedMeshRenderer>(model, "Body");
@@ -236,6 +239,9 @@ namespace Example
                 Component part = Part(entity.gameObject, ability.Name, ability);
                 entity.Passive = part as Passive ?? entity.Passive;
                 entity.Active = part as Active ?? entity.Active;
+                // The active's icon: blank art named after it.
+                if (part is Active active)
+                    active.Icon = new Texture2D { name = ability.Name };
             }
             // The king's Pop spawns followers of its base kind.
             if (entity.Active is Pop pop)

@@ -7,6 +7,7 @@ using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.UI.Dialogues;
 using Assets.Code.GameLogic.UI.Dialogues.ServerSelect;
 using Assets.Code.GameLogic.UI.Extensions;
+using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.UI;
 using Assets.Code.UI.Settings;
@@ -37,7 +38,19 @@ namespace Example
                 map.SceneNames = map.SceneNamesVisual = Maps.Names;
                 Click<MiscButton>(d, "Create", "StartNewServerUnity");
             });
-            DialoguePrefab<Dialogue>("ServerSettingDialogue", d => Click<MiscButton>(d, "Save", "SaveServerSettings"));
+            DialoguePrefab<Dialogue>("ServerSettingDialogue", d =>
+            {
+                Click<MiscButton>(d, "Save", "SaveServerSettings");
+                // The creature row that the dialogue copies for each creature.
+                ServerSettingsCreatureListItem row = FillWith(Setup.Part<ServerSettingsCreatureListItem>(d, "Row"), typeof(AllowedToSpawnToggleButton));
+                foreach (AllowedToSpawnToggleButton toggle in new[] { row.AllowPlayers, row.AllowBots })
+                {
+                    toggle.gameObject.AddComponent<tk2dSprite>();
+                    toggle.gameObject.AddComponent<tk2dUIItem>();
+                }
+                row.AllowBots.Bots = true;
+                row.gameObject.SetActive(false);
+            });
             DialoguePrefab<NotifyDialogue>("NotifyDialogue");
             DialoguePrefab<InputDialogue>("InputDialogue", d => d.input.inputLabel = (tk2dTextMesh)Field(d, "inputLabel").GetValue(d));
             DialoguePrefab<ArchievementDialogue>("ArchievementDialogue", d => d.gameObject.AddComponent<Animation>());

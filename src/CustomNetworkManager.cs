@@ -386,7 +386,8 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 		    {
 			    Players[conn].LivingEntity.BreakIntoMeat();
 		    }
-		    Players.Remove(conn);
+		    // The connection stays logged in (its name) for the creature it asks for next.
+		    Players[conn].LivingEntity = null;
 	    }
 	    Debug.Log("OnServerRemovePlayer");
 	    

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Assets.Code;
+using Assets.Code.GameLogic.UI;
 using Assets.Code.UI;
 using UnityEngine;
 
@@ -67,6 +69,16 @@ public class Dialogue : MonoBehaviour
     {
         var dialog =
             (Instantiate(Resources.Load("UI/Dialogues/ServerSettingDialogue")) as GameObject).GetComponent<Dialogue>();
+        // A row per creature, copied from the dialogue's hidden row, each below the one before.
+        var example = dialog.GetComponentInChildren<ServerSettingsCreatureListItem>(true);
+        var entities = Resources.LoadAll<LivingEntity>("NPCS");
+        for (int i = 0; i < entities.Length; i++)
+        {
+            var row = Instantiate(example.gameObject, example.transform.parent).GetComponent<ServerSettingsCreatureListItem>();
+            row.transform.localPosition = example.transform.localPosition + Vector3.down * i;
+            row.Entity = entities[i];
+            row.gameObject.SetActive(true);
+        }
 
         return dialog;
     }

@@ -127,6 +127,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MyActiveShowsTheIconAndKeyOfEachPlayedCreaturesActive()
+        {
+            Spawn(Prefab(typeof(Fugu)), true);
+            Engine.Step();
+            Assert.Equal("Inflate", MyActive.Instance.icon.Texture.name);
+            Assert.Equal(((KeyCode)Controls.Instance.Get(Controls.Setting.Action2)).ToString(), MyActive.Instance.HotKey.text);
+            Spawn(Prefab(typeof(CuttleFish)), true);
+            Engine.Step();
+            Assert.Equal("InkB", MyActive.Instance.icon.Texture.name);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void ActiveKeyInflatesTheFuguAndMyActiveShowsItsCooldown()
         {
             LivingEntity fugu = Spawn(Prefab(typeof(Fugu)), true);

@@ -237,7 +237,7 @@ namespace Game.Tests
             }
             finally
             {
-                tuna.SpawnType = LivingEntity.SurvivalSpawnType.NONE;
+                tuna.SpawnType = LivingEntity.SurvivalSpawnType.Egg;
                 AutoSerializedAsset<GameConfig>.Asset.SurvivalDifficulty = difficulty;
             }
 

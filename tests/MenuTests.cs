@@ -630,33 +630,25 @@ namespace Game.Tests
         public void ModeAndMapRequirementsDecideWhatShowsWhatStaysAndWhatIsPlayable()
         {
             LivingEntity creature = Maps.Creatures.First(c => !(c is Assets.Code.GameLogic.Things.SpecialFishes.Goldfish) && !(c is Zombie));
-            typeof(LivingEntity).GetField("_isPlayable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(creature, true);
-            try
-            {
-                Gameplay.Instance.GameMode = Gameplay.Mode.Deathmatch;
-                Assert.True(creature.IsPlayable);
-                Gameplay.Instance.GameMode = Gameplay.Mode.Golden_rush;
-                Assert.False(creature.IsPlayable);
-                RequiresGameMode mode = creature.gameObject.AddComponent<RequiresGameMode>();
-                mode.Mode = Gameplay.Mode.Sandbox;
-                Gameplay.Instance.GameMode = Gameplay.Mode.Deathmatch;
-                Assert.False(creature.IsPlayable);
-                Gameplay.Instance.GameMode = Gameplay.Mode.Sandbox;
-                Assert.True(creature.IsPlayable);
-                // The map is the active scene, by name.
-                SceneManager.LoadScene("Empty");
-                Engine.Step();
-                RequiresMap map = creature.gameObject.AddComponent<RequiresMap>();
-                Assert.False(creature.IsPlayable);
-                map.MapName = "Empty";
-                Assert.True(creature.IsPlayable);
-                Object.DestroyImmediate(mode, true);
-                Object.DestroyImmediate(map, true);
-            }
-            finally
-            {
-                typeof(LivingEntity).GetField("_isPlayable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(creature, false);
-            }
+            Gameplay.Instance.GameMode = Gameplay.Mode.Deathmatch;
+            Assert.True(creature.IsPlayable);
+            Gameplay.Instance.GameMode = Gameplay.Mode.Golden_rush;
+            Assert.False(creature.IsPlayable);
+            RequiresGameMode mode = creature.gameObject.AddComponent<RequiresGameMode>();
+            mode.Mode = Gameplay.Mode.Sandbox;
+            Gameplay.Instance.GameMode = Gameplay.Mode.Deathmatch;
+            Assert.False(creature.IsPlayable);
+            Gameplay.Instance.GameMode = Gameplay.Mode.Sandbox;
+            Assert.True(creature.IsPlayable);
+            // The map is the active scene, by name.
+            SceneManager.LoadScene("Empty");
+            Engine.Step();
+            RequiresMap map = creature.gameObject.AddComponent<RequiresMap>();
+            Assert.False(creature.IsPlayable);
+            map.MapName = "Empty";
+            Assert.True(creature.IsPlayable);
+            Object.DestroyImmediate(mode, true);
+            Object.DestroyImmediate(map, true);
 
             // A mode-only thing of another mode leaves the map; Sandbox ones stay.
             Gameplay.Instance.GameMode = Gameplay.Mode.Deathmatch;

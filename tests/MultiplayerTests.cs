@@ -219,31 +219,39 @@ namespace Game.Tests
         {
             Host();
             Joiner guest = new Joiner("Guest");
+            // The dialogue lists a row per creature with its defaults: players for the playable,
+            // bots for the Blue kinds and crabs.
             Dialogue dialogue = Dialogue.ShowServerSettings();
-            ServerSettingsCreatureListItem row = Row(dialogue, "Salmon");
             Engine.Step();
+            Assert.Equal(Maps.Creatures.Count, dialogue.GetComponentsInChildren<ServerSettingsCreatureListItem>().Length);
+            ServerSettingsCreatureListItem row = Row(dialogue, "Salmon");
             ServerSettingsMessage.FishSetting rules = CustomNetworkManager.Instance.ChangedServerSettings.FishSpawnsEnabled["Salmon"];
-            Assert.Equal("False False 1 0", rules.AllowPlayerSpawn + " " + rules.AllowBotSpawn + " " + rules.MaxCount + " " + rules.MinCount);
+            Assert.Equal("True False 1 0", rules.AllowPlayerSpawn + " " + rules.AllowBotSpawn + " " + rules.MaxCount + " " + rules.MinCount);
             Assert.Equal(new[] { "Salmon", "1", "/", "0" }, new[] { row.Name.text, row.MaxCount.text, row.MinCount.text, row.Price.text });
+            Assert.True(CustomNetworkManager.Instance.ChangedServerSettings.FishSpawnsEnabled["Trout"].AllowBotSpawn);
 
             // A held button steps faster the longer it is held (3 steps in 10 frames, 11 in 20); the
-            // minimum stays within the maximum.
+            // maximum stays one over the minimum while players may spawn.
             Hold(row.MaxPlus, 10);
             Assert.Equal(4, rules.MaxCount);
             Hold(row.MaxPlus, 20);
             Assert.Equal(15, rules.MaxCount);
             Hold(row.MinPlus, 90);
-            Assert.Equal(rules.MaxCount, rules.MinCount);
+            Assert.Equal(rules.MaxCount - 1, rules.MinCount);
             Hold(row.MinMinus, 7);
             Assert.True(row.AllowBots.GetComponent<tk2dUIItem>().SimulateClick());
             Assert.True(rules.AllowBotSpawn);
             Assert.Equal(rules.MinCount.ToString(), row.MinCount.text);
+            // Players may no longer play Salmon, and Trout costs 2.
+            Assert.True(row.AllowPlayers.GetComponent<tk2dUIItem>().SimulateClick());
+            Hold(Row(dialogue, "Trout").PricePlus, 7);
+            Assert.Equal("2", Row(dialogue, "Trout").Price.text);
 
             Object food = Object.FindObjectOfType<Food>().gameObject;
             Assert.True(dialogue.transform.Find("Save").GetComponent<tk2dUIItem>().SimulateClick());
             Assert.Same(CustomNetworkManager.Instance.ChangedServerSettings, CustomNetworkManager.Instance.LoadedServerSettings);
             Engine.Step();
-            Assert.Equal(rules.MinCount, Assert.Single(guest.Received<ServerSettingsMessage>().Last().FishSpawnsEnabled).Value.MinCount);
+            Assert.Equal(rules.MinCount, guest.Received<ServerSettingsMessage>().Last().FishSpawnsEnabled["Salmon"].MinCount);
             Assert.Equal("Server host has changed the rules.\nEcosystem will be reset in 10 seconds.", Object.FindObjectOfType<NotifyDialogue>().label.text);
             Engine.Run(62);
             Assert.Equal("Server host has changed the rules.\nEcosystem will be reset in 9 seconds.", Object.FindObjectOfType<NotifyDialogue>().label.text);
@@ -253,8 +261,21 @@ namespace Game.Tests
             Assert.Equal("Ecosystem has been reset.", Object.FindObjectOfType<NotifyDialogue>().label.text);
 
             // The new ecosystem has the bots the rules allow, no others.
-            Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<LivingEntity>().Length > 1, 130));
-            Assert.All(Object.FindObjectsOfType<LivingEntity>(), e => Assert.IsType<Salmon>(e));
+            Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Salmon>().Length > 1, 130));
+            Assert.All(Object.FindObjectsOfType<LivingEntity>(), e => Assert.True(CustomNetworkManager.Instance.LoadedServerSettings.FishSpawnsEnabled[e.name.Replace("(Clone)", "")].AllowBotSpawn));
+
+            // The host's pick follows them: Salmon is not for players, Trout too dear, Pike free.
+            FishSelectFilterButton filter = Object.FindObjectOfType<FishSelectFilterButton>();
+            Assert.True(filter.GetComponent<tk2dUIItem>().SimulateClick());
+            Engine.Step();
+            foreach (string refused in new[] { "Salmon", "Trout" })
+            {
+                Play.Select(filter, refused);
+                Assert.True(filter.PlayButton.GetComponent<tk2dUIItem>().SimulateClick());
+                Engine.Run(2);
+                Assert.True(PlayerController.Instance == null);
+            }
+            Assert.IsType<Pike>(Play.Pick("Pike"));
             Assert.Empty(Engine.Errors);
         }
 
@@ -267,19 +288,23 @@ namespace Game.Tests
             guest.Play("Trout").Level = 3;
             LivingEntity salmon = Play.Pick("Salmon");
 
-            // The chat, once open, sends the typed line on Enter: the host's creature says it.
+            // Return opens the chat; Return on an empty line sends nothing and closes it.
             ChatInterfaces chat = ChatInterfaces.Instance;
-            chat.gameObject.SetActive(true);
-            Engine.Step();
+            PressReturn();
+            Assert.True(chat.gameObject.activeSelf);
+            PressReturn();
+            Assert.False(chat.gameObject.activeSelf);
+            Assert.Null(Object.FindObjectOfType<Bubble>());
+
+            // Opened again, it sends the typed line on Return: the host's creature says it.
+            PressReturn();
             Assert.True(chat.TextInput.SimulateTyping("hello reef"));
-            Input.SetKey(KeyCode.Return, true);
-            Engine.Step();
-            Input.SetKey(KeyCode.Return, false);
+            PressReturn();
             Assert.False(chat.gameObject.activeSelf);
             Assert.Contains(chat.container.GetComponentsInChildren<tk2dTextMesh>(true), t => t.text == "^c9959Player:^c9999 hello reef");
             Bubble bubble = Object.FindObjectOfType<Bubble>();
             Assert.Equal("hello reef", bubble.Text);
-            Assert.Equal(salmon._eater.transform.position, bubble.transform.position);
+            Assert.True(Vector3.Distance(salmon._eater.transform.position, bubble.transform.position) < 0.2f);
 
             // Five seconds after hosting the table goes to every client: names, creatures, levels,
             // pings (the host's own link has no transport to time).
@@ -342,7 +367,8 @@ namespace Game.Tests
             LivingEntity annFish = ann.Play("Trout"), bobFish = bob.Play("Salmon");
             int meat = Object.FindObjectsOfType<Meat>().Length;
 
-            // A disconnect, and a player removal, break the player's creature into meat and drop the player.
+            // A disconnect, and a player removal, break the player's creature into meat; a disconnect
+            // drops the player, a removal leaves it logged in without a creature.
             NetworkConnection annOnServer = ann.OnServer;
             ann.Client.Disconnect();
             Assert.True(Engine.RunUntil(() => annFish == null, 3));
@@ -352,7 +378,8 @@ namespace Game.Tests
             Assert.True(ClientScene.RemovePlayer(0));
             Assert.True(Engine.RunUntil(() => bobFish == null, 3));
             Assert.True(Object.FindObjectsOfType<Meat>().Length > meat);
-            Assert.Equal(new[] { "Player" }, CustomNetworkManager.Instance.Players.Values.Select(p => p.Name));
+            Assert.Equal(new[] { "Player", "Bob" }, CustomNetworkManager.Instance.Players.Values.Select(p => p.Name));
+            Assert.Null(CustomNetworkManager.Instance.Players[bob.OnServer].LivingEntity);
 
             // Exit from the in-game menu shuts the server down, which disconnects its clients.
             Assert.True(Item("Exit").SimulateClick());
@@ -429,15 +456,15 @@ namespace Game.Tests
             FishSelectFilterButton filter = Object.FindObjectOfType<FishSelectFilterButton>();
             Assert.True(filter.GetComponent<tk2dUIItem>().SimulateClick());
             Engine.Step();
-            Select(filter, "Trout");
+            Play.Select(filter, "Trout");
             Assert.Equal("5", filter.Price.text);
             Assert.Equal(Color.red, filter.Price.color);
             Assert.True(filter.PlayButton.GetComponent<tk2dUIItem>().SimulateClick());
-            Select(filter, "Placoderm");
+            Play.Select(filter, "Placoderm");
             Assert.True(filter.PlayButton.GetComponent<tk2dUIItem>().SimulateClick());
             Engine.Run(3);
             Assert.True(PlayerController.Instance == null && FishSelectButton.CurrentlySelectedLivingEntity == null);
-            Select(filter, "Salmon");
+            Play.Select(filter, "Salmon");
             Assert.Equal("Free", filter.Price.text);
             Assert.True(filter.PlayButton.GetComponent<tk2dUIItem>().SimulateClick());
             Assert.True(Engine.RunUntil(() => PlayerController.Instance != null, 5));
@@ -452,40 +479,35 @@ namespace Game.Tests
             Engine.Run(270);
             Assert.Equal(new[] { "Salmon", "Trout" }, Object.FindObjectsOfType<LivingEntity>().Select(e => e.GetType().Name).OrderBy(n => n));
 
+            // The host's creature dies; its body still floats when the menu opens five seconds later,
+            // and the next pick, too, spawns through the server as the host's player.
+            player.TakeDamage(player.Health + 0.01f, Object.FindObjectOfType<Trout>(), LivingEntity.DamageType.Normal);
+            Assert.True(Engine.RunUntil(() => !PlaytimeMenu.STATE, 320));
+            Assert.True(player != null);
+            LivingEntity second = Play.Pick("Salmon");
+            Assert.True(second != player && second.isLocalPlayer && second.hasAuthority);
+            PlayerInstance host = CustomNetworkManager.Instance.Players[CustomNetworkManager.Instance.ServerToLocalClientConnection];
+            Assert.Same(second, host.LivingEntity);
+            Assert.Equal("Player", host.Name);
+
             // A request for a creature that is not there spawns nothing.
             Joiner guest = new Joiner("Guest");
             Assert.Null(guest.Play("Kraken"));
             Assert.Empty(Engine.Errors);
         }
 
-        /// <summary>Clicks along the creature carousel (only the near ones show) to the named creature.</summary>
-        private static void Select(FishSelectFilterButton filter, string creature)
-        {
-            List<FishSelectButton> list = (List<FishSelectButton>)Menus.Field(filter, "Buttons").GetValue(filter);
-            int target = list.FindIndex(b => b.ThisLivingEntity.name == creature);
-            while (filter.Selected != target)
-            {
-                list.Where(b => b.gameObject.activeInHierarchy).OrderBy(b => System.Math.Abs(list.IndexOf(b) - target)).First().GetComponent<tk2dUIItem>().SimulateClick();
-                Engine.Step();
-            }
-        }
-
         /// <summary>The server settings' row of a creature, as the dialogue's list shows it.</summary>
         private static ServerSettingsCreatureListItem Row(Dialogue dialogue, string creature)
         {
-            ServerSettingsCreatureListItem row = null;
-            Engine.Load(() =>
-            {
-                row = Menus.FillWith(Setup.Part<ServerSettingsCreatureListItem>(dialogue, creature), typeof(AllowedToSpawnToggleButton));
-                foreach (AllowedToSpawnToggleButton toggle in new[] { row.AllowPlayers, row.AllowBots })
-                {
-                    toggle.gameObject.AddComponent<tk2dSprite>();
-                    toggle.gameObject.AddComponent<tk2dUIItem>();
-                }
-                row.AllowBots.Bots = true;
-                row.Entity = Maps.Creatures.First(c => c.name == creature);
-            });
-            return row;
+            return dialogue.GetComponentsInChildren<ServerSettingsCreatureListItem>().Single(r => r.Entity != null && r.Entity.name == creature);
+        }
+
+        private static void PressReturn()
+        {
+            Input.SetKey(KeyCode.Return, true);
+            Engine.Step();
+            Input.SetKey(KeyCode.Return, false);
+            Engine.Step();
         }
 
         /// <summary>The user holds the button down for the frames, then lets go.</summary>

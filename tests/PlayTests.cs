@@ -39,10 +39,13 @@ namespace Game.Tests
         /// The quick way for tests that begin in play: the map scene built at once (Maps.Map, no
         /// menu or loading screen; NPCs come after ~125 frames), then Pick.
         /// </summary>
-        public static LivingEntity OnMap(string creature, string map = "River map")
+        public static LivingEntity OnMap(string creature, string map = "River map", bool grown = false)
         {
             Maps.Map(map);
             Engine.Step();
+            // Grown even where the mode starts the player from tiny (Survival).
+            if (grown)
+                Gameplay.Instance[Gameplay.B.StartFromTiny] = false;
             return Pick(creature);
         }
 
@@ -56,6 +59,17 @@ namespace Game.Tests
             FishSelectFilterButton filter = Object.FindObjectOfType<FishSelectFilterButton>();
             filter.GetComponent<tk2dUIItem>().SimulateClick();
             Engine.Step();
+            Select(filter, creature);
+            PlayerController played = PlayerController.Instance;
+            filter.PlayButton.GetComponent<tk2dUIItem>().SimulateClick();
+            Engine.RunUntil(() => PlayerController.Instance != null && PlayerController.Instance != played, 5);
+            Engine.Step();
+            return PlayerController.Instance.CurrentLivingEntity;
+        }
+
+        /// <summary>Clicks along the listed creatures (only the near ones show) to the named one.</summary>
+        public static void Select(FishSelectFilterButton filter, string creature)
+        {
             FishSelectButton[] all = filter.parentSlider.GetComponentsInChildren<FishSelectButton>(true).Where(b => b.ThisLivingEntity != null).ToArray();
             int target = System.Array.FindIndex(all, b => b.ThisLivingEntity.name == creature);
             while (filter.Selected != target)
@@ -63,11 +77,6 @@ namespace Game.Tests
                 all.Where(b => b.gameObject.activeInHierarchy).OrderBy(b => System.Math.Abs(System.Array.IndexOf(all, b) - target)).First().GetComponent<tk2dUIItem>().SimulateClick();
                 Engine.Step();
             }
-            PlayerController played = PlayerController.Instance;
-            filter.PlayButton.GetComponent<tk2dUIItem>().SimulateClick();
-            Engine.RunUntil(() => PlayerController.Instance != null && PlayerController.Instance != played, 5);
-            Engine.Step();
-            return PlayerController.Instance.CurrentLivingEntity;
         }
     }
 
@@ -207,6 +216,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHitShowsStrongerWhenTheAttackersBeakMeetsThePlayersPlate()
+        {
+            LivingEntity player = Play.OnMap("Salmon");
+            player.Skin = ActiveThing.SkinType.Plate;
+            player.Mouth = ActiveThing.MouthType.Beak;
+            LivingEntity attacker = Npc("Trout", 0.2f);
+            foreach (ActiveThing.MouthType mouth in new[] { ActiveThing.MouthType.Beak, ActiveThing.MouthType.Empty })
+            {
+                attacker.Mouth = mouth;
+                player.TakeDamage(0.05f, attacker, LivingEntity.DamageType.Normal);
+                Engine.Step();
+                BonusLabel popup = Object.FindObjectsOfType<BonusLabel>().Last(l => l.Text == "-5");
+                Assert.Equal(mouth == ActiveThing.MouthType.Beak ? 1.5f : 1f, popup.Mesh.scale.x);
+                Object.DestroyImmediate(popup.gameObject);
+            }
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void DeathBreaksIntoMeatSpectatesCountsDownAndTheNextCreatureIsPicked()
         {
             LivingEntity player = Play.OnMap("Salmon");
@@ -233,6 +261,23 @@ namespace Game.Tests
             Assert.IsType<Trout>(next);
             Assert.True(Camera.main.GetComponent<SpectateController>() == null);
             Assert.False(MySpectator.Instance.gameObject.activeSelf);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AModePlaysOnlyTheCreaturesItLetsBePlayed()
+        {
+            PlayerPrefs.SetInt("GameMode", (int)Gameplay.Mode.Golden_rush);
+            Maps.Map("River map");
+            Engine.Step();
+            FishSelectFilterButton filter = Object.FindObjectOfType<FishSelectFilterButton>();
+            filter.GetComponent<tk2dUIItem>().SimulateClick();
+            Engine.Step();
+            Play.Select(filter, "Salmon");
+            filter.PlayButton.GetComponent<tk2dUIItem>().SimulateClick();
+            Engine.Run(3);
+            Assert.True(PlayerController.Instance == null);
+            Assert.IsType<Goldfish>(Play.Pick("Goldfish"));
             Assert.Empty(Engine.Errors);
         }
 
@@ -326,7 +371,7 @@ namespace Game.Tests
             try
             {
                 GameConfig.Instance.HungerSpeed = 0.01f;
-                LivingEntity player = Play.OnMap("Salmon");
+                LivingEntity player = Play.OnMap("Salmon", grown: true);
                 // In Survival the player's levels need (0.1 + Scale) x Scale x MinSize (at least 1) / 8.
                 Assert.Equal(0.3f * 0.5f / 8f, player.GetRequiredExp(), 5);
 
@@ -377,9 +422,8 @@ namespace Game.Tests
             float delay = GameConfig.Instance.HatchDelay;
             try
             {
-                salmon.SpawnType = LivingEntity.SurvivalSpawnType.Egg;
                 GameConfig.Instance.HatchDelay = 0.1f;
-                LivingEntity player = Play.OnMap("Salmon");
+                LivingEntity player = Play.OnMap("Salmon", grown: true);
                 // As mating leaves a player with its eggs.
                 player.EggsInside = 1;
                 player.MateCoolDown = 600000f;
@@ -419,9 +463,39 @@ namespace Game.Tests
             }
             finally
             {
-                salmon.SpawnType = LivingEntity.SurvivalSpawnType.NONE;
                 GameConfig.Instance.HatchDelay = delay;
             }
+        }
+
+        [Fact]
+        public void InSurvivalThePlayerStartsAsItsEggOrLiveBornBabyAndGrowsUp()
+        {
+            PlayerPrefs.SetInt("GameMode", (int)Gameplay.Mode.Survival);
+            Maps.Map("River map");
+            Engine.Step();
+
+            // An egg-laying salmon: the player is its egg; held Space cracks it and the player plays
+            // the baby, which keeps the controller when it grows into a salmon.
+            Play.Pick("Salmon");
+            EggSphere egg = PlayerController.Instance.CurrentEgg;
+            Assert.True(egg != null && egg.IsPlayer);
+            Baby baby = (Baby)egg.ToHatch;
+            Input.SetKey(KeyCode.Space, true);
+            Assert.True(Engine.RunUntil(() => PlayerController.Instance != null && PlayerController.Instance.CurrentLivingEntity == baby, 600));
+            Input.SetKey(KeyCode.Space, false);
+            Engine.Step();
+            Assert.True(baby.IsMyPlayer);
+            baby.Level = baby.AdultLevel;
+            Engine.Step();
+            Assert.IsType<Salmon>(PlayerController.Instance.CurrentLivingEntity);
+
+            // A live-bearing shark: the player plays its baby at once.
+            Input.SetKey(KeyCode.Tab, true);
+            Engine.Step();
+            Input.SetKey(KeyCode.Tab, false);
+            Baby shark = Assert.IsAssignableFrom<Baby>(Play.Pick("Shark"));
+            Assert.IsType<Shark>(shark.AdultFish);
+            Assert.Empty(Engine.Errors);
         }
 
         /// <summary>An NPC of the named species at the scale, beside the map's first spawn.</summary>

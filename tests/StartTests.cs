@@ -26,6 +26,8 @@ namespace Game.Tests
             Restart();
             foreach (string patch in new[] { "patch-4.11", "patch-5.0", "patch-6.0", "patch-7.5" })
                 Assert.Equal(1, PlayerPrefs.GetInt(patch));
+            // The graphics defaults that the patches set are kept for the next start too.
+            Assert.Equal(1f, PlayerPrefs.GetFloat("Graphics/BLOOM"));
             Setup.StartFirstScene();
             Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<Dialogue>() != null, 600));
             Assert.Equal((int)KeyCode.F, Controls.Instance.Get(Controls.Setting.Action2));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.UI.Extensions;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,8 @@ namespace Game.Tests
             Directory.CreateDirectory(Path.Combine(Folder, "Settings"));
             Directory.SetCurrentDirectory(Folder);
             PlayerPrefs.FilePath = Path.Combine(Folder, "PlayerPrefs.json");
+            // The mode that the Launcher's first start leaves (patch-5.0), in which creatures are played.
+            PlayerPrefs.SetInt("GameMode", (int)Gameplay.Mode.Deathmatch);
             Example.Setup.Install();
         }
 
@@ -33,6 +36,8 @@ namespace Game.Tests
         protected void Restart()
         {
             Engine.Quit();
+            // Quitting, whatever is open, raises nothing.
+            Assert.Empty(Engine.Errors);
             Engine.Reset();
             PlayerPrefs.FilePath = PlayerPrefs.FilePath;
         }

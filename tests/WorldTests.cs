@@ -483,7 +483,6 @@ namespace Game.Tests
             try
             {
                 babyPrefab.AdultLevel = 10;
-                blue.SpawnType = LivingEntity.SurvivalSpawnType.Egg;
                 pike.SpawnType = LivingEntity.SurvivalSpawnType.LiveBirth;
                 config.SurvivalDifficulty = -1f;
                 LiveMap(Gameplay.Mode.Survival, Gameplay.Difficult.Normal, blue, pike, crab);
@@ -513,7 +512,7 @@ namespace Game.Tests
             }
             finally
             {
-                blue.SpawnType = pike.SpawnType = LivingEntity.SurvivalSpawnType.NONE;
+                pike.SpawnType = LivingEntity.SurvivalSpawnType.Egg;
                 config.SurvivalDifficulty = 0f;
                 babyPrefab.AdultLevel = 3;
             }
@@ -526,7 +525,6 @@ namespace Game.Tests
             GameConfig config = GameConfig.Instance;
             try
             {
-                blue.SpawnType = LivingEntity.SurvivalSpawnType.Egg;
                 config.SurvivalDifficulty = -1f;
                 config.HatchDelay = 0.1f;
                 LiveMap(Gameplay.Mode.Survival, Gameplay.Difficult.Normal, blue);
@@ -558,7 +556,6 @@ namespace Game.Tests
             }
             finally
             {
-                blue.SpawnType = LivingEntity.SurvivalSpawnType.NONE;
                 config.SurvivalDifficulty = 0f;
                 config.HatchDelay = 15f;
             }

@@ -72,6 +72,8 @@ namespace Assets.Code
                 // The ability widgets are shown only when the creature has a passive or active
                 // ability to display.
                 MyPassive.Instance.gameObject.SetActive(CurrentLivingEntity.Passive != null);
+                // Hidden first, so a shown widget fills its icon and key again for this creature.
+                MyActive.Instance.gameObject.SetActive(false);
                 MyActive.Instance.gameObject.SetActive(CurrentLivingEntity.Active != null);
             }
         }
@@ -968,7 +970,7 @@ namespace Assets.Code
             {
                 var livingEntity = attacker as LivingEntity;
                 var strongerAction = (livingEntity.Mouth == ActiveThing.MouthType.Teeth && CurrentLivingEntity.Skin == ActiveThing.SkinType.Leather) ||
-                                     (CurrentLivingEntity.Mouth == ActiveThing.MouthType.Beak && CurrentLivingEntity.Skin == ActiveThing.SkinType.Plate);;
+                                     (livingEntity.Mouth == ActiveThing.MouthType.Beak && CurrentLivingEntity.Skin == ActiveThing.SkinType.Plate);;
                 var unEffective = (livingEntity.Mouth == ActiveThing.MouthType.Teeth && CurrentLivingEntity.Skin == ActiveThing.SkinType.Plate);
                 BonusROOT.Instance.Show((color + (!strongerAction ? Color.black : (Color.white / 4f))) * (!unEffective ? 1 : 0.5f), dam, attacker,
                     false, (!strongerAction ? 1 : 1.5f)*(!unEffective ? 1 : 0.75f));

@@ -303,6 +303,10 @@ namespace UnityEngine
                 return;
             if (obj is GameObject go)
             {
+                // Every OnDisable of the object and its children runs before any part is destroyed.
+                if (!go.IsAsset)
+                    foreach (Behaviour b in go.GetComponentsInChildren<Behaviour>(true))
+                        Disable(b);
                 // The object's own components go first, while its children still stand.
                 foreach (Component c in go.Components.ToArray().Reverse())
                     DestroyComponent(c);

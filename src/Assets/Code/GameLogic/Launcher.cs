@@ -54,7 +54,7 @@ namespace Assets.Code.GameLogic
 
                 Generic.Monosingleton<Settings>.Instance.Set(Settings.Setting.Action2, KeyCode.E);
 
-                PlayerPrefs.Save();
+                Graphics.SaveSettings();
             }
             if (PlayerPrefs.GetInt("patch-5.0") == 0)
             {
@@ -73,7 +73,7 @@ namespace Assets.Code.GameLogic
 
                 Graphics.Set(Graphics.Setting.OCCULUSION, 0);
                 Graphics.Set(Graphics.Setting.GLOBAL_ILLUMINATION, 0);
-                PlayerPrefs.Save();
+                Graphics.SaveSettings();
             }
             
             if (PlayerPrefs.GetInt("patch-7.5") == 0)

@@ -40,6 +40,13 @@ namespace Assets.Code.UI
             {
                 return;
             }
+            // Return opens the chat while playing online.
+            if (STATE && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) && ChatInterfaces.ToggledFrame != Time.frameCount
+                && (CustomNetworkManager.IsServer || CustomNetworkManager.IsClient))
+            {
+                ChatInterfaces.Instance.gameObject.SetActive(true);
+                return;
+            }
             if (Input.GetKeyDown((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Menu)))
             {
                 Turn(!STATE);

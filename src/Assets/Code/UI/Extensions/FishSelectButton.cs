@@ -1,4 +1,5 @@
 using System.Collections;
+using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Maps;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -46,24 +47,36 @@ namespace Assets.Code.UI.Extensions
         /// <summary>
         /// Spawns the chosen creature and skin as the player's at one of its spawns, a frame after
         /// play is turned on (the creature select kills a creature it replaces after that), unless
-        /// a living creature is played. Offline it gets its PlayerController here; hosted or joined
-        /// the server is asked (OnServerAddPlayer), and the local player gets it in
-        /// OnStartLocalPlayer.
+        /// a living creature or the player's egg is played. Offline it gets its PlayerController
+        /// here; hosted or joined the server is asked (OnServerAddPlayer), and the local player gets
+        /// it in OnStartLocalPlayer.
         /// </summary>
         public static IEnumerator SpawnSelected()
         {
             yield return null;
-            if ((PlayerController.Instance != null && !PlayerController.Instance.CurrentLivingEntity.Dead) || CurrentlySelectedLivingEntity == null)
+            if ((PlayerController.Instance != null && (PlayerController.Instance.CurrentEgg != null || !PlayerController.Instance.CurrentLivingEntity.Dead)) || CurrentlySelectedLivingEntity == null)
             {
                 yield break;
             }
             if (CustomNetworkManager.IsServer || CustomNetworkManager.IsClient)
             {
+                // A creature played before still holds the player slot: it is freed first.
+                if (CustomNetworkManager.Instance.LocalClientToServerConnection.playerControllers.Exists(p => p.gameObject != null))
+                {
+                    ClientScene.RemovePlayer(0);
+                }
                 ClientScene.AddPlayer(CustomNetworkManager.Instance.LocalClientToServerConnection, 0, new FishSpawnRequestMessage { livingEntityPath = "NPCS/" + CurrentlySelectedLivingEntity.name, skin = SkinId });
             }
             else
             {
-                NpcGenerator.Instance.Spawn(CurrentlySelectedLivingEntity, true, SkinId).gameObject.AddComponent<PlayerController>();
+                // Survival may start the player from tiny: its egg (driven until it hatches) or baby.
+                ActiveThing spawned = NpcGenerator.Instance.Spawn(CurrentlySelectedLivingEntity, !Gameplay.Instance[Gameplay.B.StartFromTiny], SkinId);
+                EggSphere egg = spawned as EggSphere;
+                if (egg != null)
+                {
+                    egg.IsPlayer = true;
+                }
+                spawned.gameObject.AddComponent<PlayerController>();
             }
         }
 

@@ -852,7 +852,7 @@ namespace Assets.Code.UI.Extensions
             {
                 buyable = l.SurivivalCost <= PlayerCurrency.SurvivalAmount;
             }
-            if (buyable)
+            if (buyable && CanBeSelected(l))
             {
                 if (isUnlockedViaSteam)
                 {

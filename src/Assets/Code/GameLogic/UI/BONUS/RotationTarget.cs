@@ -8,9 +8,9 @@ namespace Assets.Code.GameLogic.UI.BONUS
     {
         private void Update()
         {
-            // The marker's first child is hidden whenever there is no player or in-game camera to
-            // project from.
-            if (PlayerController.Instance == null || !InGameCamera.Exists)
+            // The marker's first child is hidden whenever there is no player creature (an egg is
+            // none) or in-game camera to project from.
+            if (PlayerController.Instance == null || PlayerController.Instance.CurrentLivingEntity == null || !InGameCamera.Exists)
             {
                 transform.GetChild(0).gameObject.SetActive(false);
                 return;

@@ -14,6 +14,11 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
         public static ChatInterfaces Instance { get; private set; }
         public static bool Active { get; private set; }
 
+        /// <summary>
+        /// The frame the panel last opened or closed: the Return that did it opens or sends nothing more.
+        /// </summary>
+        public static int ToggledFrame { get; private set; }
+
         public tk2dTextMesh Example;
         public tk2dUITextInput TextInput;
         public Transform container;
@@ -36,6 +41,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
         private void OnEnable()
         {
             Active = true;
+            ToggledFrame = Time.frameCount;
             scroll = 0;
 
             container.transform.localPosition = _defaultContainerLocalPos;
@@ -44,6 +50,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
         private void OnDisable()
         {
             Active = false;
+            ToggledFrame = Time.frameCount;
         }
 
         private float scroll = 0;
@@ -66,7 +73,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
                     Active = false;
                 }
 
-                if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
+                if ((Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) && ToggledFrame != Time.frameCount)
                 {
                     // Sends only non-empty text while a living entity exists, prefixed with the
                     // Steam persona name and tk2d colour tags.
