@@ -113,7 +113,7 @@ namespace Example
         {
             // The network manager outlives the first scene; a map loaded without it (a test) makes it.
             if (CustomNetworkManager.Instance == null)
-                new GameObject("CustomNetworkManager").AddComponent<CustomNetworkManager>();
+                Setup.NetworkManager();
             Map map = new GameObject("Map").AddComponent<Map>();
             map.gameObject.AddComponent<NpcGenerator>();
             FoodGenerator food = map.gameObject.AddComponent<FoodGenerator>();

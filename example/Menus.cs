@@ -29,7 +29,14 @@ namespace Example
             DialoguePrefab<Dialogue>("WaitDialogue");
             DialoguePrefab<Dialogue>("FatalDialogue");
             DialoguePrefab<Dialogue>("OkDialogue", d => Click<Transform>(d, "Ok", "Close", d.gameObject));
-            DialoguePrefab<Dialogue>("ServerlistDialogue", d => Setup.Part<ServerList>(d, "ServerList"));
+            DialoguePrefab<Dialogue>("ServerlistDialogue", d =>
+            {
+                // The hidden row that the list clones for each server, and the button that joins the picked one.
+                ServerList list = Setup.Part<ServerList>(d, "ServerList");
+                list.Template = Click<ServerSelectItem>(list, "Row");
+                list.Template.gameObject.SetActive(false);
+                Click<Transform>(d, "Join", "Join", list.gameObject);
+            });
             DialoguePrefab<Dialogue>("ServerCreateDialogue", d =>
             {
                 // The maps a server can run, in the order a click cycles through them.
@@ -61,7 +68,7 @@ namespace Example
             if (!Controls.Exists)
                 new GameObject("#Controls").AddComponent<Controls>();
             if (CustomNetworkManager.Instance == null)
-                new GameObject("CustomNetworkManager").AddComponent<CustomNetworkManager>();
+                Setup.NetworkManager();
             if (!Audiomanager.Exists)
                 Audiomanager.Create();
 

@@ -32,7 +32,7 @@ namespace Example
                 // The first scene holds the key bindings; the Launcher's patches set them.
                 new GameObject("#Controls").AddComponent<Controls>();
                 // And the network manager, which outlives every scene.
-                new GameObject("CustomNetworkManager").AddComponent<CustomNetworkManager>();
+                NetworkManager();
                 // The sound manager too: it reads the saved volumes before the Launcher's patches set theirs.
                 Audiomanager.Create();
             });
@@ -44,6 +44,16 @@ namespace Example
         public static void StartFirstScene()
         {
             SceneManager.LoadScene("Launcher");
+        }
+
+        /// <summary>The network manager, on the port that NETWORK_PORT names (else its own, 7777).</summary>
+        public static CustomNetworkManager NetworkManager()
+        {
+            CustomNetworkManager manager = new GameObject("CustomNetworkManager").AddComponent<CustomNetworkManager>();
+            string port = Environment.GetEnvironmentVariable("NETWORK_PORT");
+            if (!string.IsNullOrEmpty(port))
+                manager.networkPort = int.Parse(port);
+            return manager;
         }
 
         /// <summary>Registers a prefab under its Resources path.</summary>

@@ -132,7 +132,8 @@ namespace Game.Tests
             Process run = Process.Start(new ProcessStartInfo("dotnet", "\"" + typeof(Maps).Assembly.Location + "\" -server --frames 10")
             {
                 WorkingDirectory = Folder,
-                RedirectStandardOutput = true
+                RedirectStandardOutput = true,
+                Environment = { ["NETWORK_PORT"] = FreePort() }
             });
             string[] output = run.StandardOutput.ReadToEnd().Split('\n');
             run.WaitForExit();
@@ -148,13 +149,13 @@ namespace Game.Tests
             Allow(3, false, "Salmon");
             CustomNetworkManager.Instance.LoadedServerSettings.MaxLevel = 20;
 
-            // In the joining game's server list a click picks the row of the server (the rows as a
-            // listing would make them: nothing lists servers offline).
+            // In the joining game's server list a click picks the row of the server (rows made here,
+            // beside those the matchmaker lists: JoinTests joins a listed one).
             ServerList list = Dialogue.ShowServerList().GetComponentInChildren<ServerList>();
             ServerSelectItem[] rows = { Menus.Click<ServerSelectItem>(list, "Reef"), Menus.Click<ServerSelectItem>(list, "Kelp") };
             foreach (ServerSelectItem row in rows)
                 row.List = list;
-            rows[0].IP = "192.168.0.7";
+            rows[0].IP = "127.0.0.1";
             Engine.Step();
             Assert.True(rows[1].GetComponent<tk2dUIItem>().SimulateClick());
             Assert.True(rows[0].GetComponent<tk2dUIItem>().SimulateClick());

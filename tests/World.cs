@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Assets.Code.UI.Extensions;
 using UnityEngine;
 using Xunit;
@@ -25,7 +27,19 @@ namespace Game.Tests
             Directory.CreateDirectory(Path.Combine(Folder, "Settings"));
             Directory.SetCurrentDirectory(Folder);
             PlayerPrefs.FilePath = Path.Combine(Folder, "PlayerPrefs.json");
+            // Servers listen on a loopback port that nothing else holds (see Setup.NetworkManager).
+            Environment.SetEnvironmentVariable("NETWORK_PORT", FreePort());
             Example.Setup.Install();
+        }
+
+        /// <summary>A loopback port that is free now.</summary>
+        protected static string FreePort()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string port = ((IPEndPoint)free.LocalEndpoint).Port.ToString();
+            free.Stop();
+            return port;
         }
 
         /// <summary>A new start of the program: the player quits (PlayerPrefs written), the world is

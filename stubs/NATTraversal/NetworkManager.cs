@@ -1,6 +1,6 @@
 // Stand-in for NATTraversal.NetworkManager (the NAT Traversal plug-in's UNET NetworkManager): starts
-// a host, server or client in this process and calls the virtual callbacks as connections, readiness
-// and players come and go. Without a facilitator or relay, a join is a direct connection.
+// a host, server or client and calls the virtual callbacks as connections, readiness and players
+// come and go. Without a facilitator or relay, a join is a direct connection.
 using System;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -87,14 +87,27 @@ namespace NATTraversal
             return client;
         }
 
-        /// <summary>Hosts as StartHost does; the match is not advertised anywhere, since there is no
-        /// matchmaking service (hostPort 0 keeps networkPort).</summary>
+        /// <summary>Hosts as StartHost does and advertises the match at the matchmaker with this
+        /// host's address and port (hostPort 0 keeps networkPort).</summary>
         public NetworkClient StartHostAll(string matchName, uint matchSize, bool matchAdvertise = true, string matchPassword = "", int eloScoreForMatch = 0, int requestDomain = 0, int hostPort = 0)
         {
             maxConnections = (int)matchSize;
             if (hostPort != 0)
                 networkPort = hostPort;
-            return StartHost();
+            NetworkClient host = StartHost();
+            StartMatchMaker();
+            if (host != null && matchAdvertise)
+                matchMaker.Advertise(matchName, matchSize, matchPassword, networkAddress, networkPort);
+            return host;
+        }
+
+        /// <summary>Joins a listed match. The plug-in tries the host's direct address, punch-through
+        /// and the relay; without a facilitator only the direct connection is made.</summary>
+        public NetworkClient StartClientAll(MatchInfoSnapshot match)
+        {
+            networkAddress = match.Address;
+            networkPort = match.Port;
+            return StartClient();
         }
 
         /// <summary>Joins the server at networkAddress:networkPort by a direct connection.</summary>

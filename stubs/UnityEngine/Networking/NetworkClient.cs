@@ -1,8 +1,11 @@
 // Stand-in for UnityEngine.Networking.NetworkClient (Unity networking, UNET): a client of this
-// process. Connect reaches the server of this same process when it listens on that port (the only
-// server there is, whatever the address); otherwise the client gets a Disconnect on the next frame.
+// process. Connect reaches the server of this same process in memory when it listens on that port
+// (whatever the address); otherwise it opens a socket to the address and port, which a server of
+// another process accepts. Where none answers, the client gets a Disconnect on the next frame.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Sockets;
 
 namespace UnityEngine.Networking
 {
@@ -27,7 +30,24 @@ namespace UnityEngine.Networking
 
         public void Connect(string serverIp, int serverPort)
         {
-            Begin(new NetworkConnection(this, ++_sockets, 1, serverIp), NetworkServer.Open(serverPort));
+            NetworkConnection mine = new NetworkConnection(this, ++_sockets, 1, serverIp);
+            if (NetworkServer.active && serverPort == NetworkServer.ListenPort)
+            {
+                Begin(mine, NetworkServer.Open(serverPort));
+                return;
+            }
+            TcpClient tcp = new TcpClient { NoDelay = true };
+            try
+            {
+                if (tcp.ConnectAsync(serverIp, serverPort).Wait(TimeSpan.FromSeconds(3)))
+                    mine.Socket = tcp.Client;
+            }
+            catch (AggregateException)
+            {
+            }
+            if (mine.Socket == null)
+                tcp.Dispose();
+            Begin(mine, null);
         }
 
         /// <summary>The host's local client (Unity's ClientScene.ConnectLocalServer).</summary>
@@ -43,14 +63,17 @@ namespace UnityEngine.Networking
                 _active.Add(this);
             connection?.Disconnect();
             connection = mine;
-            if (theirs == null)
+            if (theirs == null && mine.Socket == null)
             {
                 mine.Post(MsgType.Disconnect);
                 return;
             }
-            mine.Peer = theirs;
-            theirs.Peer = mine;
-            theirs.Post(MsgType.Connect);
+            if (theirs != null)
+            {
+                mine.Peer = theirs;
+                theirs.Peer = mine;
+                theirs.Post(MsgType.Connect);
+            }
             mine.Post(MsgType.Connect);
         }
 
@@ -87,6 +110,8 @@ namespace UnityEngine.Networking
 
         internal static void Clear()
         {
+            foreach (NetworkClient c in _active)
+                c.connection?.Close();
             _active.Clear();
             _sockets = 0;
         }

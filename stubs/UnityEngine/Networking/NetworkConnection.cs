@@ -1,7 +1,10 @@
-// Stand-in for UnityEngine.Networking.NetworkConnection (Unity networking, UNET): one end of an
-// in-memory link between a client and the server of this process. Send serializes the message and
-// the other end reads it with a NetworkReader on the next frame (see NetworkPump).
+// Stand-in for UnityEngine.Networking.NetworkConnection (Unity networking, UNET): one end of a link
+// between a client and a server: in memory within this process, or a loopback socket to another
+// process. Send serializes the message and the other end reads it with a NetworkReader on its next
+// frame (see NetworkPump); on a socket it goes as UNET frames it: size, type, the message's bytes.
+using System;
 using System.Collections.Generic;
+using System.Net.Sockets;
 
 namespace UnityEngine.Networking
 {
@@ -19,6 +22,10 @@ namespace UnityEngine.Networking
 
         /// <summary>The client that owns this end; null for the server's end.</summary>
         internal NetworkClient Client;
+
+        /// <summary>The link to another process, instead of a Peer; and what came of it so far.</summary>
+        internal Socket Socket;
+        private readonly List<byte> _inbox = new List<byte>();
 
         private bool _closed;
 
@@ -48,8 +55,30 @@ namespace UnityEngine.Networking
             }
             NetworkWriter writer = new NetworkWriter();
             msg.Serialize(writer);
-            NetworkPump.Post(Peer, msgType, writer.ToArray());
-            return true;
+            byte[] bytes = writer.ToArray();
+            if (Socket == null)
+            {
+                NetworkPump.Post(Peer, msgType, bytes);
+                return true;
+            }
+            if (bytes.Length > ushort.MaxValue)
+            {
+                Debug.LogError("NetworkConnection Send: message " + msgType + " is too large (" + bytes.Length + " bytes)");
+                return false;
+            }
+            byte[] frame = new byte[4 + bytes.Length];
+            BitConverter.GetBytes((ushort)bytes.Length).CopyTo(frame, 0);
+            BitConverter.GetBytes(msgType).CopyTo(frame, 2);
+            bytes.CopyTo(frame, 4);
+            try
+            {
+                Socket.Send(frame);
+                return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
         }
 
         /// <summary>Closes this end; the other end gets a Disconnect message on the next frame,
@@ -73,8 +102,41 @@ namespace UnityEngine.Networking
             _closed = true;
             isConnected = false;
             isReady = false;
+            Socket?.Close();
             if (Client == null)
                 NetworkServer.Forget(this);
+        }
+
+        /// <summary>Called by the pump each frame for a socket link: hands each whole frame that
+        /// came to Receive; a closed socket is a Disconnect.</summary>
+        internal void Poll()
+        {
+            try
+            {
+                if (Socket.Available == 0)
+                {
+                    if (Socket.Poll(0, SelectMode.SelectRead))
+                        Receive(MsgType.Disconnect, NoBytes);
+                    return;
+                }
+                byte[] chunk = new byte[Socket.Available];
+                _inbox.AddRange(new ArraySegment<byte>(chunk, 0, Socket.Receive(chunk)));
+            }
+            catch (SocketException)
+            {
+                Receive(MsgType.Disconnect, NoBytes);
+                return;
+            }
+            while (!_closed && _inbox.Count >= 4)
+            {
+                byte[] header = _inbox.GetRange(0, 4).ToArray();
+                int size = BitConverter.ToUInt16(header, 0);
+                if (_inbox.Count < 4 + size)
+                    return;
+                byte[] bytes = _inbox.GetRange(4, size).ToArray();
+                _inbox.RemoveRange(0, 4 + size);
+                Receive(BitConverter.ToInt16(header, 2), bytes);
+            }
         }
 
         internal void Post(short msgType)

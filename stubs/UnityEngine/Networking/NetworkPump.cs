@@ -1,9 +1,11 @@
-// Part of the UNET stand-in (not Unity API): the in-memory transport. Sent messages wait in one
-// ordered queue and are handed to the receiving connection during the next frame, by a hidden
-// per-process object's Update. The network state lives as long as that object: when it is
-// destroyed (Engine.Reset) every server and client state is dropped, without callbacks.
+// Part of the UNET stand-in (not Unity API): the transport. Sent messages wait in one ordered queue
+// and are handed to the receiving connection during the next frame, by a hidden per-process
+// object's Update, which also accepts the sockets of other processes' clients and reads theirs.
+// The network state lives as long as that object: when it is destroyed (Engine.Reset) every server
+// and client state is dropped, without callbacks.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Networking
 {
@@ -45,12 +47,24 @@ namespace UnityEngine.Networking
 
         private void Update()
         {
+            NetworkServer.AcceptPending();
             while (_queue.Count > 0 && _queue.Peek().Frame < Time.frameCount)
             {
                 Packet p = _queue.Dequeue();
                 try
                 {
                     p.Target.Receive(p.MsgType, p.Bytes);
+                }
+                catch (Exception e)
+                {
+                    Report(e);
+                }
+            }
+            foreach (NetworkConnection conn in NetworkServer.OpenConnections().Concat(NetworkClient.OpenConnections()).Where(c => c.Socket != null).ToArray())
+            {
+                try
+                {
+                    conn.Poll();
                 }
                 catch (Exception e)
                 {

@@ -1,9 +1,13 @@
 // Stand-in for UnityEngine.Networking.NetworkServer (Unity networking, UNET): the server of this
 // process. Clients of the same process connect to it through in-memory connections; spawned
-// objects are shared by the server and every client, since they all live in this process.
+// objects are shared by the server and every client, since they all live in this process. Clients
+// of other processes connect through a loopback socket on the listened port; they get the
+// messages, but spawned objects are not replicated to them (that is the engine's work).
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 
 namespace UnityEngine.Networking
 {
@@ -14,6 +18,7 @@ namespace UnityEngine.Networking
         internal static readonly Dictionary<short, NetworkMessageDelegate> Handlers = new Dictionary<short, NetworkMessageDelegate>();
         private static int _nextConnectionId = 1;
         private static uint _nextNetId = 1;
+        private static TcpListener _listener;
 
         /// <summary>The port Listen was given, -1 when not listening.</summary>
         internal static int ListenPort = -1;
@@ -32,9 +37,22 @@ namespace UnityEngine.Networking
             get { return _connections.AsReadOnly(); }
         }
 
+        /// <summary>Listens on the port of this machine's loopback; false when it is taken.</summary>
         public static bool Listen(int serverPort)
         {
             NetworkPump.Ensure();
+            try
+            {
+                _listener?.Stop();
+                _listener = new TcpListener(IPAddress.Loopback, serverPort);
+                _listener.Start();
+            }
+            catch (SocketException e)
+            {
+                Debug.LogError("NetworkServer.Listen: port " + serverPort + ": " + e.Message);
+                _listener = null;
+                return false;
+            }
             active = true;
             ListenPort = serverPort;
             if (!Handlers.ContainsKey(MsgType.Ready))
@@ -191,6 +209,26 @@ namespace UnityEngine.Networking
             return new NetworkConnection(null, 0, _nextConnectionId++, "localhost");
         }
 
+        /// <summary>Called by the pump each frame: each remote client that connected gets a
+        /// server end, whose Connect is handled on the next frame (a full server closes it).</summary>
+        internal static void AcceptPending()
+        {
+            while (_listener != null && _listener.Pending())
+            {
+                Socket socket = _listener.AcceptSocket();
+                NetworkConnection conn = Open(ListenPort);
+                if (conn == null)
+                {
+                    socket.Close();
+                    continue;
+                }
+                socket.NoDelay = true;
+                conn.Socket = socket;
+                conn.address = ((IPEndPoint)socket.RemoteEndPoint).Address.ToString();
+                conn.Post(MsgType.Connect);
+            }
+        }
+
         internal static void Unspawn(NetworkIdentity identity)
         {
             if (_objects.Remove(identity))
@@ -213,7 +251,11 @@ namespace UnityEngine.Networking
             foreach (NetworkIdentity identity in _objects)
                 identity.ClearState();
             _objects.Clear();
+            foreach (NetworkConnection conn in _connections.ToArray())
+                conn?.Close();
             _connections.Clear();
+            _listener?.Stop();
+            _listener = null;
             Handlers.Clear();
             localConnection = null;
             active = false;

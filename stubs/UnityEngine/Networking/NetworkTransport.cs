@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Networking.NetworkTransport and NetworkError (Unity networking, UNET):
-// there are no sockets; the round-trip time of an in-memory connection is two frames, since a
-// message and its answer each arrive on the next frame.
+// the round-trip time of a connection is two frames, since a message and its answer each arrive on
+// the next frame; a loopback socket to another process is taken as the same, not measured.
 using System.Linq;
 
 namespace UnityEngine.Networking
