@@ -89,15 +89,12 @@ namespace Game.Tests
             Click("Join");
             Engine.Step();
             Assert.True(Object.FindObjectOfType<InputDialogue>().input.SimulateTyping(password));
-            Input.SetKey(KeyCode.Return, true);
-            Engine.Step();
-            Input.SetKey(KeyCode.Return, false);
-            Engine.Step();
+            MultiplayerTests.PressReturn();
         }
 
         private static void Click(string item)
         {
-            Assert.True(Object.FindObjectsOfType<tk2dUIItem>().First(i => i.name == item).SimulateClick());
+            Assert.True(MultiplayerTests.Item(item).SimulateClick());
         }
 
         /// <summary>Runs frames until the condition holds, for at most 30 s.</summary>

@@ -95,7 +95,8 @@ namespace Game.Tests
                 CustomNetworkManager.Instance.LoadedServerSettings.FishSpawnsEnabled[name] = new ServerSettingsMessage.FishSetting { AllowPlayerSpawn = true, AllowBotSpawn = bots, MaxCount = 2, Price = price };
         }
 
-        private static tk2dUIItem Item(string name)
+        /// <summary>The UI item of that name.</summary>
+        internal static tk2dUIItem Item(string name)
         {
             return Object.FindObjectsOfType<tk2dUIItem>().First(i => i.name == name);
         }
@@ -503,7 +504,8 @@ namespace Game.Tests
             return dialogue.GetComponentsInChildren<ServerSettingsCreatureListItem>().Single(r => r.Entity != null && r.Entity.name == creature);
         }
 
-        private static void PressReturn()
+        /// <summary>The user presses and releases Return.</summary>
+        internal static void PressReturn()
         {
             Input.SetKey(KeyCode.Return, true);
             Engine.Step();
