@@ -117,7 +117,7 @@ namespace Example
             }
             foreach (ControlsSlider.Setting s in Enum.GetValues(typeof(ControlsSlider.Setting)))
                 Part<ControlsSlider>(controls, s.ToString()).setting = s;
-            Click<DifficultyButton>(MenuButton(settings.NextAnchor, "Gameplay", Button.Position.Middle, true).NextAnchor, "Difficulty", "Click");
+            Click<DifficultyButton>(MenuButton(settings.NextAnchor, "Gameplay", Button.Position.Middle, true).NextAnchor, "Difficulty");
             Click<MiscButton>(MenuButton(column.transform, "Exit", Button.Position.Left, false), null, "ExitToDesktop");
 
             MainMenuImage image = new GameObject("MainMenuImage").AddComponent<MainMenuImage>();

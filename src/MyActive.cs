@@ -48,10 +48,10 @@ public class MyActive : MonoBehaviour
         {
             var l = PlayerController.Instance.CurrentLivingEntity;
 
-            if (l != null)
+            if (l != null && l.Active != null)
             {
                 // Width grows as the cooldown drains, e.g. cooldown 10 with 4 remaining gives 60%
-                // of the full width. l.Active must be set here.
+                // of the full width.
                 slided.dimensions = new Vector2((l.Active.Cooldown - l.ActiveCooldown) / l.Active.Cooldown * maxTile.x, maxTile.y);
             }
         }

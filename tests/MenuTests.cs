@@ -527,7 +527,12 @@ namespace Game.Tests
         {
             Engine.Load(() => Menus.MainMenu(false));
             Find<SinglePlayerMapSelect>("Great map").CannotBeStartedWithoutTut = true;
+            // Opened in Halloween, the default map is its seasonal scene and shows selected.
+            Find<SinglePlayerMapSelect>("River map").IsDefault = true;
+            Gameplay.Instance.GameMode = Gameplay.Mode.Halloween;
             Engine.Step();
+            Assert.Equal("River map-halloween", NewGameClick.SinglePlayerScenename);
+            Assert.True(Find<SinglePlayerMapSelect>("River map").Selected.gameObject.activeSelf);
             Assert.True(Find<SinglePlayerMapSelect>("Great map").Lock.activeSelf);
             Assert.False(Find<tk2dUIItem>("Great map").SimulateClick());
             Assert.False(Find<SinglePlayerMapSelect>("Alpha map").Lock.activeSelf);

@@ -284,6 +284,7 @@ namespace Game.Tests
         [Fact]
         public void TheHostSendsThePlayerTableEveryFiveSecondsAndChatLinesShowAsBubbles()
         {
+            Resources.Load<GameObject>("#UICamera").GetComponentInChildren<ChatInterfaces>(true).container.localPosition = Vector3.up * 5f;
             Host();
             Allow(0, false, "Salmon", "Trout");
             Joiner guest = new Joiner("Guest");
@@ -294,6 +295,7 @@ namespace Game.Tests
             ChatInterfaces chat = ChatInterfaces.Instance;
             PressReturn();
             Assert.True(chat.gameObject.activeSelf);
+            Assert.Equal(Vector3.up * 5f, chat.container.localPosition);
             PressReturn();
             Assert.False(chat.gameObject.activeSelf);
             Assert.Null(Object.FindObjectOfType<Bubble>());

@@ -1,3 +1,4 @@
+using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.UI.Settings;
 using UnityEngine;
 using Xunit;
@@ -18,6 +19,16 @@ namespace Game.Tests
             controls = new GameObject("#Controls").AddComponent<Controls>();
             Assert.Equal((int)KeyCode.Space, controls.Get(Controls.Setting.Sprint));
             Assert.Equal(0.5f, controls.MouseIntensity);
+        }
+
+        [Fact]
+        public void ASecondSettingsObjectKeepsWhatWasChangedInPlay()
+        {
+            ServerSettings.Instance[ServerSettings.S.ServerName] = "Reef";
+            // The object comes again, as a scene holding it is loaded anew.
+            ServerSettings second = new GameObject("ServerSettings").AddComponent<ServerSettings>();
+            Assert.Same(second, ServerSettings.Instance);
+            Assert.Equal("Reef", second[ServerSettings.S.ServerName]);
         }
     }
 }

@@ -84,9 +84,9 @@ namespace Assets.Code.Libaries.Generic
         }
 
         /// <summary>
-        /// A newer instance wins: the previous one's GameObject is destroyed, and its OnDestroy
-        /// then sees _instance already pointing here, so it neither clears it nor saves. Loading
-        /// happens here so values are ready before any Start.
+        /// A newer instance wins: the previous one saves its values and its GameObject is destroyed,
+        /// and its OnDestroy then sees _instance already pointing here, so it neither clears it nor
+        /// saves again. Loading happens here, after that save, so values are ready before any Start.
         /// </summary>
         private void Awake()
         {
@@ -95,7 +95,10 @@ namespace Assets.Code.Libaries.Generic
                 if (_instance != this)
                 {
                     if (_instance != null)
+                    {
+                        (_instance as JsonMonoSingleton<T, BOOLS, STRINGS, INTS, FLOATS>).SaveToFile();
                         Destroy(_instance.gameObject);
+                    }
                 }
                 _instance = this as T;
                 DontDestroyOnLoad(gameObject);

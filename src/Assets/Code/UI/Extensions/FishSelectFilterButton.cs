@@ -587,7 +587,7 @@ namespace Assets.Code.UI.Extensions
             {
                 temperatureMax = "Cool";
             }
-            else if (l.MaxTemp > 30)
+            else if (l.MaxTemp < 30)
             {
                 temperatureMax = "Warm";
             }

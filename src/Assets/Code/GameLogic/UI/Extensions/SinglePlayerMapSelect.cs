@@ -27,7 +27,7 @@ namespace Assets.Code.GameLogic.UI.Extensions
         {
             if (IsDefault)
             {
-                NewGameClick.SinglePlayerScenename = SceneName;
+                NewGameClick.SinglePlayerScenename = SceneName + (Gameplay.Instance.GameMode == Gameplay.Mode.Halloween ? "-halloween" : string.Empty);
             }
             i = GetComponent<tk2dUIItem>();
 
@@ -52,8 +52,8 @@ namespace Assets.Code.GameLogic.UI.Extensions
 
         void Update()
         {
-            // Must build the name the same way as the click handler, or the chosen entry never
-            // shows as selected.
+            // Must build the name the same way as Start and the click handler, or the chosen entry
+            // never shows as selected.
             bool selected = NewGameClick.SinglePlayerScenename == SceneName+(Gameplay.Instance.GameMode == Gameplay.Mode.Halloween ? "-halloween" : string.Empty);
             this.Selected.gameObject.SetActive(selected);
             this.Unselected.gameObject.SetActive(!selected);

@@ -10,8 +10,9 @@ namespace Assets.Code.GameLogic.UI.Settings
     {
         private void OnEnable()
         {
-            // Only sets the label; Click is not subscribed here, while OnDisable removes it.
+            // Sets the label and subscribes Click, which OnDisable removes.
             GetComponent<tk2dTextMesh>().text = JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty.ToString();
+            GetComponent<tk2dUIItem>().OnClick += Click;
         }
         private void OnDisable()
         {

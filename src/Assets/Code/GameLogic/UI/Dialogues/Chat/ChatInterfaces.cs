@@ -26,6 +26,9 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
         private void Awake()
         {
             Instance = this;
+            // The default container position is captured here, before the first OnEnable moves
+            // it, and restored on every later enable.
+            _defaultContainerLocalPos = container.localPosition;
         }
 
         private Vector3 _defaultContainerLocalPos;
@@ -34,8 +37,6 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
         {
             gameObject.SetActive(false);
             Example.gameObject.SetActive(false);
-            // The default container position is captured here and restored on every later enable.
-            _defaultContainerLocalPos = container.localPosition;
         }
 
         private void OnEnable()
