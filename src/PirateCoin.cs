@@ -7,18 +7,20 @@ public class PirateCoin : ActiveThing {
     public static int amount = 0;
 
     public static System.Action DestroyAllCoins;
+    private System.Action _destroyThis;
 
     protected override void Awake()
     {
         base.Awake();
 
         amount++;
-        // Each coin subscribes a handler; the null check skips coins already destroyed, whose
-        // handlers stay in the list.
-        DestroyAllCoins += () => {
+        // Each coin subscribes a handler until its OnDestroy; the null check skips a coin already
+        // destroyed this frame.
+        _destroyThis = () => {
             if (this != null && enabled)
                 Destroy(this.gameObject);
         };
+        DestroyAllCoins += _destroyThis;
     }
 
     protected override void Start()
@@ -33,6 +35,7 @@ public class PirateCoin : ActiveThing {
         base.OnDestroy();
 
         amount--;
+        DestroyAllCoins -= _destroyThis;
     }
 
     protected override void FixedUpdate()

@@ -792,6 +792,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACrabsReachKeepsAThingWhileAnyPartIsInAndASeaScorpionClosesItsMouthAfterABite()
+        {
+            Map();
+            // A thing with a second collider ahead of it stays in reach while that part is in.
+            RedCrab crab = Spawn<RedCrab>(100, -20, 100);
+            CrabDamager reach = Zone<CrabDamager>(new Vector3(50, -20, 50), 4f);
+            reach.c = crab;
+            Blue blue = Spawn<Blue>(50, -20, 50);
+            Setup.Part<SphereCollider>(blue, "Fin").transform.localPosition = Vector3.right * 1.5f;
+            Assert.True(Engine.RunUntil(() => reach.thingsIn.Contains(blue), 5));
+            blue.transform.position = new Vector3(47, -20, 50);
+            Engine.Run(3);
+            Assert.Contains(blue, reach.thingsIn);
+            blue.transform.position = new Vector3(44, -20, 50);
+            Engine.Run(3);
+            Assert.DoesNotContain(blue, reach.thingsIn);
+
+            // Its bite over, a sea scorpion's mouth closes.
+            Megalograptus scorpion = Spawn<Megalograptus>(InGameCamera.Instance.transform.position.x, -20, InGameCamera.Instance.transform.position.z);
+            Assert.True(Engine.RunUntil(() => scorpion.MediumDetail, 120));
+            scorpion.Cast(scorpion.DamageAction, true);
+            Engine.Step();
+            Assert.Equal(1f, scorpion.Animation["OpenMouth"].weight);
+            scorpion.Cast(scorpion.DamageAction, false);
+            Assert.True(Engine.RunUntil(() => !scorpion.Action.gameObject.activeSelf, 120));
+            Engine.Step();
+            Assert.Equal(0f, scorpion.Animation["OpenMouth"].weight);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void APirateCrabStrewsRumAndCoinsThatAChestKeepsAndItsDeathClears()
         {
             Map();
@@ -814,6 +845,8 @@ namespace Game.Tests
             Engine.Run(6);
             Assert.Empty(Object.FindObjectsOfType<Rum>());
             Assert.Same(kept, Assert.Single(Object.FindObjectsOfType<PirateCoin>()));
+            // None of the destroyed bottles is still held by the clearing call.
+            Assert.Null(Rum.DestroyAllRum);
             Assert.Empty(Engine.Errors);
         }
 

@@ -137,6 +137,7 @@ namespace Assets.Code.GameLogic.Things
                     {
                         ClawL.Intensity = Mathf.Lerp(ClawL.Intensity, 1, Time.deltaTime*3);
                         ClawR.Intensity = Mathf.Lerp(ClawR.Intensity, 1, Time.deltaTime*3);
+                        Animation.Blend("OpenMouth", 0);
                     }
                     else
                     {

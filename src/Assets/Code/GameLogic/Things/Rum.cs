@@ -16,18 +16,20 @@ namespace Assets.Code.GameLogic.Things
     /// Destroy all rum in the world.
     /// </summary>
     public static Action DestroyAllRum;
+    private Action _destroyThis;
     protected override void Awake()
     {
       base.Awake();
       // Counted by hand so the total is known without searching the scene; must pair with the
       // decrement in OnDestroy.
       amount++;
-      DestroyAllRum += () =>
+      _destroyThis = () =>
       {
-        // The handler stays subscribed after destruction, so the null check skips objects that are
-        // already gone.
+        // The null check skips a bottle already destroyed this frame, before its OnDestroy has
+        // unsubscribed it.
         if (this!=null) Destroy(gameObject);
       };
+      DestroyAllRum += _destroyThis;
     }
 
     protected override void Start()
@@ -41,6 +43,7 @@ namespace Assets.Code.GameLogic.Things
     {
       base.OnDestroy();
       amount--;
+      DestroyAllRum -= _destroyThis;
     }
 
     public override float Scale

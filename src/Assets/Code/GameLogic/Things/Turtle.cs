@@ -93,9 +93,10 @@ namespace Assets.Code.GameLogic.Things
                     if (IsSprinting)
                     {
                         // When not swimming the blend target is 0, which settles on Idle.
-                        // SwimSpeed eases toward the target at five times the frame delta.
+                        // SwimSpeed eases toward the target at five times the time since the last
+                        // refresh.
                         float value = (IsSwimming ? 0.5f + Magnitude / MovemSpeed / MovemSpeed + (IsSprinting ? 0.2f : 0) : 0);
-                        SwimSpeed += (value - SwimSpeed) * Time.deltaTime * 5;
+                        SwimSpeed += (value - SwimSpeed) * updateTime * 5;
                         Animation.Blend("Idle", 1 - SwimSpeed);
                         Animation.Blend("Swim", SwimSpeed);
                         Animation.Blend("Walk", 0);
@@ -106,7 +107,7 @@ namespace Assets.Code.GameLogic.Things
                         // Walk only blends in while the swim flag is set and the turtle is
                         // grounded. Otherwise it fades to Idle.
                         float value = IsSwimming && _grounded ? 0.5f + Magnitude / MovemSpeed / MovemSpeed + (IsSprinting ? 0.2f : 0) : 0;
-                        SwimSpeed += (value - SwimSpeed) * Time.deltaTime * 5;
+                        SwimSpeed += (value - SwimSpeed) * updateTime * 5;
                         Animation.Blend("Idle", 1 - SwimSpeed);
                         Animation.Blend("Walk", SwimSpeed);
                         Animation.Blend("Swim", 0);
@@ -116,7 +117,7 @@ namespace Assets.Code.GameLogic.Things
                 updateTime = 0;
             }
 
-            if (MediumDetail && !isHidden)
+            if (MediumDetail && !isHidden && HasOpenMouthAnimation)
             {
                 if (EatDelay > 0)
                 {

@@ -77,7 +77,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
                     float target = (IsSwimming && Grounded) ? 0.5f + Magnitude / MovemSpeed / MovemSpeed : 0;
                     // Eases SwimSpeed toward the target instead of jumping, so walk blends fade in
                     // and out.
-                    SwimSpeed += (target - SwimSpeed) * Time.deltaTime * 5;
+                    SwimSpeed += (target - SwimSpeed) * updateTime * 5;
 
                     // Idle weight is only restored after the random idle pose has run its two
                     // seconds.

@@ -7,6 +7,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
     {
         public Crab c;
         public List<ActiveThing> thingsIn = new List<ActiveThing>(10);
+        private readonly List<Collider> collidersIn = new List<Collider>(10);
 
         /// <summary>
         /// Registers itself with its crab so the crab can read what is in reach.
@@ -23,6 +24,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
             if (other.attachedRigidbody != null && other.attachedRigidbody != c.rigidbody)
             {
                 ActiveThing thing = other.attachedRigidbody.GetComponent<ActiveThing>();
+                collidersIn.Add(other);
 
                 if (!thingsIn.Contains(thing))
                 {
@@ -32,15 +34,16 @@ namespace Assets.Code.GameLogic.Things.Crabs
         }
 
         /// <summary>
-        /// Removes a thing on exit only if it was listed.
+        /// Removes a thing on exit only if it was listed and none of its colliders is still inside.
         /// </summary>
         void OnTriggerExit(Collider other)
         {
             if (other.attachedRigidbody != null && other.attachedRigidbody != c.rigidbody)
             {
                 ActiveThing thing = other.attachedRigidbody.GetComponent<ActiveThing>();
+                collidersIn.RemoveAll(col => col == null || col == other);
 
-                if (thingsIn.Contains(thing))
+                if (thingsIn.Contains(thing) && !collidersIn.Exists(col => col.attachedRigidbody == other.attachedRigidbody))
                 {
                     thingsIn.Remove(thing);
                 }

@@ -146,8 +146,8 @@ namespace Assets.Code.GameLogic.Things.Crabs
             // Rum and coins exist only for this crab, so they are cleared when it dies.
             OnDeath += () =>
             {
-                Rum.DestroyAllRum();
-                PirateCoin.DestroyAllCoins();
+                if (Rum.DestroyAllRum != null) Rum.DestroyAllRum();
+                if (PirateCoin.DestroyAllCoins != null) PirateCoin.DestroyAllCoins();
             };
 
             OnCoinDeposited += (i) =>
@@ -263,6 +263,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
                 return;
 
             rum.enabled = false;
+            _currentDrink = rum;
             // The rigidbody is removed so physics does not pull the bottle out of the hand it is
             // parented to.
             Destroy(rum.rigidbody);
@@ -312,6 +313,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
                 }
             }
             IsDrinking = false;
+            _currentDrink = null;
 
             // The empty bottle lies around for 15 seconds before it is removed.
             yield return new WaitForSeconds(15);

@@ -387,10 +387,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                         }
                         else
                         {
-                            // Unlike Confront, this path ignores the 50-member cap, and a match
-                            // after the first re-adds the baby to another group.
+                            // Unlike Confront, this path ignores the 50-member cap; the baby
+                            // joins the first match only.
                             fish.Group.AddLivingEntity(this);
                         }
+                        break;
                     }
                 }
             }

@@ -94,9 +94,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
                 if (PlayerController.Instance != null && PlayerController.Instance.CurrentLivingEntity == TargetToEat)
                 {
-                    // Hard and every lower difficulty have a 5% chance per call to let the player
-                    // escape, so the Hard-only branch below is never reached.
-                    if (Gameplay.Instance.Difficulty <= Gameplay.Difficult.Hard)
+                    // Normal and every lower difficulty have a 5% chance per call to let the player
+                    // escape, Hard a 3% chance.
+                    if (Gameplay.Instance.Difficulty <= Gameplay.Difficult.Normal)
                     {
                         if (Chance(5))
                         {

@@ -434,7 +434,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
                     // Force mode scales the pull by the distance between the two bodies, so prey
                     // that is farther away gets pulled harder.
-                    thing.rigidbody.AddForce((thing.rigidbody.position - rigidbody.position)*Scale, ForceMode.Force);
+                    thing.rigidbody.AddForce((rigidbody.position - thing.rigidbody.position)*Scale, ForceMode.Force);
 
                     BittenInto = thing;
                     //Connect with joint
