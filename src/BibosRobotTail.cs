@@ -26,6 +26,6 @@ public class BibosRobotTail : MonoBehaviour {
 		}
 
 		additiveRotation += Time.deltaTime*180*speed;
-		transform.localEulerAngles += new Vector3( additiveRotation, 0, 0 );
+		transform.localEulerAngles = new Vector3( additiveRotation, 0, 0 );
 	}
 }

@@ -175,10 +175,9 @@ public class SeaTurtle : Assets.Code.Things.Fish {
   {
     RaycastHit hit;
 
-    // Random.Range with ints excludes the upper bound, so each offset is -1 or 0 and the probe ray
-    // only leans toward negative axes.
+    // Each offset is from -1 to 1, so the probe ray leans toward any side.
     if (UnityEngine.Random.Range(0f, 100f) < 70f &&
-        Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1))), out hit, 2.5f * Scale+1+Magnitude, 256))
+        Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))), out hit, 2.5f * Scale+1+Magnitude, 256))
     {
       Vector3 evasionDir = hit.normal;
 
@@ -226,8 +225,7 @@ public class SeaTurtle : Assets.Code.Things.Fish {
     {
       Vector3 euler = TargetRotation.eulerAngles;
       var rot2 = Quaternion.FromToRotation(Vector3.up, hit.normal);
-      TargetRotation = Quaternion.Euler(new Vector3(rot2.x, Mathf.LerpAngle(euler.y, rot2.y, 0.5f),
-        rot2.z));
+      TargetRotation = Quaternion.AngleAxis(euler.y, hit.normal) * rot2;
     }
     else
       TargetRotation = Quaternion.Lerp(TargetRotation, transform.rotation, FixedDeltaTime()*2);

@@ -5,11 +5,13 @@ using Assets.Code;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.Maps;
 using Assets.Code.GameLogic.Things;
+using Assets.Code.GameLogic.Things.Babies;
 using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.GameLogic.Things.Group;
 using Assets.Code.GameLogic.Things.Insects;
 using Assets.Code.GameLogic.Things.SpecialFishes;
+using Assets.Code.GameLogic.Things.Water;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Maps;
 using Assets.Code.Things;
@@ -747,6 +749,60 @@ namespace Game.Tests
             Engine.Run(120);
             Assert.All(all, c => Assert.False(c == null));
             Assert.All(all, c => Assert.NotEqual(LivingEntity.State.Escaping, c.state));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void WalkersHeldOnAShoreKeepTheirHeadingOnTheSlopeAndABibosTailSpinsSteadily()
+        {
+            Map();
+            // A shore: a round hill (layer 8) whose top stands 2 above the water.
+            SphereCollider hill = new GameObject("Hill").AddComponent<SphereCollider>();
+            hill.gameObject.layer = 8;
+            hill.radius = 30f;
+            hill.transform.position = new Vector3(100, -28, 100);
+            Vector3 normal = new Vector3(6, Mathf.Sqrt(900 - 36), 0) / 30f;
+            Transform water = Object.FindObjectOfType<WaterLevel>().transform;
+            Meat held = Place(Resources.Load<Meat>("Food/Meat/Meat1"), new Vector3(20, -20, 20));
+            LivingEntity[] walkers =
+            {
+                Prefab<Penguin>(), Prefab<Seal>(), Prefab<SeaTurtle>(),
+                Engine.BuildAsset(() => Maps.Creature(typeof(BabyPenguin))).GetComponent<LivingEntity>(),
+                Engine.BuildAsset(() =>
+                {
+                    GameObject young = Maps.Creature(typeof(BabySeaTurtle));
+                    young.GetComponent<BabySeaTurtle>().Adult = (SeaTurtle)Prefab<SeaTurtle>();
+                    return young;
+                }).GetComponent<LivingEntity>(),
+            };
+            foreach (LivingEntity prefab in walkers)
+            {
+                // On the slope 6 from the top, facing +x and holding a bite, as the water rises
+                // over it: it stood last step, so its torque step tilts its aim onto the slope.
+                water.position = Vector3.zero;
+                LivingEntity walker = NpcGenerator.SpawnFinal(prefab, new Vector3(106, 1.7f, 100), false, 1f);
+                // Steered by its player; on land its body is a capsule, which it halves.
+                walker.IsContolledExternaly = true;
+                walker.gameObject.AddComponent<CapsuleCollider>();
+                Engine.Run(3);
+                walker.Bitten.Add(held);
+                walker.TargetRotation = Quaternion.Euler(0, 90, 0);
+                water.position = Vector3.up * 5;
+                Assert.True(Engine.RunUntil(() => !walker.IsAboveWaterLevel, 5), prefab.name);
+                Assert.True(Vector3.Angle(walker.TargetRotation * Vector3.up, normal) < 3f, prefab.name);
+                Assert.True(Vector3.Angle(Vector3.ProjectOnPlane(walker.TargetRotation * Vector3.forward, Vector3.up), Vector3.right) < 10f, prefab.name);
+                Object.Destroy(walker.gameObject);
+                Engine.Step();
+            }
+
+            // The robot's tail turns 180 degrees a second times its speed (1, 6 or 11), frame on frame.
+            Transform tail = Spawn<Bibos>(50, -20, 50).GetComponentInChildren<BibosRobotTail>().transform;
+            for (int i = 0; i < 30; i++)
+            {
+                Quaternion before = tail.localRotation;
+                Engine.Step();
+                Assert.InRange(Quaternion.Angle(before, tail.localRotation), 2.9f, 33.1f);
+            }
             Assert.Empty(Engine.Errors);
         }
 

@@ -208,7 +208,7 @@ namespace Assets.Code.GameLogic.Things
 
             // The probe direction is jittered and cast 70% of the time; reach grows with scale and
             // speed.
-            if (UnityEngine.Random.Range(0f, 100f) < 70f && Physics.Raycast(new Ray(this.Position, this.Forward + new Vector3(UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1))),
+            if (UnityEngine.Random.Range(0f, 100f) < 70f && Physics.Raycast(new Ray(this.Position, this.Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))),
                     out forwardHit, 2.5f * Scale + 1 + Magnitude, 1 << 8))
             {
                 var reflect = forwardHit.normal;
@@ -250,7 +250,7 @@ namespace Assets.Code.GameLogic.Things
                 var euler = TargetRotation.eulerAngles;
                 var QAxis = Quaternion.FromToRotation(Vector3.up, hit.normal);
 
-                TargetRotation = Quaternion.Euler(new Vector3(QAxis.x, Mathf.LerpAngle(euler.y, QAxis.y, 0.5f), QAxis.z));
+                TargetRotation = Quaternion.AngleAxis(euler.y, hit.normal) * QAxis;
             }
             else
             {

@@ -211,7 +211,7 @@ namespace Assets.Code.GameLogic.Things
       RaycastHit hit;
 
       if (UnityEngine.Random.Range(0f, 100f) < 70f &&
-          Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1))), out hit, 2.5f * Scale + 1 + Magnitude, 256))
+          Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))), out hit, 2.5f * Scale + 1 + Magnitude, 256))
       {
         Vector3 evasionDir = hit.normal;
 
@@ -246,11 +246,9 @@ namespace Assets.Code.GameLogic.Things
       if (Standing)
       {
         Vector3 euler = TargetRotation.eulerAngles;
-        // The Quaternion x, y and z components go straight into the Euler angles here, not angles
-        // in degrees.
+        // Keeps the heading about the ground normal and tilts onto the slope.
         Quaternion slopeRotation = Quaternion.FromToRotation(Vector3.up, hit.normal);
-        TargetRotation = Quaternion.Euler(new Vector3(slopeRotation.x, Mathf.LerpAngle(euler.y, slopeRotation.y, 0.5f),
-          slopeRotation.z));
+        TargetRotation = Quaternion.AngleAxis(euler.y, hit.normal) * slopeRotation;
       }
       else
         TargetRotation = Quaternion.Lerp(TargetRotation, transform.rotation, FixedDeltaTime() * 2);

@@ -193,12 +193,12 @@ namespace Assets.Code.GameLogic.Things.Babies
         }
         protected override void DodgeObtacle()
         {
-            // Checks for obstacles on about 70% of calls, in a forward direction jittered by -1 or
-            // 0 per axis, since the integer Range excludes 1.
+            // Checks for obstacles on about 70% of calls, in a forward direction jittered by -1 to
+            // 1 per axis.
             if (UnityEngine.Random.Range(0f, 100f) < 70f)
             {
                 RaycastHit hit1;
-                if (Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1)))
+                if (Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f)))
                     , out hit1, 2.5f * Scale + 1 + Magnitude,
                         256))
                 {
@@ -234,9 +234,8 @@ namespace Assets.Code.GameLogic.Things.Babies
             {
                 Vector3 oldeul = TargetRotation.eulerAngles;
                 Quaternion quaternion = Quaternion.FromToRotation(Vector3.up, hit.normal);
-                // The quaternion's raw x, y and z components, not angles, are passed to Euler
-                // here.
-                TargetRotation = Quaternion.Euler(new Vector3(quaternion.x, Mathf.LerpAngle(oldeul.y, quaternion.y, 0.5f), quaternion.z));
+                // Keeps the heading about the ground normal and tilts onto the slope.
+                TargetRotation = Quaternion.AngleAxis(oldeul.y, hit.normal) * quaternion;
             } else
             {
                 TargetRotation = Quaternion.Lerp(TargetRotation, transform.rotation, FixedDeltaTime() * 2);

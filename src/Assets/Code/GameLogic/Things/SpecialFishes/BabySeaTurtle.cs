@@ -169,7 +169,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             if (UnityEngine.Random.Range(0f, 100f) < 70f)
             {
                 RaycastHit hit1;
-                if (Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1)))
+                if (Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f)))
                     , out hit1, 2.5f * Scale + 1 + Magnitude,
                         256))
                 {
@@ -209,7 +209,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 Vector3 oldeul = TargetRotation.eulerAngles;
                 Quaternion quaternion = Quaternion.FromToRotation(Vector3.up, hit.normal);
-                TargetRotation = Quaternion.Euler(new Vector3(quaternion.x, Mathf.LerpAngle(oldeul.y,quaternion.y,0.5f), quaternion.z));
+                TargetRotation = Quaternion.AngleAxis(oldeul.y, hit.normal) * quaternion;
             }
             else
             {

@@ -62,10 +62,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         protected override void DodgeObtacle()
         {
             RaycastHit hit;
-            // Integer Random.Range excludes its upper bound, so each offset axis is only -1 or 0.
-            // The ray is cast on 70% of calls, on layer mask 256, with a reach that grows with
-            // scale and speed, e.g. scale 2 and magnitude 3 gives 9.
-            if (Random.Range(0f, 100f) < 70f && Physics.Raycast(new Ray(this.Position, this.Forward + new Vector3(Random.Range(-1, 1), Random.Range(-1, 1), Random.Range(-1, 1))), out hit, (2.5f * Scale) + 1f + Magnitude, 256))
+            // Each offset axis is jittered from -1 to 1. The ray is cast on 70% of calls, on layer
+            // mask 256, with a reach that grows with scale and speed, e.g. scale 2 and magnitude 3
+            // gives 9.
+            if (Random.Range(0f, 100f) < 70f && Physics.Raycast(new Ray(this.Position, this.Forward + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f))), out hit, (2.5f * Scale) + 1f + Magnitude, 256))
             {
                 Vector3 normal = hit.normal;
                 // Turns up to 10 degrees toward the surface normal with each of two up vectors, 20

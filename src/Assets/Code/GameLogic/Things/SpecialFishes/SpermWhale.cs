@@ -56,9 +56,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         {
             if (Random.Range(0f, 100f) < 70f)
             {
-                // Casts in a 70% of calls along the forward direction with a random jitter;
-                // Random.Range(-1, 1) on ints gives only -1 or 0.
-                if (Physics.Raycast(new Ray(Position, Forward + new Vector3(Random.Range(-1, 1), Random.Range(-1, 1), Random.Range(-1, 1))), out var hit, 2.5f * Scale + 1 + Magnitude, 256))
+                // Casts in a 70% of calls along the forward direction with a random jitter of -1 to
+                // 1 per axis.
+                if (Physics.Raycast(new Ray(Position, Forward + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f))), out var hit, 2.5f * Scale + 1 + Magnitude, 256))
                 {
                     Vector3 S = hit.normal;
                     // Turns up to 10 degrees toward the hit normal twice, with opposite up
