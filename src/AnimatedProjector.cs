@@ -23,6 +23,9 @@ public class AnimatedProjector : MonoBehaviour
 	
 	void NextFrame ()
 	{
+		// With no frames assigned there is nothing to show.
+		if ( frames.Length == 0 )
+			return;
 		l.cookie = frames [frameIndex];
 		frameIndex = (frameIndex + 1) % frames.Length;
 	}

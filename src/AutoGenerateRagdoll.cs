@@ -98,8 +98,10 @@ public class AutoGenerateRagdoll : MonoBehaviour
 				Physics.IgnoreCollision( sphereCollider, mainCollider );
 
 			// The hinge sits on the parent and connects to this child, so a body holds one hinge
-			// for each of its direct ragdoll children.
-			HingeJoint	joint = parent.gameObject.AddComponent<HingeJoint>();
+			// for each of its direct ragdoll children; a build again reuses it.
+			HingeJoint	joint = System.Array.Find( parent.GetComponents<HingeJoint>(), h => h.connectedBody == rigidbody );
+			if ( joint == null )
+				joint = parent.gameObject.AddComponent<HingeJoint>();
 
 			rigidbody.isKinematic = false;
 			sphereCollider.radius = Size*scale;

@@ -11,7 +11,7 @@ public class BezierTest : MonoBehaviour {
 	public bool					animateA;
 	public bool					animateD;
 
-	[Range( 0,180 )]
+	[Range( 1,180 )]
 	public float				AngleDivision = 180;
 
 	[Range( 0.1f, 10 )]

@@ -179,8 +179,6 @@ public class EggSphere : ActiveThing
 
     protected virtual void OnCollisionEnter(Collision collision)
     {
-        if(IsAboveWaterLevel)
-
         if (collision.collider.gameObject.layer == 8)
         {
             Stuck = true;

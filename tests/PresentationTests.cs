@@ -152,13 +152,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AHalloweenMapHasTheNightSkyAndTheCameraRedrawsItsAfterEffectsEveryFiveSeconds()
+        public void AHalloweenMapHasTheNightSkyZombieEyesAndTheCameraRedrawsItsAfterEffectsEveryFiveSeconds()
         {
             Gameplay.Instance.GameMode = Gameplay.Mode.Halloween;
             Material sky = RenderSettings.skybox;
             Build();
             Assert.Same(MaterialManager.Asset.NightSkybox, RenderSettings.skybox);
             RenderSettings.skybox = sky;
+            // A creature that is no zombie looks out of zombie eyes.
+            Tuna tuna = Spawn<Tuna>(new Vector3(-2f, -3f, 2f));
+            Engine.Run(1);
+            Assert.Same(MaterialManager.Asset.ZombieEyeMaterial, tuna.GetComponentInChildren<Eye>().DefaultMaterial);
 
             // A jellyfish's body is drawn after the image effects, into each new buffer.
             Jellyfish jelly = Spawn<Jellyfish>(new Vector3(2f, -3f, 2f));
@@ -169,6 +173,39 @@ namespace Game.Tests
             Engine.Run(300);
             Assert.NotSame(first, InGameCamera.CommandBufferAfterImageEffects);
             Assert.Contains(InGameCamera.CommandBufferAfterImageEffects.Commands, c => c.Name == "DrawRenderer" && ReferenceEquals(c.Args[0], body));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void TheCameraStartsSetForItsSideAndKeepsRedrawingAfterBeingSwitchedOffAndOn()
+        {
+            // An effect drawn after the image effects that starts before the camera exists.
+            Renderer body = new GameObject("Glow").AddComponent<MeshRenderer>();
+            body.gameObject.AddComponent<RenderAfterImageEffects>();
+            Engine.Run(1);
+            Build();
+            InGameCamera camera = InGameCamera.Instance;
+            // Started at the surface's level, it is set for under water.
+            Assert.False(camera.IsAbove || camera.GetComponent<GlobalFog>().enabled);
+            Assert.Equal(250f, camera.camera.farClipPlane);
+
+            // Switched off and on, it still renews its buffer every five seconds.
+            InGameCamera.Enabled = false;
+            Engine.Run(1);
+            InGameCamera.Enabled = true;
+            CommandBuffer before = InGameCamera.CommandBufferAfterImageEffects;
+            Engine.Run(310);
+            Assert.NotSame(before, InGameCamera.CommandBufferAfterImageEffects);
+
+            // Once drawn after its wait, the effect is drawn again on each entry into the water.
+            Engine.Run(600);
+            Func<int> draws = () => InGameCamera.CommandBufferAfterImageEffects.Commands.Count(c => c.Name == "DrawRenderer" && ReferenceEquals(c.Args[0], body));
+            camera.transform.position = new Vector3(100f, 5f, 100f);
+            Engine.Run(2);
+            int drawn = draws();
+            camera.transform.position = new Vector3(100f, -25f, 100f);
+            Engine.Run(2);
+            Assert.Equal(drawn + 1, draws());
             Assert.Empty(Engine.Errors);
         }
 

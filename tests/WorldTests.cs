@@ -218,6 +218,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnAMapWithNoSpawnsTheNpcGeneratorDropsEverySpeciesAndTheFramesGoOn()
+        {
+            Map map = Build(Gameplay.Mode.Deathmatch, Gameplay.Difficult.Normal, true, false, scene => scene.NpcSpawns.Clear());
+            // Run aside, so a generator that never yields fails the test instead of hanging it.
+            Assert.True(System.Threading.Tasks.Task.Run(() => Engine.Run(300)).Wait(TimeSpan.FromSeconds(30)));
+            Assert.Empty(map.GetComponent<NpcGenerator>().Fishes);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void FoodCoversTheFloorAndADeadBodyBreaksIntoMeat()
         {
             Map map = Map();
@@ -359,6 +369,11 @@ namespace Game.Tests
             Assert.Single(Object.FindObjectsOfType<Fruit>());
             Engine.Run(20);
             Assert.Equal(2, Object.FindObjectsOfType<Fruit>().Length);
+
+            // A passive spawn's food that is gone frees its place: another grows after the delay.
+            Object.Destroy(light[0].gameObject);
+            Engine.Run(70);
+            Assert.Equal(2, Object.FindObjectsOfType<LightFood>().Length);
             Assert.Empty(Engine.Errors);
         }
 
@@ -373,6 +388,11 @@ namespace Game.Tests
             }), new Vector3(50, -20, 50));
             PassiveFloater floater = Place(FoodPrefab<PassiveFloater>(go => Setup.Fill(go.GetComponent<PassiveFloater>())), new Vector3(100, -20, 100));
             Engine.Step();
+            // A collider with no body (a rock) in it takes nothing.
+            GameObject rock = new GameObject("Rock");
+            rock.AddComponent<BoxCollider>().transform.position = plancton.transform.position;
+            Engine.Step();
+            Object.Destroy(rock);
 
             // Swimming through plancton takes some of it as experience.
             Blue grazer = Spawn<Blue>(50, -20, 50);

@@ -29,6 +29,11 @@ namespace Assets.Code.GameLogic
 
         private bool _isAbove;
 
+        /// <summary>
+        /// Set by the first IsAbove, which applies the side the camera starts on.
+        /// </summary>
+        private bool _sideApplied;
+
         public static CommandBuffer CommandBufferAfterImageEffects;
 
         [SerializeField]
@@ -77,10 +82,12 @@ namespace Assets.Code.GameLogic
 
             set
             {
-                // Events fire only on a real change, so setting the same value every frame is
-                // cheap and never retriggers the switch.
-                if (this._isAbove != value)
+                // Events fire on a real change and on the first setting, which applies the side
+                // the camera starts on; setting the same value every frame is cheap and never
+                // retriggers the switch.
+                if (this._isAbove != value || !this._sideApplied)
                 {
+                    this._sideApplied = true;
                     this._isAbove = value;
                     // Going below the surface raises OnEnterWater, coming above raises
                     // OnExitWater.
@@ -115,8 +122,6 @@ namespace Assets.Code.GameLogic
             InGameCamera.CommandBufferAfterImageEffects.Blit(BuiltinRenderTextureType.ResolvedDepth, depthRT);
             InGameCamera.CommandBufferAfterImageEffects.SetGlobalTexture("_DepthBuffer", depthRT);
             this.camera.AddCommandBuffer(CameraEvent.AfterEverything, InGameCamera.CommandBufferAfterImageEffects);
-            // Rebuild the depth buffer every 5 seconds.
-            this.StartCoroutine(this.RefreshAfterImageEffects(5));
 
             // Both ambience loops are parented to the camera so they travel with it; Update keeps
             // them at the water level.
@@ -132,7 +137,7 @@ namespace Assets.Code.GameLogic
 
             // The camera starts with _isAbove false, which counts as underwater, so only the
             // under-surface sound is left playing and the above-water particles are not stopped
-            // here.
+            // here; the first Update raises the event of the side the camera is on.
             this.OverSurface.Stop();
 
             foreach (ParticleSystem effect in this.UnderWaterEffects)
@@ -293,6 +298,9 @@ namespace Assets.Code.GameLogic
         private void OnEnable()
         {
             RefreshSettings();
+            // Rebuild the depth buffer every 5 seconds; started here because a deactivated camera's
+            // coroutine stops, and its first wait outlasts Start, which makes the buffer.
+            this.StartCoroutine(this.RefreshAfterImageEffects(5));
             // Subscribed in OnEnable and removed in OnDisable so a disabled camera gets no
             // settings callbacks.
             Graphics.OnChange += RefreshSettings;

@@ -43,6 +43,9 @@ namespace Assets.Code.Maps {
             while (true) {
                 while (!SpawnNPCs)
                     yield return new WaitForSeconds(2);
+                // With every prefab dropped there is nothing left to spawn on this map.
+                if (Fishes.Count == 0)
+                    yield break;
 
                 foreach (var entity in Fishes) {
                     yield return new WaitForEndOfFrame();

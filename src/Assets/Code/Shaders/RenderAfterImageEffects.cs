@@ -16,7 +16,8 @@ namespace Assets.Code.Shaders {
 			Alls.Add( key, this );
 			
 			if ( Monosingleton<InGameCamera>.Instance == null ) {
-				// With no camera yet, the draw is retried after 15 seconds.
+				// With no camera yet, the draw and the subscription to water entries are retried
+				// after 15 seconds.
 				StartCoroutine( Later(15) );
 			} else {
 				DoIt();
@@ -53,6 +54,8 @@ namespace Assets.Code.Shaders {
 
 		IEnumerator Later ( float time ) {
 			yield return new WaitForSeconds( time );
+			// OnEnable ran before the camera existed, so the water entries are subscribed to now.
+			OnEnable();
 			DoIt();
 		}
 	}

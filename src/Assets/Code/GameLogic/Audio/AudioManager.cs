@@ -103,7 +103,8 @@ namespace Assets.Code.GameLogic.Audio
             }
             catch (KeyNotFoundException ex)
             {
-                // A missing name is logged instead of thrown.
+                // A missing name is logged instead of thrown, and the effect plays no clip.
+                effect.clip = null;
                 Debug.LogError("Not found audio: " + name);
                 Debug.LogException(ex);
             }

@@ -20,7 +20,7 @@ namespace Assets.Code.GameLogic.Maps {
         public float Intensity = 1;
         private void Start() {
             OnEnable();
-            // Start turns the object on at quality 3 but quality changes need 4. Deactivating here
+            // The probes are on from quality 3, at start and on quality changes. Deactivating here
             // also stops the render coroutine started by the OnEnable call above it.
             gameObject.SetActive(Graphics.Quality >= 3);
             Graphics.OnQualityChange += QualityCHange;
@@ -31,7 +31,7 @@ namespace Assets.Code.GameLogic.Maps {
         }
 
         private void QualityCHange(int obj) {
-            gameObject.SetActive(obj >= 4);
+            gameObject.SetActive(obj >= 3);
         }
 
         private void OnEnable() {

@@ -26,10 +26,12 @@ namespace Assets.Code.GameLogic.Things
             get { return _ownerType; }
             set
             {
-                // Setting a new type adds it without removing it from the previous type's list;
+                // Setting a type moves the nest from the previous type's list to the new one's;
                 // null removes it from the current one.
                 if (value != null)
                 {
+                    if (_ownerType != null)
+                        AllNests[_ownerType].Remove(this);
                     if (!AllNests.ContainsKey(value))
                         AllNests.Add(value, new List<Nest>());
                     AllNests[value].Add(this);

@@ -40,6 +40,8 @@ namespace Assets.Code.GameLogic.Things
 
         protected virtual void Update()
         {
+            // Food that was eaten or destroyed frees its place.
+            _spawned.RemoveAll(food => food == null);
             // While full, the countdown is held at the full delay, so the next spawn comes a whole
             // delay after space frees up.
             if (_spawned.Count >= MaxCount)

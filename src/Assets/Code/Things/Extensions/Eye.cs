@@ -86,7 +86,7 @@ namespace Assets.Code.Things.Extensions
 
 			if (Application.isPlaying)
 			{
-			    // The enable threshold is above 1 at start but above 3 on later quality changes.
+			    // Eyes are drawn above quality 1, at start and on later quality changes.
 			    enabled = Settings.Graphics.Quality > 1;
 			    Settings.Graphics.OnQualityChange += ReQualtiy;
 
@@ -107,13 +107,15 @@ namespace Assets.Code.Things.Extensions
 					DefaultMaterial = AutoSerializedAsset<MaterialManager>.Instance.ZombieEyeMaterial;
 				}
 
-				// A Halloween material set above is replaced here by the renderer's own material.
+				// A material set before here (the Halloween one above, a baby's skin) is kept;
+				// otherwise the renderer's own material is used.
 				Renderer r = GetComponentInChildren<Renderer> ();
 				if (r == null)
 				{
 					Debug.LogError ("Null renderer: " + Main.name);
+					return;
 				}
-				DefaultMaterial = r.sharedMaterial;
+				DefaultMaterial = _defaultMaterial != null ? _defaultMaterial : r.sharedMaterial;
 
 				if (_renderers == null)
 				{
@@ -132,7 +134,7 @@ namespace Assets.Code.Things.Extensions
 
 	    private void ReQualtiy(int obj)
 	    {
-	        enabled = obj > 3;
+	        enabled = obj > 1;
 	    }
 
 	    public enum EyeType

@@ -25,6 +25,9 @@ namespace Assets.Code.Things.Foods
 
         private void OnTriggerEnter(Collider other)
         {
+            // A collider without a rigidbody is no creature.
+            if (other.attachedRigidbody == null)
+                return;
             LivingEntity otherEntity = other.attachedRigidbody.GetComponent<LivingEntity>();
             if (otherEntity != null)
             {

@@ -114,6 +114,8 @@ namespace Assets.Code.GameLogic.Things.Extensions
 
         void OnDrawGizmos()
         {
+            if (e == null)
+                return;
 
             if (TrackMovement)
             {
@@ -147,6 +149,11 @@ namespace Assets.Code.GameLogic.Things.Extensions
                 Gizmos.color = Color.yellow;
                 Gizmos.DrawLine(_children[i].position, GetSinPos(total_distance));
             }
+        }
+
+        void OnDestroy()
+        {
+            allTails.Remove(this);
         }
 
         void OnEnable()

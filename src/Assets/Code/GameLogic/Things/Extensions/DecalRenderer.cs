@@ -161,6 +161,9 @@ namespace Assets.Code.GameLogic.Things.Extensions
             SkinnedDecalProjector projector = m_DecalProjectors[0];
             m_DecalProjectors.RemoveAt(0);
             m_DecalsMesh.RemoveProjector(projector);
+            // The meshes are stale now even if a new wound brings the count back, so the next
+            // UpdateDecals rebuilds them.
+            last_decals = -1;
         }
     }
 }
