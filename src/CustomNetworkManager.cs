@@ -141,7 +141,7 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 				    packet.Names[i] = kvp.Value.Name;
 				    packet.Fish[i] = kvp.Value.LivingEntity != null ? kvp.Value.LivingEntity.name : "-";
 				    byte error;
-				    int time = NetworkTransport.GetCurrentRtt(Mathf.Clamp(LocalClientToServerConnection.hostId,0,9999),kvp.Key.connectionId, out error);
+				    int time = NetworkTransport.GetCurrentRtt(Mathf.Clamp(kvp.Key.hostId,0,9999),kvp.Key.connectionId, out error);
 				    packet.Pings[i] = time;
 				    packet.Levels[i] = kvp.Value.LivingEntity != null ? kvp.Value.LivingEntity.Level : 0;
 				    i++;
@@ -165,7 +165,7 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 
 
 		Debug.Log("starting new server: max players" + size);
-		StartHostAll(name + "#" + map + "#" + mode + "#" + password+"#", size, true,password,0,0,0);
+		StartHostAll(name + "#" + map + "#" + mode + "#", size, true,password,0,0,0);
 		
 
 		NetworkServer.RegisterHandler(PlayerLogin.OPCODE, (NetworkMessage msg) =>

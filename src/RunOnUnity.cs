@@ -14,20 +14,20 @@ public class RunOnUnity : Monosingleton<RunOnUnity> {
 	
 	// Update is called once per frame
 	void Update () {
-        // Frame actions run in whichever of Update or LateUpdate comes first, and the queue is
-        // then replaced, so each action runs once. Items added during the loop are picked up
-        // because Count is reread.
+        // Frame actions run in whichever of Update or LateUpdate comes first. The queue is taken
+        // and emptied under its lock before they run, so each action runs once, and one added
+        // meanwhile, from any thread, runs in the next pass.
         if (OnNextFrame.Count > 0)
         {
-            for (int i = 0; i < OnNextFrame.Count; i++)
-            {
-                OnNextFrame[i]();
-            }
-            // The swap happens after running, so an action added from another thread between the
-            // loop end and this lock is lost.
+            Action[] actions;
             lock (OnNextFrame)
             {
-                OnNextFrame = new List<Action>();
+                actions = OnNextFrame.ToArray();
+                OnNextFrame.Clear();
+            }
+            for (int i = 0; i < actions.Length; i++)
+            {
+                actions[i]();
             }
         }
     }
@@ -35,14 +35,16 @@ public class RunOnUnity : Monosingleton<RunOnUnity> {
     {
         if (OnNextFrame.Count > 0)
         {
-            for (int i = 0; i < OnNextFrame.Count; i++)
-            {
-                if (OnNextFrame[i] != null)
-                { OnNextFrame[i](); }
-            }
+            Action[] actions;
             lock (OnNextFrame)
             {
-                OnNextFrame = new List<Action>();
+                actions = OnNextFrame.ToArray();
+                OnNextFrame.Clear();
+            }
+            for (int i = 0; i < actions.Length; i++)
+            {
+                if (actions[i] != null)
+                { actions[i](); }
             }
         }
     }
@@ -50,13 +52,15 @@ public class RunOnUnity : Monosingleton<RunOnUnity> {
     {
         if (OnNextFixedUpdate.Count > 0)
         {
-            for (int i = 0; i < OnNextFixedUpdate.Count; i++)
-            {
-                OnNextFixedUpdate[i]();
-            }
+            Action[] actions;
             lock (OnNextFixedUpdate)
             {
-                OnNextFixedUpdate = new List<Action>();
+                actions = OnNextFixedUpdate.ToArray();
+                OnNextFixedUpdate.Clear();
+            }
+            for (int i = 0; i < actions.Length; i++)
+            {
+                actions[i]();
             }
         }
     }

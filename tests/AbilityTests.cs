@@ -12,6 +12,7 @@ using Assets.Code.GameLogic.Things.Group;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Maps;
+using Assets.Code.Things;
 using Assets.Code.UI.Settings;
 using Cubiquity;
 using Example;
@@ -123,6 +124,39 @@ namespace Game.Tests
             Assert.True(MyPassive.Instance.gameObject.activeSelf);
             Assert.False(MyActive.Instance.gameObject.activeSelf);
             Assert.Equal(crab.PassiveValue * FullWidth<MyPassive>(), MyPassive.Instance.slided.dimensions.x, 3);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AHoldFishsWiggleOfAWholeSecondHurtsWhatItHolds()
+        {
+            Fish shark = (Fish)Spawn(With(typeof(Shark), typeof(Hold)), true);
+            LivingEntity prey = Prey(shark);
+            Engine.Run(2);
+            Hold(Controls.Setting.Action1, 30);
+            Assert.True(Engine.RunUntil(() => shark.BittenInto == prey, 60));
+            shark.Wiggle(1f - shark.BonusWiggle);
+            float health = prey.Health;
+            Engine.Run(30);
+            Assert.True(prey.Health < health);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void CamouflageFillsOnlyBetweenASurfaceAboveOrBelowAndOneAside()
+        {
+            // Not swimming, with rock only on its left, a camouflaged crab stays seen;
+            // with rock below too, its meter fills.
+            LivingEntity crab = Spawn(With(typeof(PirateCrab), typeof(Camouflage)), true, Middle + Vector3.right * 20);
+            Engine.Step();
+            crab.rigidbody.isKinematic = true;
+            GameObject rock = new GameObject("Rock") { layer = 8 };
+            rock.AddComponent<BoxCollider>().center = crab.Position - crab.transform.right * 0.8f;
+            Engine.Run(30);
+            Assert.Equal(0f, crab.PassiveValue);
+            rock.AddComponent<BoxCollider>().center = crab.Position - crab.transform.up * 0.8f;
+            Engine.Run(30);
+            Assert.True(crab.PassiveValue > 0.3f);
             Assert.Empty(Engine.Errors);
         }
 

@@ -55,6 +55,7 @@ namespace Game.Tests
                 Assert.True(Until(() => (row = Object.FindObjectsOfType<ServerSelectItem>().FirstOrDefault(r => r.NAME.text == name)) != null));
                 Assert.Equal("River map 1/16", row.MAP.text + " " + row.PLAYERS.text);
                 Assert.True(row.PasswordSprite.gameObject.activeSelf);
+                Assert.DoesNotContain("kelp", row.MatchInfo.name);
                 Engine.Step();
                 Assert.True(row.GetComponent<tk2dUIItem>().SimulateClick());
 

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Assets.Code;
 using Assets.Code.GameLogic;
@@ -465,6 +466,27 @@ namespace Game.Tests
             {
                 GameConfig.Instance.HatchDelay = delay;
             }
+        }
+
+        [Fact]
+        public void AfterASurvivalGameFishSwimAtTheOtherModesSpeed()
+        {
+            // A second of swimming forward, in Survival and then in a game of another mode.
+            Func<LivingEntity, float> swim = player =>
+            {
+                Input.SetKey(KeyCode.W, true);
+                Engine.Run(60);
+                Input.SetKey(KeyCode.W, false);
+                return player.GetComponent<Rigidbody>().velocity.magnitude;
+            };
+            PlayerPrefs.SetInt("GameMode", (int)Gameplay.Mode.Survival);
+            float survival = swim(Play.OnMap("Salmon", grown: true));
+            Restart();
+            Gameplay.Instance.GameMode = Gameplay.Mode.Deathmatch;
+            float deathmatch = swim(Play.OnMap("Salmon"));
+            // 0.0043 against Survival's 0.003.
+            Assert.InRange(deathmatch / survival, 1.3f, 1.6f);
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]

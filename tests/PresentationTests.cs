@@ -412,6 +412,21 @@ namespace Game.Tests
             Engine.Run(40);
             Assert.Equal((1, 1, 1), (frame, fixedStep, delayed));
 
+            // Queued from another thread while frames run, every action runs.
+            int queued = 1;
+            System.Threading.Thread queuer = new System.Threading.Thread(() =>
+            {
+                System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+                for (; clock.ElapsedMilliseconds < 300; queued++)
+                    RunOnUnity.RunFrame(() => frame++);
+            });
+            queuer.Start();
+            while (queuer.IsAlive)
+                Engine.Step();
+            queuer.Join();
+            Engine.Step();
+            Assert.Equal(queued, frame);
+
             GameObject ink = GFX.Instance.Spawn("Inkoust", new Vector3(1f, 2f, 3f), Quaternion.Euler(0f, 90f, 0f));
             Assert.True(ink.transform.position == new Vector3(1f, 2f, 3f));
             Assert.Equal(90f, ink.transform.eulerAngles.y, 3);

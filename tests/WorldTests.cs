@@ -276,6 +276,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABodyBreaksOnceInAFrameOfSeveralPhysicsStepsIntoMeatOfATwentiethTheMass()
+        {
+            Map();
+            // Three physics steps a frame, as a slow frame has.
+            Time.fixedDeltaTime = 1f / 180;
+            Blue blue = Spawn<Blue>(100, -20, 100);
+            Engine.Step();
+            Kill(blue);
+            Assert.True(Engine.RunUntil(() => blue == null, 10));
+            List<Meat> meat = Object.FindObjectsOfType<Meat>().Where(m => !(m is Shrimp)).ToList();
+            Assert.Equal(13, meat.Count);
+
+            // Food weighs its scale squared over 20.
+            Engine.Step();
+            Assert.All(meat, m => Assert.Equal(m.Scale * m.Scale / 20, m.rigidbody.mass, 5));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void DeadFoodSplitsIntoItsPiecesUnlessItIsSuckedInWhole()
         {
             Map();
@@ -665,6 +684,25 @@ namespace Game.Tests
             small.TakeDamage(small.MaxHealth * 2, small, LivingEntity.DamageType.Normal);
             Assert.True(Engine.RunUntil(() => school == null, 30));
             Assert.True(large.Group == null);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AMergedSchoolTakesEveryMemberOfTheOther()
+        {
+            Map();
+            Blue a = Spawn<Blue>(50, -20, 50), b = Spawn<Blue>(51, -20, 50);
+            Blue c = Spawn<Blue>(50, -20, 52), d = Spawn<Blue>(51, -20, 52), e = Spawn<Blue>(52, -20, 52);
+            Engine.Step();
+            LivingEntityGroup.CreateGroup(a, b);
+            LivingEntityGroup.CreateGroup(c, d);
+            LivingEntityGroup other = c.Group;
+            other.AddLivingEntity(e);
+            LivingEntityGroup.MergeGroups(a.Group, other);
+            Assert.Equal(5, a.Group.LivingEntityes.Count);
+            Assert.All(new[] { c, d, e }, member => Assert.Same(a.Group, member.Group));
+            Engine.Step();
+            Assert.True(other == null);
             Assert.Empty(Engine.Errors);
         }
 

@@ -129,6 +129,7 @@ namespace Assets.Code
         private Coroutine ScaleCoroutine;
 
         private ResourceReference _refe;
+        private bool _brokenIntoMeat;
 
         protected virtual void Awake()
         {
@@ -148,7 +149,7 @@ namespace Assets.Code
             Health = MaxHealth;
             if (rigidbody != null)
             {
-                rigidbody.mass = Scale*Scale;
+                rigidbody.mass = (Scale*Scale) / (this is Food ? 20 : 1);
             }
             gameObject.layer = 10;
         }
@@ -233,6 +234,11 @@ namespace Assets.Code
 
         public virtual void BreakIntoMeat()
         {
+            // Once only: the thing is destroyed at the end of the frame, and more fixed steps or
+            // commands may come before that.
+            if (_brokenIntoMeat)
+                return;
+            _brokenIntoMeat = true;
             if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Halloween)
             {
                 Remove();

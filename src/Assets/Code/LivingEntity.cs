@@ -2041,6 +2041,7 @@ namespace Assets.Code
 				FishAmountList.Add(name, 1);
 			}
 			FishAmountList[name]--;
+			StopHunting(_hunt);
 			if (Nest != null)
 			{
 				Nest.Owners.Remove(this);
@@ -2324,7 +2325,7 @@ namespace Assets.Code
 			if (Chance(20f))
 			{
 				Vector3 eulerAngles = TargetRotation.eulerAngles;
-				Quaternion.Euler(new Vector3(eulerAngles.x, eulerAngles.y + (float)UnityEngine.Random.Range(-20, 20), eulerAngles.z));
+				TargetRotation = Quaternion.Euler(new Vector3(eulerAngles.x, eulerAngles.y + (float)UnityEngine.Random.Range(-20, 20), eulerAngles.z));
 			}
 			if (_isSwimming && _mediumDetail && Chance(5f))
 			{

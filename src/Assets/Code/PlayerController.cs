@@ -979,7 +979,7 @@ namespace Assets.Code
             {
                 BonusROOT.Instance.Show(
                     color,
-                    "-" + ((int) (damage * 100)),
+                    dam,
                     attacker, false, 1);
             }
 
@@ -1037,6 +1037,19 @@ namespace Assets.Code
             // Destroying the controller, for example after death, starts the five-second respawn
             // countdown and returns to menu music.
             MyFishState.RespawnTimer = 5f;
+            // The creature may live on, so it no longer calls this controller; a vibration fade
+            // cut short here is stopped.
+            if (CurrentLivingEntity != null)
+            {
+                CurrentLivingEntity.OnGrow -= Grow;
+                CurrentLivingEntity.OnDealDamage -= DealDamage;
+                CurrentLivingEntity.OnTakeDamage -= TakeDamage;
+                CurrentLivingEntity.OnExperience -= Experience;
+                CurrentLivingEntity.OnLevel -= LevelUp;
+                CurrentLivingEntity.OnStun -= Stun;
+            }
+            if (VibrationCoroutine != null)
+                XInputDotNetPure.GamePad.SetVibration(XInputDotNetPure.PlayerIndex.One, 0, 0);
             if (Camera != null)
             {
                 // The camera is detached so it is not destroyed along with the creature.

@@ -77,10 +77,8 @@ namespace Assets.Code.Things
 
         protected override void Start()
         {
-            // This static is written by every fish's Start, so after one Survival start, later
-            // fish in other modes keep 0.003 too.
-            if(JsonMonoSingleton<Assets.Code.GameLogic.UI.Settings.Gameplay, Assets.Code.GameLogic.UI.Settings.Gameplay.B, Assets.Code.GameLogic.UI.Settings.Gameplay.S, Assets.Code.GameLogic.UI.Settings.Gameplay.I, Assets.Code.GameLogic.UI.Settings.Gameplay.F>.Instance.GameMode == Assets.Code.GameLogic.UI.Settings.Gameplay.Mode.Survival)
-                GlobalFishSpeed = 0.003f;
+            // This static is written by every fish's Start: 0.003 in Survival, else 0.0043.
+            GlobalFishSpeed = JsonMonoSingleton<Assets.Code.GameLogic.UI.Settings.Gameplay, Assets.Code.GameLogic.UI.Settings.Gameplay.B, Assets.Code.GameLogic.UI.Settings.Gameplay.S, Assets.Code.GameLogic.UI.Settings.Gameplay.I, Assets.Code.GameLogic.UI.Settings.Gameplay.F>.Instance.GameMode == Assets.Code.GameLogic.UI.Settings.Gameplay.Mode.Survival ? 0.003f : 0.0043f;
 
             // Drag is set before base.Start, and SetSail calls this again to swap to the Sail
             // values.
@@ -307,7 +305,8 @@ namespace Assets.Code.Things
                         var list = Branch.ObjectsVisible;
 
 
-                        for (int i = 0; i < list.Count; i++)
+                        // The search ends at the first school joined or made.
+                        for (int i = 0; i < list.Count && Group == null; i++)
                         {
                             Fish item = list[i] as Fish;
                             // Compares exact runtime types, so subclasses never school together.
@@ -315,7 +314,7 @@ namespace Assets.Code.Things
                             {
                                 if (item.Group == null)
                                     LivingEntityGroup.CreateGroup(this, item);
-                                else
+                                else if (item.Group.LivingEntityes.Count < LivingEntityGroup.MAX)
                                     item.Group.AddLivingEntity(this);                              
                             }
                         }
@@ -349,10 +348,8 @@ namespace Assets.Code.Things
                 else
                     rigidbody.MoveRotation(Quaternion.Lerp(rigidbody.rotation, TargetRotation, Time.deltaTime / Mathf.Clamp(_scale, 1, 3)));
             }
-
-            // Both Sail branches and this one call MoveRotation; in one physics step the last call
-            // is the one applied.
-            if (IsContolledExternaly || state == State.Killing || state == State.Resting)
+            // Without a Sail that rotates on move, the fish turns here.
+            else if (IsContolledExternaly || state == State.Killing || state == State.Resting)
                 rigidbody.MoveRotation(Quaternion.RotateTowards(rigidbody.rotation, TargetRotation, RotationSpeed * Time.deltaTime / Mathf.Clamp(_scale, 1, 3)));
             else
                 rigidbody.MoveRotation(Quaternion.Lerp(rigidbody.rotation, TargetRotation, Time.deltaTime / Mathf.Clamp(_scale, 1, 3)));
@@ -418,9 +415,8 @@ namespace Assets.Code.Things
                 remainingTime -= Time.fixedDeltaTime;
                 currentInterval -= Time.fixedDeltaTime;
 
-                // This checks the constant time, not remainingTime, so the sine test gives the
-                // same result on every step.
-                if (Mathf.Abs(Mathf.Sin(time * 6.28f)) > largeInterval && currentInterval < 0f)
+                // The sine of the remaining time holds the flip back only near each half second.
+                if (Mathf.Abs(Mathf.Sin(remainingTime * 6.28f)) > largeInterval && currentInterval < 0f)
                 {
                     _way *= -1;
 

@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.Networking.Match.MatchInfoSnapshot (Unity networking, UNET matchmaking):
 // one listed match, as NetworkMatch.ListMatches reads it from its host's advertisement.
+using UnityEngine.Networking.Types;
+
 namespace UnityEngine.Networking.Match
 {
     public class MatchInfoSnapshot
@@ -7,13 +9,18 @@ namespace UnityEngine.Networking.Match
         public string name { get; protected set; }
         public int maxSize { get; protected set; }
         public int currentSize { get; protected set; }
+        public NetworkID networkId { get; protected set; }
+        /// <summary>Whether the host gave the match a password.</summary>
+        public bool isPrivate { get; protected set; }
 
         /// <summary>Where the host's server listens (its direct address and port).</summary>
         internal string Address;
         internal int Port;
 
-        internal MatchInfoSnapshot(string name, int maxSize, int currentSize, string address, int port)
+        internal MatchInfoSnapshot(NetworkID networkId, string name, int maxSize, int currentSize, bool isPrivate, string address, int port)
         {
+            this.networkId = networkId;
+            this.isPrivate = isPrivate;
             this.name = name;
             this.maxSize = maxSize;
             this.currentSize = currentSize;

@@ -2,12 +2,17 @@
 // matchmaking service is a folder in this machine's temp folder. A hosted match (advertised by the
 // NAT plug-in's StartHostAll) is a file there, which the hosting NetworkMatch keeps current (its
 // player count) and removes when its server stops; ListMatches reads the files whose host runs.
+// A match's password is kept there as its hash, which JoinMatch checks; the list shows only
+// whether a match has one.
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json;
+using UnityEngine.Networking.Types;
 
 namespace UnityEngine.Networking.Match
 {
@@ -18,10 +23,12 @@ namespace UnityEngine.Networking.Match
         /// <summary>One advertisement file.</summary>
         private class Advert
         {
+            public ulong Id;
             public string Name;
             public int MaxSize;
             public int CurrentSize;
             public bool IsPrivate;
+            public string PasswordHash;
             public string Address;
             public int Port;
             public int Process;
@@ -51,9 +58,33 @@ namespace UnityEngine.Networking.Match
                 if (!Running(ad.Process))
                     File.Delete(file);
                 else if (ad.Name.Contains(filter) && !(noPrivate && ad.IsPrivate))
-                    matches.Add(new MatchInfoSnapshot(ad.Name, ad.MaxSize, ad.CurrentSize, ad.Address, ad.Port));
+                    matches.Add(new MatchInfoSnapshot((NetworkID)ad.Id, ad.Name, ad.MaxSize, ad.CurrentSize, ad.IsPrivate, ad.Address, ad.Port));
             }
             callback(true, "", matches.Skip(page * size).Take(size).ToList());
+        }
+
+        /// <summary>Joins a listed match a frame later, as the service's answer comes: refused when
+        /// the match has ended or its password is not the one given.</summary>
+        public Coroutine JoinMatch(NetworkID netId, string matchPassword, string publicClientAddress, string privateClientAddress, int eloScoreForClient, int requestDomain, DataResponseDelegate<MatchInfo> callback)
+        {
+            return StartCoroutine(Joining(netId, matchPassword ?? "", callback));
+        }
+
+        private static IEnumerator Joining(NetworkID netId, string password, DataResponseDelegate<MatchInfo> callback)
+        {
+            yield return null;
+            Advert ad = Directory.Exists(Folder) ? Directory.GetFiles(Folder, "*.json").Select(Read).FirstOrDefault(a => a != null && a.Id == (ulong)netId && Running(a.Process)) : null;
+            if (ad == null)
+                callback(false, "The match does not exist.", null);
+            else if (ad.IsPrivate && ad.PasswordHash != Hash(password))
+                callback(false, "Wrong password.", null);
+            else
+                callback(true, "", new MatchInfo(netId, ad.Address, ad.Port));
+        }
+
+        private static string Hash(string password)
+        {
+            return System.Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(password)));
         }
 
         /// <summary>The service's side of the plug-in's StartHostAll (not Unity API): advertises
@@ -62,7 +93,7 @@ namespace UnityEngine.Networking.Match
         {
             Directory.CreateDirectory(Folder);
             _file = Path.Combine(Folder, Process.GetCurrentProcess().Id + "-" + ++_advertised + ".json");
-            _advert = new Advert { Name = matchName, MaxSize = (int)matchSize, CurrentSize = -1, IsPrivate = !string.IsNullOrEmpty(matchPassword), Address = address, Port = port, Process = Process.GetCurrentProcess().Id };
+            _advert = new Advert { Id = (ulong)Process.GetCurrentProcess().Id << 20 | (uint)_advertised, Name = matchName, MaxSize = (int)matchSize, CurrentSize = -1, IsPrivate = !string.IsNullOrEmpty(matchPassword), PasswordHash = Hash(matchPassword ?? ""), Address = address, Port = port, Process = Process.GetCurrentProcess().Id };
             Update();
         }
 

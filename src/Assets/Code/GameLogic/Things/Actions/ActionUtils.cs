@@ -271,16 +271,22 @@ namespace Assets.Code.GameLogic.Things.Actions
                     Map.Instance.StopCoroutine(bitter.bittenCoroutine);
                 }
 
-                var _audio = Audiomanager.Instance.PlaySoundEffect(biteSound, bittenThing.Position, 0.5f);
-                _audio.maxDistance =2f + bitter.Scale * 15f;
-                _audio.Pitch = Mathf.Clamp((0.5f + bitter.AttackSpeed * 0.5f) / (bittenThing.Scale / bitter.Scale), 0.8f, 2f);
-                _audio.transform.parent = bittenThing.transform;
+                // A target destroyed or eaten while held has no sound to make nor collision to
+                // turn back on.
+                if (bittenThing != null)
+                {
+                    var _audio = Audiomanager.Instance.PlaySoundEffect(biteSound, bittenThing.Position, 0.5f);
+                    _audio.maxDistance =2f + bitter.Scale * 15f;
+                    _audio.Pitch = Mathf.Clamp((0.5f + bitter.AttackSpeed * 0.5f) / (bittenThing.Scale / bitter.Scale), 0.8f, 2f);
+                    _audio.transform.parent = bittenThing.transform;
+                }
 
                 // Freezes the target rotation at the current pose so the biter does not snap back
                 // after release.
                 bitter.TargetRotation = bitter.transform.rotation;
 
-                Physics.IgnoreCollision(bitter.GetComponent<Collider>(), bittenThing.GetComponent<Collider>(), false);
+                if (bittenThing != null)
+                    Physics.IgnoreCollision(bitter.GetComponent<Collider>(), bittenThing.GetComponent<Collider>(), false);
 
             };
 
@@ -386,7 +392,7 @@ namespace Assets.Code.GameLogic.Things.Actions
         private static bool IsNiceHit(ActiveThing bittenThing, RaycastHit hit)
         {
             // GetComponentInParent also checks the object itself, so this first step returns the
-            // hit body.
+            // hit body; each next step searches from the body's parent.
             var rig = hit.collider.attachedRigidbody.GetComponentInParent<Rigidbody>();
 
 
@@ -397,9 +403,7 @@ namespace Assets.Code.GameLogic.Things.Actions
                     if (rig == bittenThing.rigidbody)
                         return true;
 
-                    // This returns the same body each time because the search starts on its own
-                    // object, so in effect only the first level is checked.
-                    rig = rig.GetComponentInParent<Rigidbody>();
+                    rig = rig.transform.parent != null ? rig.transform.parent.GetComponentInParent<Rigidbody>() : null;
                 }
                 else
                     break;

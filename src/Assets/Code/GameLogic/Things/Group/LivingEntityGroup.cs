@@ -41,9 +41,10 @@ namespace Assets.Code.GameLogic.Things.Group
 
         public static void MergeGroups(LivingEntityGroup f1, LivingEntityGroup f2)
         {
-            for (int i = 0; i < f2._LivingEntityes.Count; i++)
-                if (f2._LivingEntityes[i] != null)
-                    f1.AddLivingEntity(f2._LivingEntityes[i]);
+            // Each add takes the member out of f2's list, so the members are read from a copy.
+            foreach (LivingEntity f in f2._LivingEntityes.ToArray())
+                if (f != null)
+                    f1.AddLivingEntity(f);
 
             Destroy(f2.gameObject);
         }
@@ -120,17 +121,22 @@ namespace Assets.Code.GameLogic.Things.Group
                 LivingEntity LivingEntity = _LivingEntityes[i];
                 if (LivingEntity != null)
                 {
+                    // Members further than 50 from the leader are dropped unless DontLeaveBehind
+                    // is set; the next member then moves to this index, and the averages leave
+                    // the dropped one out.
+                    if ((_leader != null) && (!DontLeaveBehind) &&
+                        Vector3.Distance(LivingEntity.Position, _leader.Position) > 50)
+                    {
+                        RemoveLivingEntity(LivingEntity);
+                        i--;
+                        continue;
+                    }
+
                     if (!PermanentLeader)
                     {
                         Direction += LivingEntity.Forward;
                         Center += LivingEntity.Position;
                     }
-
-                    // Members further than 50 from the leader are dropped unless DontLeaveBehind
-                    // is set.
-                    if ((_leader != null) && (!DontLeaveBehind) &&
-                        Vector3.Distance(LivingEntity.Position, _leader.Position) > 50)
-                        RemoveLivingEntity(LivingEntity);
 
                     if (LivingEntity.Dead)
                         hasDeads = true;

@@ -47,7 +47,8 @@ namespace Assets.Code.GameLogic.UI.Dialogues.ServerSelect
         }
 
         /// <summary>
-        /// A row per match, read from the name that CustomHost advertises: name#map#mode#password#.
+        /// A row per match, read from the name that CustomHost advertises: name#map#mode#. The lock
+        /// shows a match with a password, which only the matchmaker holds.
         /// </summary>
         private void OnMatchList(bool success, string extendedInfo, List<MatchInfoSnapshot> matches)
         {
@@ -67,32 +68,34 @@ namespace Assets.Code.GameLogic.UI.Dialogues.ServerSelect
                 row.NAME.text = parts[0];
                 row.MAP.text = parts[1];
                 row.PLAYERS.text = match.currentSize + "/" + match.maxSize;
-                row.Password = parts[3];
-                row.PasswordSprite.gameObject.SetActive(row.Password != "");
+                row.PasswordSprite.gameObject.SetActive(match.isPrivate);
                 row.gameObject.SetActive(true);
             }
         }
 
         /// <summary>
         /// Joins the selected server and plays its map; where it has a password, that is asked
-        /// first and a wrong one is refused.
+        /// first and given to the matchmaker, which refuses a wrong one.
         /// </summary>
         private void Join()
         {
             ServerSelectItem row = this.Selected;
             if (row == null)
                 return;
-            if (string.IsNullOrEmpty(row.Password))
+            if (!row.MatchInfo.isPrivate)
             {
                 JoinMatch(row.MatchInfo);
                 return;
             }
             InputDialogue.Popup("Password", typed =>
             {
-                if (typed == row.Password)
-                    JoinMatch(row.MatchInfo);
-                else
-                    Dialogue.ShowOk("Wrong password.");
+                CustomNetworkManager.Instance.MatchMaker.JoinMatch(row.MatchInfo.networkId, typed, "", "", 0, 0, (success, extendedInfo, info) =>
+                {
+                    if (success)
+                        JoinMatch(row.MatchInfo);
+                    else
+                        Dialogue.ShowOk("Wrong password.");
+                });
             });
         }
 

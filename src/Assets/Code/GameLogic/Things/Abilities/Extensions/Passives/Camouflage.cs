@@ -47,7 +47,7 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
                     // Layer mask 256 is layer 8. The meter fills only while hugging surfaces out
                     // of the water.
                     if ((Physics.Raycast(e.Position, e.transform.up, 1f, 256) || Physics.Raycast(e.Position, -e.transform.up, 1f, 256))
-                        && (Physics.Raycast(e.Position, e.transform.right, 1f, 256)) || Physics.Raycast(e.Position, -e.transform.right, 1f, 256))
+                        && (Physics.Raycast(e.Position, e.transform.right, 1f, 256) || Physics.Raycast(e.Position, -e.transform.right, 1f, 256)))
 					{
 						e.PassiveValue += f;
 					}
