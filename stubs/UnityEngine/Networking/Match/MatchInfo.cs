@@ -6,7 +6,6 @@ namespace UnityEngine.Networking.Types
 {
     public enum NetworkID : ulong
     {
-        Invalid = ulong.MaxValue
     }
 }
 
@@ -15,14 +14,10 @@ namespace UnityEngine.Networking.Match
     public class MatchInfo
     {
         public NetworkID networkId { get; private set; }
-        public string address { get; private set; }
-        public int port { get; private set; }
 
-        internal MatchInfo(NetworkID networkId, string address, int port)
+        internal MatchInfo(NetworkID networkId)
         {
             this.networkId = networkId;
-            this.address = address;
-            this.port = port;
         }
     }
 }

@@ -79,7 +79,7 @@ namespace UnityEngine.Networking.Match
             else if (ad.IsPrivate && ad.PasswordHash != Hash(password))
                 callback(false, "Wrong password.", null);
             else
-                callback(true, "", new MatchInfo(netId, ad.Address, ad.Port));
+                callback(true, "", new MatchInfo(netId));
         }
 
         private static string Hash(string password)
