@@ -16,11 +16,10 @@ namespace Assets.Code.Things.SpecialFishes
         {
             if (TargetToEat == null && Random.Range(0f,100f) > 95f && Branch != null)
             {
-                foreach (ActiveThing visablethings in Branch.ObjectsVisible)
+                foreach (ActiveThing newTarget in Branch.ObjectsVisible)
                 {
                     if (Random.Range(0f, 100f) > 90f)
                         break;
-                    ActiveThing newTarget = visablethings;
                     if (newTarget != null && newTarget != this && newTarget is LivingEntity)
                     {
                         LivingEntity entity = newTarget as LivingEntity;
@@ -41,9 +40,7 @@ namespace Assets.Code.Things.SpecialFishes
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            bool flag2 = base.OnSerialize(writer, forceAll);
-            return flag || flag2;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

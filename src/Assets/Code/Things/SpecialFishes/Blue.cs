@@ -18,20 +18,20 @@ namespace Assets.Code.Things.SpecialFishes
         {
             if (Group.Leader == this || state == State.None)
                 return;
-            bool flag = false;
+            bool steerToGroup = false;
             float distance = Vector3.Distance(Position, Group.Center);
 
             if (distance > 1f)
             {
-                flag = true;
+                steerToGroup = true;
                 IsSwimming = true;
             }
 
-            if (!flag && Vector3.Distance(Position, Group.Center + Group.Direction) > Vector3.Distance(Position, Group.Center - Group.Direction))
-                flag = true;
+            if (!steerToGroup && Vector3.Distance(Position, Group.Center + Group.Direction) > Vector3.Distance(Position, Group.Center - Group.Direction))
+                steerToGroup = true;
 
             // It corrects on only 30% of calls, but then by up to 120 degrees at once.
-            if (flag && Chance(30f))
+            if (steerToGroup && Chance(30f))
             {
                 TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(Group.Center + Group.Direction - Position), 120f);
             }
@@ -43,9 +43,7 @@ namespace Assets.Code.Things.SpecialFishes
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            bool flag2 = base.OnSerialize(writer, forceAll);
-            return flag || flag2;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

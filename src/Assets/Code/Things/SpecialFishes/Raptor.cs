@@ -26,16 +26,16 @@ namespace Assets.Code.Things.SpecialFishes
                 return;
             }
 
-            bool f = false;
+            bool steerToGroup = false;
 
-            float d1 = Vector3.Distance(Position, Group.Center);
+            float distance = Vector3.Distance(Position, Group.Center);
 
             // Swims once more than 2 units from the group centre and sprints beyond 5.
-            if (d1 > 2)
+            if (distance > 2)
             {
-                f = true;
+                steerToGroup = true;
                 IsSwimming = true;
-                if (d1 > 5)
+                if (distance > 5)
                 {
                     IsSprinting = true;
                 }
@@ -47,12 +47,12 @@ namespace Assets.Code.Things.SpecialFishes
 
             // Also turns back when it is closer to the point behind the leader than the one ahead,
             // i.e. it has fallen behind.
-            if (!f && Vector3.Distance(Position, Group.Leader.Position + Group.Leader.Forward) > Vector3.Distance(Position, Group.Leader.Position - Group.Leader.Forward))
+            if (!steerToGroup && Vector3.Distance(Position, Group.Leader.Position + Group.Leader.Forward) > Vector3.Distance(Position, Group.Leader.Position - Group.Leader.Forward))
             {
-                f = true;
+                steerToGroup = true;
             }
 
-            if (f)
+            if (steerToGroup)
             {
                 // Turns at most 30 degrees per call toward a point ahead of the group centre.
                 TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation((Group.Center + Group.Direction) - Position), 30f);
