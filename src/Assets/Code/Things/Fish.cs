@@ -221,8 +221,8 @@ namespace Assets.Code.Things
                 }
                 else
                 {
-                    bool isSprinting = Action != null && Action.gameObject.activeSelf;
-                    Animation.Blend("OpenMouth", isSprinting ? 1 : 0);
+                    bool actionActive = Action != null && Action.gameObject.activeSelf;
+                    Animation.Blend("OpenMouth", actionActive ? 1 : 0);
                     Animation["OpenMouth"].speed = 0;
 
                     // The mouth is scrubbed, not played, and MouthStrenght 1 shows the pose at 0.4
@@ -394,18 +394,18 @@ namespace Assets.Code.Things
             }
         }
 
-        private IEnumerator WiggleAnimation(float time, float interval,float largeInterval = 0.01f, float intesity = 1f)
+        private IEnumerator WiggleAnimation(float time, float interval,float largeInterval = 0.01f, float intensity = 1f)
         {
             // Casting a float from 0 to 1.99 gives 0 or 1, picking -1 or +1 about equally.
-            int _way = (int) UnityEngine.Random.Range(0f, 1.99f);
-            if (_way == 0)
-                _way = -1;
+            int direction = (int) UnityEngine.Random.Range(0f, 1.99f);
+            if (direction == 0)
+                direction = -1;
 
             float currentInterval = interval;
             float remainingTime = time;
 
             if (rigidbody != null)
-                rigidbody.AddRelativeTorque(0, _way * 500 * intesity * DragBoost / Mathf.Clamp(Scale * Scale * Scale, 1, 20), 0, ForceMode.VelocityChange);
+                rigidbody.AddRelativeTorque(0, direction * 500 * intensity * DragBoost / Mathf.Clamp(Scale * Scale * Scale, 1, 20), 0, ForceMode.VelocityChange);
 
             // The wiggle ends early as soon as RigidControll is cleared.
             while(gameObject != null && remainingTime > 0f && RigidControll)
@@ -418,10 +418,10 @@ namespace Assets.Code.Things
                 // The sine of the remaining time holds the flip back only near each half second.
                 if (Mathf.Abs(Mathf.Sin(remainingTime * 6.28f)) > largeInterval && currentInterval < 0f)
                 {
-                    _way *= -1;
+                    direction *= -1;
 
                     if (rigidbody != null)
-                        rigidbody.AddRelativeTorque(0, 1000 * _way * intesity * DragBoost / Mathf.Clamp(Scale * Scale * Scale, 1, 20), 0, ForceMode.VelocityChange);
+                        rigidbody.AddRelativeTorque(0, 1000 * direction * intensity * DragBoost / Mathf.Clamp(Scale * Scale * Scale, 1, 20), 0, ForceMode.VelocityChange);
 
                     currentInterval = interval;
 
@@ -442,8 +442,8 @@ namespace Assets.Code.Things
 
                         if (HighDetail && BittenInto as LivingEntity != null && UnityEngine.Random.Range(0, 100) > 70)
                         {
-                            var go = Monosingleton<GFX>.Instance.Spawn("BloodOP2", BittenInto.transform.position, Quaternion.identity);
-                            go.transform.parent = BittenInto.transform;
+                            var blood = Monosingleton<GFX>.Instance.Spawn("BloodOP2", BittenInto.transform.position, Quaternion.identity);
+                            blood.transform.parent = BittenInto.transform;
                         }
                     }
 
@@ -512,14 +512,14 @@ namespace Assets.Code.Things
 
         protected virtual void _doMovement()
         {
-            float _speed = DragBoost *
+            float speed = DragBoost *
                            GlobalFishSpeed * CurrentSpeed * (IsSprinting ? 2f * Energy + 0.3f : 0.3f) * TotalSpeedModfier;
 
             if (IsSprinting)
                 Energy -= 0.3f * FixedDeltaTime() * CurrentSpeed;
 
 
-            rigidbody.AddRelativeForce(GoVector * _speed * FixedDeltaTime() * 500 * (1f-Slow), ForceMode.VelocityChange);
+            rigidbody.AddRelativeForce(GoVector * speed * FixedDeltaTime() * 500 * (1f-Slow), ForceMode.VelocityChange);
         }
 
         protected virtual void TorqueRigid()
@@ -575,8 +575,7 @@ namespace Assets.Code.Things
                 {
                     base.RandomMovement(ACTION);
 
-                    float freq = 5f;
-                    if (Chance(freq*Activity))
+                    if (Chance(5f*Activity))
                     {
                         Vector3 rotation = TargetRotation.eulerAngles;
                         TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(15, rotation.y + Random.Range(-33, 33), 0)), Random.Range(0,180));
@@ -599,10 +598,9 @@ namespace Assets.Code.Things
 
             if (MediumDetail)
             {
-                Vector3 vec = collision.relativeVelocity;
                 // Impacts above 3 m/s play a sound whose volume rises with speed, so 8 m/s gives
                 // volume 1.
-                if (vec.magnitude > 3)
+                if (collision.relativeVelocity.magnitude > 3)
                     Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Hit_The_Ground", transform.position, (collision.relativeVelocity.magnitude - 3) / 5, false);
             }
         }
@@ -627,12 +625,7 @@ namespace Assets.Code.Things
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool dirty = false;
-
-            dirty = base.OnSerialize(writer, forceAll);
-
-
-            return dirty;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
