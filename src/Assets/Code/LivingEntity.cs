@@ -646,9 +646,9 @@ namespace Assets.Code
 				HasOpenMouthAnimation = true;
 				Animation["OpenMouth"].layer = 1;
 			}
-			foreach (var i in Assets.Code.GameLogic.Things.Extensions.DetailRenderer.SetupDetailRenderers(this, Animation))
+			foreach (var detailRenderer in Assets.Code.GameLogic.Things.Extensions.DetailRenderer.SetupDetailRenderers(this, Animation))
 			{
-				AddDetailRenderer(i);
+				AddDetailRenderer(detailRenderer);
 			}
 			ProcessLOD(true);
 			RecalculateDetail();
@@ -904,11 +904,10 @@ namespace Assets.Code
 						{
 							if (_currentMate == null)
 							{
-								var r = UnityEngine.Random.Range(0, View.thingsIn.Count);
-								while (r < View.thingsIn.Count)
+								var index = UnityEngine.Random.Range(0, View.thingsIn.Count);
+								while (index < View.thingsIn.Count)
 								{
-									var s = View.thingsIn[r] as LivingEntity;
-									_currentMate = s;
+									_currentMate = View.thingsIn[index] as LivingEntity;
 									break;
 								}
 							}
@@ -1120,10 +1119,10 @@ namespace Assets.Code
 							}
 						}
 
-						LivingEntity le = TargetToEat as LivingEntity;
-						if (le != null)
+						LivingEntity livingTarget = TargetToEat as LivingEntity;
+						if (livingTarget != null)
 						{
-							if (!IsBoss && le.IsBoss)
+							if (!IsBoss && livingTarget.IsBoss)
 							{
 								StopHunting(TargetToEat);
 							}
@@ -1206,7 +1205,7 @@ namespace Assets.Code
 			{
 				Cast(DamageAction, false);
 			}
-			if ((double)Energy > 0.5)
+			if (Energy > 0.5)
 			{
 				IsSprinting = true;
 			}
@@ -1217,7 +1216,7 @@ namespace Assets.Code
 				if (distanceToPredator < 2.5 + 2.5f * TargetToEscape.Scale)
 				{
 					bool isClockWise = Vector3.Distance(Forward, TargetToEscape.transform.right) > Vector3.Distance(Forward, -TargetToEscape.transform.right);
-					TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.LookRotation((float)(isClockWise ? 1 : -1) * Vector3.Cross(TargetToEscape.transform.forward, TargetToEscape.transform.up)), 0.3f);
+					TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.LookRotation((isClockWise ? 1f : -1f) * Vector3.Cross(TargetToEscape.transform.forward, TargetToEscape.transform.up)), 0.3f);
 				}
 				else
 				{
@@ -1226,15 +1225,15 @@ namespace Assets.Code
 			}
 			if (Chance(1f + 5f * Skill))
 			{
-				UnityEngine.Vector3 eulerAngles2 = TargetRotation.eulerAngles;
-				TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(new UnityEngine.Vector3(eulerAngles2.x + UnityEngine.Random.Range(-30f, 30f), eulerAngles2.y, eulerAngles2.z)), 0.1f);
+				Vector3 eulerAngles = TargetRotation.eulerAngles;
+				TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(new Vector3(eulerAngles.x + UnityEngine.Random.Range(-30f, 30f), eulerAngles.y, eulerAngles.z)), 0.1f);
 			}
 			if (Chance(10f) && ScaredSound.Count > 0)
 			{
-				AudioSoundEffect audioSoundEffect = Audiomanager.Instance.PlaySoundEffect(this.ScaredSound[UnityEngine.Random.Range(0, this.ScaredSound.Count)].name, base.transform.position, this.Scale, false);
-				audioSoundEffect.maxDistance = 7f + this.Scale * 7f;
-				audioSoundEffect.Pitch = UnityEngine.Mathf.Clamp(0.5f + this.Scale / 2f, 0.7f, 1.2f);
-				audioSoundEffect.transform.parent = base.transform;
+				AudioSoundEffect scaredSound = Audiomanager.Instance.PlaySoundEffect(this.ScaredSound[UnityEngine.Random.Range(0, this.ScaredSound.Count)].name, base.transform.position, this.Scale, false);
+				scaredSound.maxDistance = 7f + this.Scale * 7f;
+				scaredSound.Pitch = UnityEngine.Mathf.Clamp(0.5f + this.Scale / 2f, 0.7f, 1.2f);
+				scaredSound.transform.parent = base.transform;
 			}
 		}
 
@@ -1286,9 +1285,9 @@ namespace Assets.Code
 				}
 				if (Physics.Raycast(new Ray(Position, Forward), out hit, distanceToView, 256))
 				{
-					var point = hit.normal;
-					TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(point, Vector3.up), rotationSpeed);
-					TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(point, Vector3.down), rotationSpeed);
+					var normal = hit.normal;
+					TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(normal, Vector3.up), rotationSpeed);
+					TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(normal, Vector3.down), rotationSpeed);
 				}
 			}
 		}
@@ -1322,9 +1321,9 @@ namespace Assets.Code
 		{
 			if (taker != null)
 			{
-				var a = taker.GetComponent<ActiveThing>();
-				a.TakeDamage(damage, this, type);
-				RpcDealDamage(GetComponent<NetworkIdentity>(), taker, damage, a.Health, type);
+				var target = taker.GetComponent<ActiveThing>();
+				target.TakeDamage(damage, this, type);
+				RpcDealDamage(GetComponent<NetworkIdentity>(), taker, damage, target.Health, type);
 			}
 		}
 
@@ -1335,21 +1334,21 @@ namespace Assets.Code
 				return;
 			if (dealer != null && taker != null)
 			{
-				var a = taker.GetComponent<ActiveThing>();
-				a.TakeDamage(damage, dealer.GetComponent<LivingEntity>(), type);
-				a.Health = newHp;
+				var target = taker.GetComponent<ActiveThing>();
+				target.TakeDamage(damage, dealer.GetComponent<LivingEntity>(), type);
+				target.Health = newHp;
 			}
 		}
 
-		public override void Grow(float damage)
+		public override void Grow(float amount)
 		{
 			if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
 			{
-				base.Grow(damage * 0.3f * (MinSize * 2f));
+				base.Grow(amount * 0.3f * (MinSize * 2f));
 			}
 			else
 			{
-				base.Grow(damage);
+				base.Grow(amount);
 			}
 		}
 
@@ -1422,31 +1421,31 @@ namespace Assets.Code
 						Energy += thing.MaxHealth / 3f * baseVal;
 						if (MediumDetail)
 						{
-							AudioSoundEffect audioSoundEffect = Audiomanager.Instance.PlaySoundEffect("eat0", base.transform.position, 0.1f, false);
-							audioSoundEffect.maxDistance = 2f + thing.Scale / Scale * 15f;
-							audioSoundEffect.Pitch = Mathf.Clamp((0.5f + AttackSpeed * 0.5f) / (thing.Scale / Scale), 0.8f, 2f);
-							audioSoundEffect.transform.parent = transform;
-							string str = "Eat_";
+							AudioSoundEffect eatSound = Audiomanager.Instance.PlaySoundEffect("eat0", base.transform.position, 0.1f, false);
+							eatSound.maxDistance = 2f + thing.Scale / Scale * 15f;
+							eatSound.Pitch = Mathf.Clamp((0.5f + AttackSpeed * 0.5f) / (thing.Scale / Scale), 0.8f, 2f);
+							eatSound.transform.parent = transform;
+							string skinSoundName = "Eat_";
 							switch (thing.Skin)
 							{
 								case ActiveThing.SkinType.Leather:
-									str += "Soft";
+									skinSoundName += "Soft";
 									break;
 								case ActiveThing.SkinType.Scale:
-									str += "Crisp";
+									skinSoundName += "Crisp";
 									break;
 								case ActiveThing.SkinType.Plate:
-									str += "VeryCrisp";
+									skinSoundName += "VeryCrisp";
 									break;
 							}
-							AudioSoundEffect audioSoundEffect2 = Audiomanager.Instance.PlaySoundEffect(str, base.transform.position, 0.8f, false);
-							audioSoundEffect2.maxDistance = 2f + thing.Scale / Scale * 15f;
-							audioSoundEffect2.Pitch = Mathf.Clamp((0.5f + AttackSpeed * 0.5f) / (thing.Scale / Scale), 0.8f, 2f);
-							audioSoundEffect2.transform.parent = transform;
-							AudioSoundEffect audioSoundEffect3 = Audiomanager.Instance.PlaySoundEffect("eat" + UnityEngine.Random.Range(1, 3), base.transform.position, 0.1f, false);
-							audioSoundEffect3.maxDistance = 2f + thing.Scale / Scale * 15f;
-							audioSoundEffect3.Pitch = Mathf.Clamp((0.5f + AttackSpeed * 0.5f) / (thing.Scale / Scale), 0.8f, 2f);
-							audioSoundEffect3.transform.parent = transform;
+							AudioSoundEffect skinSound = Audiomanager.Instance.PlaySoundEffect(skinSoundName, base.transform.position, 0.8f, false);
+							skinSound.maxDistance = 2f + thing.Scale / Scale * 15f;
+							skinSound.Pitch = Mathf.Clamp((0.5f + AttackSpeed * 0.5f) / (thing.Scale / Scale), 0.8f, 2f);
+							skinSound.transform.parent = transform;
+							AudioSoundEffect chewSound = Audiomanager.Instance.PlaySoundEffect("eat" + UnityEngine.Random.Range(1, 3), base.transform.position, 0.1f, false);
+							chewSound.maxDistance = 2f + thing.Scale / Scale * 15f;
+							chewSound.Pitch = Mathf.Clamp((0.5f + AttackSpeed * 0.5f) / (thing.Scale / Scale), 0.8f, 2f);
+							chewSound.transform.parent = transform;
 						}
 						if (OnEat != null)
 						{
@@ -1484,12 +1483,12 @@ namespace Assets.Code
 				}
 				if (thing is EggSphere)
 				{
-					var e = thing as EggSphere;
-					if (this is Baby && ((this as Baby).AdultFish.GetType() == e.ToHatchAdultType))
+					var egg = thing as EggSphere;
+					if (this is Baby && ((this as Baby).AdultFish.GetType() == egg.ToHatchAdultType))
 					{
 						damage = -0.1f;
 					}
-					if (e.ToHatchAdultType == GetType())
+					if (egg.ToHatchAdultType == GetType())
 					{
 						damage = -0.1f;
 					}
@@ -1697,12 +1696,12 @@ namespace Assets.Code
 			Map.Instance.StartCoroutine(_stun(time));
 		}
 
-		private IEnumerator _stun(float Time)
+		private IEnumerator _stun(float time)
 		{
 			Stunned = true;
 			if (OnStun != null)
-				OnStun(Time);
-			yield return new WaitForSeconds(Time);
+				OnStun(time);
+			yield return new WaitForSeconds(time);
 			if (!(this is Turtle))
 				TargetRotation = base.transform.localRotation;
 			Stunned = false;
@@ -1724,12 +1723,12 @@ namespace Assets.Code
 			if (_joint != null && _joint.connectedBody != null)
 			{
 				BittenInto = null;
-				ActiveThing at = _joint.connectedBody.GetComponent<ActiveThing>();
-				if (at == null)
-					at = _joint.connectedBody.GetComponentInParent<ActiveThing>();
-				Bitten.Remove(at);
-				at.Bitten.Remove(this);
-				Physics.IgnoreCollision(GetComponent<Collider>(), at.GetComponent<Collider>(), false);
+				ActiveThing bitten = _joint.connectedBody.GetComponent<ActiveThing>();
+				if (bitten == null)
+					bitten = _joint.connectedBody.GetComponentInParent<ActiveThing>();
+				Bitten.Remove(bitten);
+				bitten.Bitten.Remove(this);
+				Physics.IgnoreCollision(GetComponent<Collider>(), bitten.GetComponent<Collider>(), false);
 			}
 			DestroyJoint();
 		}
@@ -1880,10 +1879,10 @@ namespace Assets.Code
 					var mag = dir.magnitude;
 					TargetRotation = Quaternion.LookRotation(dir, Vector3.up);
 
-					AudioSoundEffect audioSoundEffect = Audiomanager.Instance.PlaySoundEffect(this.ScaredSound[UnityEngine.Random.Range(0, this.ScaredSound.Count)].name, base.transform.position, this.Scale / mag, false);
-					audioSoundEffect.maxDistance = 7f + this.Scale * 7f;
-					audioSoundEffect.Pitch = UnityEngine.Mathf.Clamp(0.5f + this.Scale / 2f, 0.7f, 1.2f);
-					audioSoundEffect.transform.parent = base.transform;
+					AudioSoundEffect scaredSound = Audiomanager.Instance.PlaySoundEffect(this.ScaredSound[UnityEngine.Random.Range(0, this.ScaredSound.Count)].name, base.transform.position, this.Scale / mag, false);
+					scaredSound.maxDistance = 7f + this.Scale * 7f;
+					scaredSound.Pitch = UnityEngine.Mathf.Clamp(0.5f + this.Scale / 2f, 0.7f, 1.2f);
+					scaredSound.transform.parent = base.transform;
 				}
 				if (Gameplay.Instance.Difficulty >= Gameplay.Difficult.Hard)
 					Escape();
@@ -2124,7 +2123,7 @@ namespace Assets.Code
 						IsSwimming = true;
 						IsSprinting = (magnitude > 2f * Scale);
 					}
-					else if ((double)Energy < 0.2)
+					else if (Energy < 0.2)
 					{
 						IsSwimming = true;
 					}
@@ -2172,13 +2171,13 @@ namespace Assets.Code
 			{
 				if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
 				{
-					if ((double)this._stomach < 0.3)
+					if (this._stomach < 0.3)
 					{
 						FindFoodDM();
 					}
 					else
 					{
-						if ((double)this._stomach < 0.6)
+						if (this._stomach < 0.6)
 						{
 							int i = 0;
 							while (i < this.View.thingsIn.Count)
@@ -2235,7 +2234,7 @@ namespace Assets.Code
 			}
 			if (rarity == 1)
 				return 1f;
-			return (float)rarity * Map.Instance.FishAmount * multiplier;
+			return rarity * Map.Instance.FishAmount * multiplier;
 		}
 
 		protected virtual void FindFoodDM()
@@ -2260,10 +2259,10 @@ namespace Assets.Code
 				}
 				else
 				{
-					Vector3 vector = food.Position - Position;
-					float magnitude = vector.magnitude;
+					Vector3 toFood = food.Position - Position;
+					float magnitude = toFood.magnitude;
 					RaycastHit raycastHit;
-					if (Physics.Raycast(new Ray(Position, vector.normalized), out raycastHit, magnitude, 256))
+					if (Physics.Raycast(new Ray(Position, toFood.normalized), out raycastHit, magnitude, 256))
 					{
 						continue;
 					}
@@ -2308,10 +2307,10 @@ namespace Assets.Code
 				TimeTookDamage = Time.time;
 				if (ScaredSound.Count > 0)
 				{
-					AudioSoundEffect audioSoundEffect = Audiomanager.Instance.PlaySoundEffect(this.ScaredSound[UnityEngine.Random.Range(0, this.ScaredSound.Count)].name, base.transform.position, this.Scale * 0.5f, false);
-					audioSoundEffect.maxDistance = 7f + this.Scale * 7f;
-					audioSoundEffect.Pitch = UnityEngine.Mathf.Clamp(0.5f + this.Scale / 2f, 0.7f, 1.2f) * 1.5f;
-					audioSoundEffect.transform.parent = base.transform;
+					AudioSoundEffect scaredSound = Audiomanager.Instance.PlaySoundEffect(this.ScaredSound[UnityEngine.Random.Range(0, this.ScaredSound.Count)].name, base.transform.position, this.Scale * 0.5f, false);
+					scaredSound.maxDistance = 7f + this.Scale * 7f;
+					scaredSound.Pitch = UnityEngine.Mathf.Clamp(0.5f + this.Scale / 2f, 0.7f, 1.2f) * 1.5f;
+					scaredSound.transform.parent = base.transform;
 				}
 			}
 		}
@@ -2325,7 +2324,7 @@ namespace Assets.Code
 			if (Chance(20f))
 			{
 				Vector3 eulerAngles = TargetRotation.eulerAngles;
-				TargetRotation = Quaternion.Euler(new Vector3(eulerAngles.x, eulerAngles.y + (float)UnityEngine.Random.Range(-20, 20), eulerAngles.z));
+				TargetRotation = Quaternion.Euler(new Vector3(eulerAngles.x, eulerAngles.y + UnityEngine.Random.Range(-20, 20), eulerAngles.z));
 			}
 			if (_isSwimming && _mediumDetail && Chance(5f))
 			{
@@ -2434,17 +2433,16 @@ namespace Assets.Code
 			{
 				ChatInterfaces.Instance.AddMessage(s);
 			}
-			Bubble mychat = (UnityEngine.GameObject.Instantiate(Resources.Load("Chat/Bubble")) as GameObject).GetComponent<Bubble>();
-			string ms = s.Split(new string[] { ":^c9999 " }, StringSplitOptions.None)[1];
-			mychat.Text = ms;
-			mychat.velocity = transform.forward * 5f;
-			mychat.transform.localScale = Vector3.zero;
+			Bubble bubble = (UnityEngine.GameObject.Instantiate(Resources.Load("Chat/Bubble")) as GameObject).GetComponent<Bubble>();
+			bubble.Text = s.Split(new string[] { ":^c9999 " }, StringSplitOptions.None)[1];
+			bubble.velocity = transform.forward * 5f;
+			bubble.transform.localScale = Vector3.zero;
 			Vector3 pos = transform.position;
 			if (_eater != null)
 			{
 				pos = _eater.transform.position;
 			}
-			mychat.transform.position = pos;
+			bubble.transform.position = pos;
 		}
 
 		public void DestroyJoint()
