@@ -94,9 +94,9 @@ namespace Assets.Code
         public LivingEntity LastDamage;
 
 
-        public static float CalculateMaxHP(float _scale, float HealthStat)
+        public static float CalculateMaxHP(float scale, float healthStat)
         {
-            return (.12f + (_scale * _scale) * .5f) * HealthStat;
+            return (.12f + (scale * scale) * .5f) * healthStat;
         }
 
         protected float _defaultDrag;
@@ -250,8 +250,7 @@ namespace Assets.Code
             audio.maxDistance = 6 + Scale * 5;
             while (total > 0.01)
             {
-                var level = "Meat4";
-                level = GetMeatName(total, level);
+                var level = GetMeatName(total, "Meat4");
 
                 var newFood = (GameObject.Instantiate(Resources.Load("Food/Meat/" + level), transform.position + Forward * Random.Range(-Scale, Scale), Quaternion.identity) as GameObject).GetComponent<Food>();
                 total -= newFood.BonusValue;
@@ -282,18 +281,18 @@ namespace Assets.Code
 
         public virtual float GetExpValue()
         {
-            float difvalue = 1f * EXTRAFOODVALUE;
+            float difficultyFactor = 1f * EXTRAFOODVALUE;
             if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficult.Normal)
             {
-                difvalue += 0.25f;
+                difficultyFactor += 0.25f;
             }
             if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficult.Hard)
             {
-                difvalue += 0.5f;
+                difficultyFactor += 0.5f;
             }
 
 
-            return Scale*Scale*Mathf.Clamp(Scale, .2f, 2.5f)*10 * difvalue;
+            return Scale*Scale*Mathf.Clamp(Scale, .2f, 2.5f)*10 * difficultyFactor;
         }
 
         protected virtual void ApplyGravity()
@@ -316,12 +315,11 @@ namespace Assets.Code
 
         protected virtual void LateUpdate() { }
 
-        public virtual void Grow(float damage)
+        public virtual void Grow(float amount)
         {
-            float _value = damage;
-            Scale = _scale + _value;
+            Scale = _scale + amount;
             if (OnGrow != null)
-                OnGrow(_value);
+                OnGrow(amount);
         }
 
         public virtual void TakeDamage(float damage, LivingEntity attacker, LivingEntity.DamageType damageType = LivingEntity.DamageType.Normal)
@@ -335,12 +333,12 @@ namespace Assets.Code
         }
 
         public void DestroySelf(float time){
-            Map.Instance.StartCoroutine( _destroy(this, time));
+            Map.Instance.StartCoroutine( DestroyAfter(this, time));
         }
-        private static IEnumerator _destroy(ActiveThing at, float time){
+        private static IEnumerator DestroyAfter(ActiveThing thing, float time){
             yield return new WaitForSeconds(time);
-            if(at != null)
-                at.Remove();
+            if(thing != null)
+                thing.Remove();
         }
 
         [Command(channel = 1)]
@@ -381,12 +379,12 @@ namespace Assets.Code
                 Map.Instance.Remove(this);
 
             if (CustomNetworkManager.IsClient) return;
-            LivingEntity le = this as LivingEntity;
-            if (le != null && !le.Dead)
+            LivingEntity entity = this as LivingEntity;
+            if (entity != null && !entity.Dead)
             {
-                le.Dead = true;
-                if (le.OnDeath != null)
-                    le.OnDeath();
+                entity.Dead = true;
+                if (entity.OnDeath != null)
+                    entity.OnDeath();
             }
             if (gameObject != null)
                 Destroy(gameObject);
