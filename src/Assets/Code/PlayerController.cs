@@ -419,11 +419,10 @@ namespace Assets.Code
                         if (CurrentLivingEntity.SpawnType == LivingEntity.SurvivalSpawnType.LiveBirth)
                         {
                             MyEnergy.Instance.Babies += 1;
-                            var baby2 =
+                            baby =
                                 Assets.Code.Maps.NpcGenerator.Instance.Spawn(
                                     CurrentLivingEntity.Refe.Prefab.GetComponent<LivingEntity>(),
                                     CurrentLivingEntity.transform.position, false) as Baby;
-                            baby = baby2;
                             baby.IsPlayersBaby = CurrentLivingEntity;
                         }
                         
@@ -468,9 +467,9 @@ namespace Assets.Code
                         bool stayAtHome = !CurrentLivingEntity.StayAtHome;
                         for (int i = 0; i < CurrentLivingEntity.Group.LivingEntityes.Count; i++)
                         {
-                            LivingEntity livingEntitye = CurrentLivingEntity.Group.LivingEntityes[i];
-                            livingEntitye.StayAtHome = stayAtHome;
-                            livingEntitye.Home = CurrentLivingEntity.Position;
+                            LivingEntity member = CurrentLivingEntity.Group.LivingEntityes[i];
+                            member.StayAtHome = stayAtHome;
+                            member.Home = CurrentLivingEntity.Position;
                         }
                         NotifyDialogue.ShowNotify(!stayAtHome ? "Follow me." : "Stay here.", 1.5f);
                     }
@@ -610,16 +609,16 @@ namespace Assets.Code
                 {
                     CurrentLivingEntity.TargetRotation = CurrentLivingEntity.TargetRotation
                                                          * diff;
-                    var fff = Quaternion.Angle(CurrentLivingEntity.transform.rotation,
+                    var angle = Quaternion.Angle(CurrentLivingEntity.transform.rotation,
                         CurrentLivingEntity.TargetRotation);
                     // If steering gets more than 150 degrees ahead of the body, it is pulled back
                     // to 100 degrees away. This stops the target flipping to the opposite side.
-                    if (fff > 150)
+                    if (angle > 150)
                     {
                         CurrentLivingEntity.TargetRotation = Quaternion.RotateTowards(
                             CurrentLivingEntity.TargetRotation,
                             CurrentLivingEntity.transform.rotation,
-                            fff - 100);
+                            angle - 100);
                     }
                 }
 
@@ -752,17 +751,17 @@ namespace Assets.Code
                                 // considered, so hunters join gradually.
                                 if (Random.Range(0f, 100f) > 50)
                                 {
-                                    var l = list[i] as LivingEntity;
+                                    var hunter = list[i] as LivingEntity;
                                     // The hunt radius is (Magnitude + 2) × (1 + epicness × 0.1).
                                     // For example, magnitude 4 at full epicness gives 6 × 1.3 =
                                     // 7.8 units.
-                                    if (l != null && l != CurrentLivingEntity &&
-                                        l.state != LivingEntity.State.Killing &&
-                                        Vector3.Distance(l.Position, CurrentLivingEntity.Position) <
+                                    if (hunter != null && hunter != CurrentLivingEntity &&
+                                        hunter.state != LivingEntity.State.Killing &&
+                                        Vector3.Distance(hunter.Position, CurrentLivingEntity.Position) <
                                         (CurrentLivingEntity.Magnitude + 2)*
                                         (1 + (_halloweenEpicness)*0.1f))
                                     {
-                                        l.StartHunting(CurrentLivingEntity);
+                                        hunter.StartHunting(CurrentLivingEntity);
                                         _halloweenEpicness += 1;
                                     }
                                 }
@@ -790,11 +789,11 @@ namespace Assets.Code
                                         {
                                             // Only predators that can eat the player and are not
                                             // of its own species are sent after it.
-                                            var l = list[i] as Predator;
-                                            if (l != null && l.CanEatThisTing(CurrentLivingEntity) &&
-                                                l.GetType() != CurrentLivingEntity.GetType())
+                                            var predator = list[i] as Predator;
+                                            if (predator != null && predator.CanEatThisTing(CurrentLivingEntity) &&
+                                                predator.GetType() != CurrentLivingEntity.GetType())
                                             {
-                                                l.StartHunting(CurrentLivingEntity);
+                                                predator.StartHunting(CurrentLivingEntity);
                                             }
                                         }
                                     }
@@ -817,11 +816,11 @@ namespace Assets.Code
                                     {
                                         if (Random.Range(0f, 100f) > 95)
                                         {
-                                            var l = list[i] as Predator;
-                                            if (l != null && l.CanEatThisTing(CurrentLivingEntity) &&
-                                                l.GetType() != CurrentLivingEntity.GetType())
+                                            var predator = list[i] as Predator;
+                                            if (predator != null && predator.CanEatThisTing(CurrentLivingEntity) &&
+                                                predator.GetType() != CurrentLivingEntity.GetType())
                                             {
-                                                l.StartHunting(CurrentLivingEntity);
+                                                predator.StartHunting(CurrentLivingEntity);
                                             }
                                         }
                                     }
@@ -846,11 +845,11 @@ namespace Assets.Code
                                 {
                                     if (Random.Range(0f, 100f) > 80)
                                     {
-                                        var l = list[i] as LivingEntity;
-                                        if (l != null && !l.IsBoss &&
-                                            l.GetType() != CurrentLivingEntity.GetType())
+                                        var hunter = list[i] as LivingEntity;
+                                        if (hunter != null && !hunter.IsBoss &&
+                                            hunter.GetType() != CurrentLivingEntity.GetType())
                                         {
-                                            l.StartHunting(CurrentLivingEntity);
+                                            hunter.StartHunting(CurrentLivingEntity);
                                         }
                                     }
                                 }
@@ -867,11 +866,11 @@ namespace Assets.Code
             }
         }
 
-        public void Grow(float damage)
+        public void Grow(float amount)
         {
             // The growth popup shows a percentage with one decimal, truncated. For example, 0.0123
             // shows as "+1.2".
-            BonusROOT.Instance.Show(Color.green, "+" + ((int)(damage*1000))/10f);
+            BonusROOT.Instance.Show(Color.green, "+" + ((int)(amount*1000))/10f);
         }
 
         public void DealDamage(ActiveThing thing, float damage, LivingEntity.DamageType type)
@@ -906,12 +905,12 @@ namespace Assets.Code
                     }
                     else
                     {
-                        var dam = string.Empty + (int)(damage * 100);
+                        var damageText = string.Empty + (int)(damage * 100);
                         // Hits below 0.04 show one decimal, so small bites do not read as 0. For
                         // example, 0.012 shows "1.2".
                         if (damage < 0.04)
                         {
-                            dam = (damage*100f).ToString("F1");
+                            damageText = (damage*100f).ToString("F1");
                         }
                         // The popup grows by 1.5× and brightens when the mouth/skin pairing is
                         // effective. It shrinks to 0.75× and dims to half when the pairing is
@@ -919,7 +918,7 @@ namespace Assets.Code
                         var effective = CurrentLivingEntity.Mouth == ActiveThing.MouthType.Teeth && thing.Skin == ActiveThing.SkinType.Leather ||
                                         (CurrentLivingEntity.Mouth == ActiveThing.MouthType.Beak && thing.Skin == ActiveThing.SkinType.Plate);
                         var unEffective = CurrentLivingEntity.Mouth == ActiveThing.MouthType.Teeth && thing.Skin == ActiveThing.SkinType.Plate;
-                        BonusROOT.Instance.Show(((color + Color.yellow) / 2f + (!effective ? Color.black : (Color.white / 4f))) * (!unEffective ? 1 : 0.5f), dam, thing, true,
+                        BonusROOT.Instance.Show(((color + Color.yellow) / 2f + (!effective ? Color.black : (Color.white / 4f))) * (!unEffective ? 1 : 0.5f), damageText, thing, true,
                             (!effective ? 1 : 1.5f) * (!unEffective ? 1 : 0.75f));
                     }
                 }
@@ -960,26 +959,26 @@ namespace Assets.Code
                 color = Color.green;
             }
             BonusROOT.Instance.ShowBlood();
-            var dam = "-" + (int)(damage * 100);
+            var damageText = "-" + (int)(damage * 100);
             // Hits below 0.02 show one decimal. For example, 0.015 shows "-1.5".
             if (damage < 0.02)
             {
-                dam = "-" + (damage*100f).ToString("F1");
+                damageText = "-" + (damage*100f).ToString("F1");
             }
             if (attacker is LivingEntity)
             {
                 var livingEntity = attacker as LivingEntity;
                 var strongerAction = (livingEntity.Mouth == ActiveThing.MouthType.Teeth && CurrentLivingEntity.Skin == ActiveThing.SkinType.Leather) ||
-                                     (livingEntity.Mouth == ActiveThing.MouthType.Beak && CurrentLivingEntity.Skin == ActiveThing.SkinType.Plate);;
+                                     (livingEntity.Mouth == ActiveThing.MouthType.Beak && CurrentLivingEntity.Skin == ActiveThing.SkinType.Plate);
                 var unEffective = (livingEntity.Mouth == ActiveThing.MouthType.Teeth && CurrentLivingEntity.Skin == ActiveThing.SkinType.Plate);
-                BonusROOT.Instance.Show((color + (!strongerAction ? Color.black : (Color.white / 4f))) * (!unEffective ? 1 : 0.5f), dam, attacker,
+                BonusROOT.Instance.Show((color + (!strongerAction ? Color.black : (Color.white / 4f))) * (!unEffective ? 1 : 0.5f), damageText, attacker,
                     false, (!strongerAction ? 1 : 1.5f)*(!unEffective ? 1 : 0.75f));
             }
             else
             {
                 BonusROOT.Instance.Show(
                     color,
-                    dam,
+                    damageText,
                     attacker, false, 1);
             }
 
@@ -1007,11 +1006,11 @@ namespace Assets.Code
             BonusROOT.Instance.Show(Color.white, ((val>0)?"+":string.Empty)+val+" xp.", MyExperience.Instance.transform.position+Vector3.forward+Vector3.up+Vector3.right*Random.Range(-4, 4), .5f,1.1f);
         }
 
-        public void LevelUp(int val)
+        public void LevelUp(int newLevel)
         {
-            // val is the new level and Level is still the old one. A higher val means the player
-            // went up a level.
-            if (CurrentLivingEntity.Level < val)
+            // newLevel is the new level and Level is still the old one. A higher newLevel means the
+            // player went up a level.
+            if (CurrentLivingEntity.Level < newLevel)
             {
                 BonusROOT.Instance.Show((Color) Color32.Lerp(Color.white, Color.blue, 0.25f),
                     "Level UP!",
@@ -1061,11 +1060,11 @@ namespace Assets.Code
             }
         }
 
-        IEnumerator FallOffVibration(float val, float time)
+        IEnumerator FallOffVibration(float strength, float time)
         {
             // The strength is held between 0.2 and 1 and the duration between 0.1 and 1 second, so
             // every hit is felt without a long rumble.
-            val = Mathf.Clamp(val, 0.2f, 1);
+            strength = Mathf.Clamp(strength, 0.2f, 1);
             time = Mathf.Clamp(time, 0.1f, 1);
 
             var t = 0f;
@@ -1075,7 +1074,7 @@ namespace Assets.Code
                 t += Time.unscaledDeltaTime;
                 // The fade is linear to zero. The last pass has t/time ≥ 1, so the motors end at 0
                 // unless another hit stops the coroutine first.
-                var vibration = Mathf.Lerp(val, 0, t / time);
+                var vibration = Mathf.Lerp(strength, 0, t / time);
                 XInputDotNetPure.GamePad.SetVibration(XInputDotNetPure.PlayerIndex.One, vibration, vibration);
                 yield return new WaitForEndOfFrame();
             }
