@@ -57,15 +57,13 @@ namespace Assets.Code.Maps
 
                     if (raycastHit.collider != null)
                     {
-                        var t = this.BumphList[Random.Range(0, this.BumphList.Count)];
-                        var f = (Instantiate(t.gameObject, raycastHit.point + raycastHit.normal / 7, Quaternion.LookRotation(raycastHit.normal)) as GameObject).GetComponent<Things.Food>();
+                        var prefab = this.BumphList[Random.Range(0, this.BumphList.Count)];
+                        var food = (Instantiate(prefab.gameObject, raycastHit.point + raycastHit.normal / 7, Quaternion.LookRotation(raycastHit.normal)) as GameObject).GetComponent<Things.Food>();
 
-                        float size = Random.Range(f.MinSize, f.MaxSize);
-
-                        f.Scale = size;
+                        food.Scale = Random.Range(food.MinSize, food.MaxSize);
 
                         if (CustomNetworkManager.IsServer)
-                            NetworkServer.Spawn(f.gameObject);
+                            NetworkServer.Spawn(food.gameObject);
                     }
                 }
 
@@ -79,12 +77,12 @@ namespace Assets.Code.Maps
 
                     if (raycastHit.collider != null)
                     {
-                        var f = (Instantiate(this.ShrimpList[Random.Range(0, this.ShrimpList.Count)].gameObject, raycastHit.point + raycastHit.normal, Quaternion.identity) as GameObject).GetComponent<Things.Food>();
+                        var food = (Instantiate(this.ShrimpList[Random.Range(0, this.ShrimpList.Count)].gameObject, raycastHit.point + raycastHit.normal, Quaternion.identity) as GameObject).GetComponent<Things.Food>();
 
-                        f.Scale = Random.Range(f.MinSize, f.MaxSize);
+                        food.Scale = Random.Range(food.MinSize, food.MaxSize);
 
                         if (CustomNetworkManager.IsServer)
-                            NetworkServer.Spawn(f.gameObject);
+                            NetworkServer.Spawn(food.gameObject);
                     }
                 }
             }
@@ -103,12 +101,11 @@ namespace Assets.Code.Maps
 
             if (raycastHit.collider != null)
             {
-                var f = (Instantiate(o, raycastHit.point + raycastHit.normal / 7, Quaternion.LookRotation(raycastHit.normal)) as GameObject).GetComponent<ActiveThing>();
-                var size = Random.Range(f.MinSize, f.MaxSize);
+                var thing = (Instantiate(o, raycastHit.point + raycastHit.normal / 7, Quaternion.LookRotation(raycastHit.normal)) as GameObject).GetComponent<ActiveThing>();
 
-                f.Scale = size;
+                thing.Scale = Random.Range(thing.MinSize, thing.MaxSize);
 
-                return f;
+                return thing;
             }
 
             return null;

@@ -168,9 +168,9 @@ namespace Assets.Code.Maps
         // size (100, 80), the left wall spans x -100..0, the right x 100..200, the near one z
         // -80..0 and the far one z 80..160.
         Vector2 size = Root._size;
-        BoxCollider boxCamLeft = Root.gameObject.AddComponent<BoxCollider>();
-        boxCamLeft.size = new Vector3(size.x * 2, 200, size.y);
-        boxCamLeft.center = new Vector3(0, 0, -size.y / 2);
+        BoxCollider boxNear = Root.gameObject.AddComponent<BoxCollider>();
+        boxNear.size = new Vector3(size.x * 2, 200, size.y);
+        boxNear.center = new Vector3(0, 0, -size.y / 2);
 
         BoxCollider boxLeft = Root.gameObject.AddComponent<BoxCollider>();
         boxLeft.size = new Vector3(size.x, 200, size.y * 2);
@@ -180,9 +180,9 @@ namespace Assets.Code.Maps
         boxRight.size = new Vector3(size.x, 200, size.y * 2);
         boxRight.center = new Vector3(size.x + size.x / 2, 0, 0);
 
-        BoxCollider boxCamRight = Root.gameObject.AddComponent<BoxCollider>();
-        boxCamRight.size = new Vector3(size.x * 2, 200, size.y);
-        boxCamRight.center = new Vector3(0, 0, size.y + size.y / 2);
+        BoxCollider boxFar = Root.gameObject.AddComponent<BoxCollider>();
+        boxFar.size = new Vector3(size.x * 2, 200, size.y);
+        boxFar.center = new Vector3(0, 0, size.y + size.y / 2);
       }
 
       // This runs in both modes, so Sun must be assigned even in the editor.

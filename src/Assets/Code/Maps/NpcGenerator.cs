@@ -78,14 +78,14 @@ namespace Assets.Code.Maps {
                             for (int i = 0; i < UnityEngine.Random.Range(1f, (ApplyPlayerSize(entity) - LivingEntity.FishAmountList[entity.name]) / 5f); i++) {
                                 // Offsets are up to range on each axis, scaled to 0.7, so
                                 // creatures stay inside the spawn volume.
-                                var f = SpawnStatic(entity, pos + new Vector3(UnityEngine.Random.Range(-spawn.range, spawn.range), UnityEngine.Random.Range(-spawn.range, spawn.range), UnityEngine.Random.Range(-spawn.range, spawn.range)) * 0.7f, adult) as LivingEntity;
-                                if (f != null) {
-                                    f.Level += UnityEngine.Random.Range(1, 5);
+                                var spawned = SpawnStatic(entity, pos + new Vector3(UnityEngine.Random.Range(-spawn.range, spawn.range), UnityEngine.Random.Range(-spawn.range, spawn.range), UnityEngine.Random.Range(-spawn.range, spawn.range)) * 0.7f, adult) as LivingEntity;
+                                if (spawned != null) {
+                                    spawned.Level += UnityEngine.Random.Range(1, 5);
                                     // Each creature after the first is made to confront the one
                                     // spawned before it.
-                                    if (lastEntity != null) f.Confront(lastEntity);
-                                    lastEntity = f;
-                                    NetworkSpawn(f);
+                                    if (lastEntity != null) spawned.Confront(lastEntity);
+                                    lastEntity = spawned;
+                                    NetworkSpawn(spawned);
                                 }
 
                             }
@@ -100,8 +100,7 @@ namespace Assets.Code.Maps {
         }
 
         public int ApplyPlayerSize(LivingEntity entity) {
-            int maxamount = (int) entity.GetMaxCount();
-            return maxamount;
+            return (int) entity.GetMaxCount();
         }
 
         /// <summary>
@@ -149,8 +148,7 @@ namespace Assets.Code.Maps {
         }
 
         public ActiveThing Spawn(LivingEntity fish, Vector3 pos, bool adult = true) {
-            ActiveThing res = null;
-            res = SpawnStatic(fish, pos, adult);
+            ActiveThing res = SpawnStatic(fish, pos, adult);
             NetworkSpawn(res);
             return res;
         }
@@ -164,17 +162,17 @@ namespace Assets.Code.Maps {
         private ActiveThing SpawnStatic(LivingEntity entity, Vector3 pos, bool adult = true) {
             ActiveThing res = null;
             if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival && entity is Fish && !adult && entity.SpawnType != LivingEntity.SurvivalSpawnType.NONE) {
-                var y = SpawnFinal(entity.SpecialBaby != null ? entity.SpecialBaby as LivingEntity : BabyPrefab, pos, false, entity.SpecialBaby != null ? entity.SpecialBaby.MinSize : Mathf.Clamp(entity.MinSize * 0.5f, 0.2f, 1.5f)) as Baby;
-                y.AdultFish = entity as Fish;
+                var baby = SpawnFinal(entity.SpecialBaby != null ? entity.SpecialBaby as LivingEntity : BabyPrefab, pos, false, entity.SpecialBaby != null ? entity.SpecialBaby.MinSize : Mathf.Clamp(entity.MinSize * 0.5f, 0.2f, 1.5f)) as Baby;
+                baby.AdultFish = entity as Fish;
                 if (entity.SpawnType == LivingEntity.SurvivalSpawnType.Egg) {
-                    var egg = SpawnEgg(y);
+                    var egg = SpawnEgg(baby);
                     egg.ToHatchAdultType = entity.GetType();
                     egg.GetComponent<Renderer>().material = egg.GetMaterial(entity);
                     egg.transform.GetChild(0).GetComponent<Renderer>().material = egg.GetMaterial(entity);
                     res = egg;
                 }
                 else {
-                    res = y;
+                    res = baby;
                 }
             }
             else {
@@ -184,33 +182,33 @@ namespace Assets.Code.Maps {
         }
 
         /// <summary>
-        /// A scaleMultiploer of zero or less means "use MinSize", and outside survival that also
+        /// A scale of zero or less means "use MinSize", and outside survival that also
         /// resets Level to 1. So callers that pass a scale keep the prefab's level.
         /// </summary>
-        public static LivingEntity SpawnFinal(LivingEntity fish, Vector3 pos, bool withEgg = false, float scaleMultiploer = -1f) {
-            var t = Instantiate(fish.gameObject, pos, Quaternion.Euler(new Vector3(UnityEngine.Random.Range(-1f, 1f), 0, UnityEngine.Random.Range(-1f, 1f)))) as GameObject;
+        public static LivingEntity SpawnFinal(LivingEntity fish, Vector3 pos, bool withEgg = false, float scale = -1f) {
+            var spawned = Instantiate(fish.gameObject, pos, Quaternion.Euler(new Vector3(UnityEngine.Random.Range(-1f, 1f), 0, UnityEngine.Random.Range(-1f, 1f)))) as GameObject;
 
             // The tiny random pitch and roll tilt each spawn by at most one degree.
-            if (t == null) throw new Exception("Bad spawn final: " + fish.name);
-            var l = t.GetComponent<LivingEntity>();
+            if (spawned == null) throw new Exception("Bad spawn final: " + fish.name);
+            var entity = spawned.GetComponent<LivingEntity>();
 
-            if (scaleMultiploer > 0) {
-                l.Scale = scaleMultiploer;
+            if (scale > 0) {
+                entity.Scale = scale;
             }
             else {
-                l.Scale = l.MinSize;
+                entity.Scale = entity.MinSize;
 
                 if (Gameplay.Instance.GameMode != Gameplay.Mode.Survival) {
-                    l.Level = 1;
+                    entity.Level = 1;
                 }
             }
 
-            if (withEgg) SpawnEgg(l);
+            if (withEgg) SpawnEgg(entity);
 
-            l.Home = pos;
-            l.Refe.Prefab = fish.gameObject;
+            entity.Home = pos;
+            entity.Refe.Prefab = fish.gameObject;
 
-            return l;
+            return entity;
         }
 
         /// <summary>
@@ -221,22 +219,22 @@ namespace Assets.Code.Maps {
         public static EggSphere SpawnEgg(LivingEntity f) {
             var egg = Instantiate(Egg.gameObject, f.transform.position, Quaternion.identity) as GameObject;
 
-            var sc = egg.GetComponent<EggSphere>();
+            var eggSphere = egg.GetComponent<EggSphere>();
             f.gameObject.SetActive(false);
             f.GetComponent<GameLogic.Things.Referencing.ResourceReference>().Prefab = f.gameObject;
 
-            sc.Scale = 0.1f;
-            sc.ToHatch = f;
-            sc.HatchScale = f.Scale;
-            sc.OnHatch = () => {
-                f.transform.parent = sc.transform.parent;
-                f.transform.position = sc.transform.position;
-                f.transform.rotation = sc.transform.rotation;
+            eggSphere.Scale = 0.1f;
+            eggSphere.ToHatch = f;
+            eggSphere.HatchScale = f.Scale;
+            eggSphere.OnHatch = () => {
+                f.transform.parent = eggSphere.transform.parent;
+                f.transform.position = eggSphere.transform.position;
+                f.transform.rotation = eggSphere.transform.rotation;
                 f.gameObject.SetActive(true);
             };
 
 
-            return sc;
+            return eggSphere;
         }
 
         public static Vector3 FindPositionToSpawn(LivingEntity e) {

@@ -23,15 +23,15 @@ namespace Assets.Code.GameLogic.Maps {
             // The probes are on from quality 3, at start and on quality changes. Deactivating here
             // also stops the render coroutine started by the OnEnable call above it.
             gameObject.SetActive(Graphics.Quality >= 3);
-            Graphics.OnQualityChange += QualityCHange;
+            Graphics.OnQualityChange += QualityChange;
         }
 
         private void OnDestroy() {
-            Graphics.OnQualityChange -= QualityCHange;
+            Graphics.OnQualityChange -= QualityChange;
         }
 
-        private void QualityCHange(int obj) {
-            gameObject.SetActive(obj >= 3);
+        private void QualityChange(int quality) {
+            gameObject.SetActive(quality >= 3);
         }
 
         private void OnEnable() {
@@ -42,34 +42,34 @@ namespace Assets.Code.GameLogic.Maps {
             Probes.Clear();
             for (int j = 0; j < map.Root._size.y / Step; j++) {
                 for (int i = 0; i < map.Root._size.x / Step; i++) {
-                    var go = new GameObject("p " + i * Step + " " + j * Step).AddComponent<ReflectionProbe>();
-                    go.size = new Vector3(Step, 100, Step);
-                    go.clearFlags = UnityEngine.Rendering.ReflectionProbeClearFlags.SolidColor;
-                    go.mode = UnityEngine.Rendering.ReflectionProbeMode.Realtime;
+                    var probe = new GameObject("p " + i * Step + " " + j * Step).AddComponent<ReflectionProbe>();
+                    probe.size = new Vector3(Step, 100, Step);
+                    probe.clearFlags = UnityEngine.Rendering.ReflectionProbeClearFlags.SolidColor;
+                    probe.mode = UnityEngine.Rendering.ReflectionProbeMode.Realtime;
                     // Refresh is ViaScripting, so the probes render only once, from RenderProbes.
-                    go.refreshMode = UnityEngine.Rendering.ReflectionProbeRefreshMode.ViaScripting;
-                    go.resolution = 64;
-                    go.cullingMask = (1 << 8) | (1 << 1);
-                    go.intensity = Intensity;
-                    go.transform.parent = transform;
+                    probe.refreshMode = UnityEngine.Rendering.ReflectionProbeRefreshMode.ViaScripting;
+                    probe.resolution = 64;
+                    probe.cullingMask = (1 << 8) | (1 << 1);
+                    probe.intensity = Intensity;
+                    probe.transform.parent = transform;
                     RaycastHit info;
                     // The ray is cast down from height 50 for 256 units. Probes sit 10 units above
                     // the hit, or at height 0 if nothing is hit.
                     if (Physics.Raycast(new Vector3(i * Step + Step / 2, 50, j * Step + Step / 2), Vector3.down, out info, 256)) {
-                        go.transform.position = new Vector3(i * Step + Step / 2, info.point.y + 10, j * Step + Step / 2);
+                        probe.transform.position = new Vector3(i * Step + Step / 2, info.point.y + 10, j * Step + Step / 2);
                     }
                     else {
-                        go.transform.position = new Vector3(i * Step + Step / 2, 0, j * Step + Step / 2);
+                        probe.transform.position = new Vector3(i * Step + Step / 2, 0, j * Step + Step / 2);
                     }
-                    Probes.Add(go);
+                    Probes.Add(probe);
                 }
             }
             // The wait gives the scene time to load before the probes capture it.
             StartCoroutine(RenderProbes(5));
         }
 
-        private IEnumerator RenderProbes(float f) {
-            yield return new WaitForSeconds(f);
+        private IEnumerator RenderProbes(float delay) {
+            yield return new WaitForSeconds(delay);
             foreach (var probe in Probes) {
                 probe.RenderProbe();
 
