@@ -70,9 +70,9 @@ namespace Assets.Code.Things.Extensions
 			    Rigidbody rb = hits[i].rigidbody;
 			    if (rb != null)
 			    {
-			        ActiveThing a = rb.GetComponent<ActiveThing>();
-                    if(a != Main)
-                        thingsIn.Add(a);
+			        ActiveThing thing = rb.GetComponent<ActiveThing>();
+                    if(thing != Main)
+                        thingsIn.Add(thing);
 			    }
 			}
 		}

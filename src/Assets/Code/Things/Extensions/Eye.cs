@@ -75,8 +75,7 @@ namespace Assets.Code.Things.Extensions
 		{
 			if (Application.isPlaying)
 			{
-				Vector3 s = transform.localScale;
-				if (s.z < 0)
+				if (transform.localScale.z < 0)
 				{
 					// A negative Z scale is flipped positive; the left/right mirroring is done by
 					// the _flip shader value instead.
@@ -88,7 +87,7 @@ namespace Assets.Code.Things.Extensions
 			{
 			    // Eyes are drawn above quality 1, at start and on later quality changes.
 			    enabled = Settings.Graphics.Quality > 1;
-			    Settings.Graphics.OnQualityChange += ReQualtiy;
+			    Settings.Graphics.OnQualityChange += QualityChange;
 
 				defaultEulers = transform.localEulerAngles;
 				Main.AddEye (this);
@@ -132,9 +131,9 @@ namespace Assets.Code.Things.Extensions
 			}
 		}
 
-	    private void ReQualtiy(int obj)
+	    private void QualityChange(int quality)
 	    {
-	        enabled = obj > 1;
+	        enabled = quality > 1;
 	    }
 
 	    public enum EyeType
@@ -145,7 +144,7 @@ namespace Assets.Code.Things.Extensions
 
 		private void OnDestroy()
 	    {
-	        Settings.Graphics.OnQualityChange -= ReQualtiy;
+	        Settings.Graphics.OnQualityChange -= QualityChange;
 	    }
 	    void Update()
 		{
@@ -168,27 +167,25 @@ namespace Assets.Code.Things.Extensions
 					transform.localRotation = rotation = newRotation;
 				}
 
-				var ns = Vector3.Lerp (transform.localScale, NormalScale (), Time.deltaTime * 5f);
-				if (scale != ns)
+				var newScale = Vector3.Lerp (transform.localScale, NormalScale (), Time.deltaTime * 5f);
+				if (scale != newScale)
 				{
-					transform.localScale = scale = ns;
+					transform.localScale = scale = newScale;
 				}
 
 				if(_currentBlock != null)
 				{
-					float slide = _defaultSlide + Main.EyeSlide * 2f;
-					_slide = slide;
+					_slide = _defaultSlide + Main.EyeSlide * 2f;
 					_currentBlock.SetFloat ("_vieckoSlide", _slide);
 					// Focus is clamped to [-1, 1]; at Focus 1 and eye scale 1, the iris moves
 					// 0.075 along X.
-					Vector3 offset = _defaultOffset
+					_offset = _defaultOffset
 					                 + Mathf.Clamp (Main.Focus, -1, 1) * Vector3.right / _defaultScale * 0.075f;
-					_offset = offset;
 					_currentBlock.SetVector ("_duhovkaOffset", _offset);
 
-				    foreach (var rendrerer in _renderers)
+				    foreach (var renderer in _renderers)
 				    {
-				        rendrerer.SetPropertyBlock(_currentBlock);
+				        renderer.SetPropertyBlock(_currentBlock);
 				    }
 				}
 			}
