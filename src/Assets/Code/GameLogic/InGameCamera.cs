@@ -285,12 +285,12 @@ namespace Assets.Code.GameLogic
         /// <summary>
         /// Overloads that only match the event signatures of Graphics.OnChange and OnQualityChange.
         /// </summary>
-        private void RefreshSettings(Graphics.Setting setting, float f)
+        private void RefreshSettings(Graphics.Setting setting, float value)
         {
             RefreshSettings();
         }
 
-        private void RefreshSettings(int f)
+        private void RefreshSettings(int quality)
         {
             RefreshSettings();
         }

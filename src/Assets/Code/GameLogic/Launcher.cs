@@ -17,17 +17,17 @@ namespace Assets.Code.GameLogic
     {
         private void Start()
         {
-            string s = "MainMenu";
-            Action a = null;
+            string sceneName = "MainMenu";
+            Action onLoad = null;
 
             // Any argument starting with "-server" hosts the configured server map and loads it in place
             // of the main menu.
             foreach (string arg in Environment.GetCommandLineArgs())
                 if (arg.StartsWith("-server"))
                 {
-                    s = JsonMonoSingleton<ServerSettings, ServerSettings.B, ServerSettings.S, ServerSettings.I, ServerSettings.F>.Instance[ServerSettings.S.Map];
-                    CustomNetworkManager.Instance.CustomHost(ServerSettings.Instance[ServerSettings.S.ServerName].Replace('#', ' '), (uint)(ServerSettings.Instance[ServerSettings.F.MaxPlayers] * 32f), s, GLUISettings.Instance.GameMode, ServerSettings.Instance[ServerSettings.S.Password]);
-                    a = () =>
+                    sceneName = JsonMonoSingleton<ServerSettings, ServerSettings.B, ServerSettings.S, ServerSettings.I, ServerSettings.F>.Instance[ServerSettings.S.Map];
+                    CustomNetworkManager.Instance.CustomHost(ServerSettings.Instance[ServerSettings.S.ServerName].Replace('#', ' '), (uint)(ServerSettings.Instance[ServerSettings.F.MaxPlayers] * 32f), sceneName, GLUISettings.Instance.GameMode, ServerSettings.Instance[ServerSettings.S.Password]);
+                    onLoad = () =>
                     {
                         // The UI camera's listener is removed so it does not compete with the
                         // in-game camera's audio listener.
@@ -37,7 +37,7 @@ namespace Assets.Code.GameLogic
                     };
                 }
 
-            LoadingScreen.Load(s, a);
+            LoadingScreen.Load(sceneName, onLoad);
 
             // Each "patch-" flag runs its defaults once per PlayerPrefs store. The flag is saved
             // before the changes, so a crash part-way through will not repeat them.

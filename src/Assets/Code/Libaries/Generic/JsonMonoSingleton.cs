@@ -31,7 +31,7 @@ namespace Assets.Code.Libaries.Generic
         private Dictionary<FLOATS, float> _floats = new Dictionary<FLOATS, float>();
 
         
-        private JSONObject _J;
+        private JSONObject _json;
         public JsonMonoSingleton()
         {
 
@@ -127,7 +127,7 @@ namespace Assets.Code.Libaries.Generic
 
         /// <summary>
         /// A missing file is created empty, so Deserialize parses an empty string and every key
-        /// falls back to the defaults in _privateJSONGet. SetDefaults runs before that parse, so
+        /// falls back to the defaults in ReadFromJson. SetDefaults runs before that parse, so
         /// any values it writes through the indexers are added first and the later Add calls for
         /// those keys throw and are only logged.
         /// </summary>
@@ -148,7 +148,7 @@ namespace Assets.Code.Libaries.Generic
         {
             // Replaces the JSON object but not the dictionaries, so calling this again after load
             // makes every Add throw for existing keys and leaves the old values.
-            _J = new JSONObject(json);
+            _json = new JSONObject(json);
             CacheFromJSON();
         }
 
@@ -162,9 +162,9 @@ namespace Assets.Code.Libaries.Generic
         {
             // Built from scratch from the dictionaries, so JSON fields with no matching enum
             // member are dropped on save.
-            _J = new JSONObject();
+            _json = new JSONObject();
             AddToJSON();
-            return _J.Print(true);
+            return _json.Print(true);
         }
 
 
@@ -232,33 +232,33 @@ namespace Assets.Code.Libaries.Generic
         /// Missing fields are added with a default (false, empty string, 0, 0f) and that default is
         /// returned, so a partial or empty file still yields a value for every member.
         /// </summary>
-        private bool _privateJSONGet(BOOLS e)
+        private bool ReadFromJson(BOOLS e)
         {
 
-            if (!_J.HasField(e.ToString()))
-                _J.AddField(e.ToString(), false);
-            return _J.GetField(e.ToString()).b;
+            if (!_json.HasField(e.ToString()))
+                _json.AddField(e.ToString(), false);
+            return _json.GetField(e.ToString()).b;
 
         
         }
-        private string _privateJSONGet(STRINGS e)
+        private string ReadFromJson(STRINGS e)
         {
-            if (!_J.HasField(e.ToString()))
-                _J.AddField(e.ToString(), string.Empty);
-            return _J.GetField(e.ToString()).str;
+            if (!_json.HasField(e.ToString()))
+                _json.AddField(e.ToString(), string.Empty);
+            return _json.GetField(e.ToString()).str;
         }
-        private int _privateJSONGet(INTS e)
+        private int ReadFromJson(INTS e)
         {
-            if (!_J.HasField(e.ToString()))
-                _J.AddField(e.ToString(), 0);
+            if (!_json.HasField(e.ToString()))
+                _json.AddField(e.ToString(), 0);
             // The stored integer is narrowed to int; values outside int range wrap.
-            return (int)_J.GetField(e.ToString()).i;
+            return (int)_json.GetField(e.ToString()).i;
         }
-        private float _privateJSONGet(FLOATS e)
+        private float ReadFromJson(FLOATS e)
         {
-            if (!_J.HasField(e.ToString()))
-                _J.AddField(e.ToString(), 0f);
-            return _J.GetField(e.ToString()).f;
+            if (!_json.HasField(e.ToString()))
+                _json.AddField(e.ToString(), 0f);
+            return _json.GetField(e.ToString()).f;
         }
 
 
@@ -273,7 +273,7 @@ namespace Assets.Code.Libaries.Generic
             {
                 try
                 {
-                    _bools.Add(value, _privateJSONGet(value));
+                    _bools.Add(value, ReadFromJson(value));
                 }
                 catch (Exception e)
                 {
@@ -286,7 +286,7 @@ namespace Assets.Code.Libaries.Generic
             {
                 try
                 {
-                    _strings.Add(value, _privateJSONGet(value));
+                    _strings.Add(value, ReadFromJson(value));
                 }
                 catch (Exception e)
                 {
@@ -299,7 +299,7 @@ namespace Assets.Code.Libaries.Generic
             {
                 try
                 {
-                    _floats.Add(value, _privateJSONGet(value));
+                    _floats.Add(value, ReadFromJson(value));
                 }
                 catch (Exception e)
                 {
@@ -312,7 +312,7 @@ namespace Assets.Code.Libaries.Generic
             {
                 try
                 {
-                    _ints.Add(value, _privateJSONGet(value));
+                    _ints.Add(value, ReadFromJson(value));
                 }
                 catch (Exception e)
                 {
@@ -330,7 +330,7 @@ namespace Assets.Code.Libaries.Generic
             {
                 try
                 {
-                    _J.AddField(value.ToString(), _bools[value]);
+                    _json.AddField(value.ToString(), _bools[value]);
                 }
                 catch (Exception e)
                 {
@@ -343,7 +343,7 @@ namespace Assets.Code.Libaries.Generic
             {
                 try
                 {
-                    _J.AddField(value.ToString(), _strings[value]);
+                    _json.AddField(value.ToString(), _strings[value]);
                 }
                 catch (Exception e)
                 {
@@ -356,7 +356,7 @@ namespace Assets.Code.Libaries.Generic
             {
                 try
                 {
-                    _J.AddField(value.ToString(), _floats[value]);
+                    _json.AddField(value.ToString(), _floats[value]);
                 }
                 catch (Exception e)
                 {
@@ -369,7 +369,7 @@ namespace Assets.Code.Libaries.Generic
             {
                 try
                 {
-                    _J.AddField(value.ToString(), _ints[value]);
+                    _json.AddField(value.ToString(), _ints[value]);
                 }
                 catch (Exception e)
                 {
