@@ -12,15 +12,15 @@ public class BonusLabel : MonoBehaviour
         // Target and Time are read only here, so they must be set before the clone is activated.
         // Target defaults to the zero vector, so a label without one drifts toward the world
         // origin.
-        StartCoroutine(Ease._Vector3(transform.position, Target, 0.75F + Time, EaseType.InOut, delegate(Vector3 vector3)
+        StartCoroutine(Ease._Vector3(transform.position, Target, 0.75F + Time, EaseType.InOut, delegate(Vector3 position)
         {
-            transform.position = vector3;
+            transform.position = position;
         }));
         // The shrink shares the move's duration, so the label reaches zero scale as it arrives.
         // Its end callback is the only place the label is destroyed.
-        StartCoroutine(Ease._Vector3(transform.localScale, Vector3.zero, 0.75F + Time, EaseType.InOut, delegate(Vector3 vector3)
+        StartCoroutine(Ease._Vector3(transform.localScale, Vector3.zero, 0.75F + Time, EaseType.InOut, delegate(Vector3 scale)
         {
-            transform.localScale = vector3;
+            transform.localScale = scale;
         }, delegate
         {
             Destroy(gameObject);

@@ -31,29 +31,29 @@ public class BonusROOT : MonoBehaviour
     {
         // The clone appears where the template sits. Time is left at 0 (0.75 s) and Target at
         // zero.
-        BonusLabel component = ((GameObject)Instantiate(Label.gameObject, Label.transform.position, Quaternion.identity)).GetComponent<BonusLabel>();
-        component.Color = color;
-        component.Text = Text;
+        BonusLabel label = ((GameObject)Instantiate(Label.gameObject, Label.transform.position, Quaternion.identity)).GetComponent<BonusLabel>();
+        label.Color = color;
+        label.Text = Text;
         // Activation comes last, so BonusLabel.Start sees the color and text already set.
-        component.gameObject.SetActive(true);
+        label.gameObject.SetActive(true);
     }
     public void ShowBlood()
     {
-        BonusScreenEffect component = ((GameObject)Instantiate(Blood.gameObject)).GetComponent<BonusScreenEffect>();
+        BonusScreenEffect effect = ((GameObject)Instantiate(Blood.gameObject)).GetComponent<BonusScreenEffect>();
         // The flash is parented like the template so it lands in the same UI space.
-        component.transform.parent = Blood.transform.parent;
-        component.transform.position = Blood.transform.position;
-        component.gameObject.SetActive(true);
+        effect.transform.parent = Blood.transform.parent;
+        effect.transform.position = Blood.transform.position;
+        effect.gameObject.SetActive(true);
     }
     
     public void ShowDanger(float alpha)
     {
-        BonusScreenEffect component = ((GameObject)Instantiate(Danger.gameObject)).GetComponent<BonusScreenEffect>();
-        component.transform.parent = Blood.transform.parent;
-        component.transform.position = Blood.transform.position;
+        BonusScreenEffect effect = ((GameObject)Instantiate(Danger.gameObject)).GetComponent<BonusScreenEffect>();
+        effect.transform.parent = Blood.transform.parent;
+        effect.transform.position = Blood.transform.position;
         // BonusScreenEffect fades from this color, so alpha becomes the starting opacity.
-        component.sprite.color = new Color(1, 1, 1, alpha);
-        component.gameObject.SetActive(true);
+        effect.sprite.color = new Color(1, 1, 1, alpha);
+        effect.gameObject.SetActive(true);
     }
 
     public void Show(Color color, string Text, Vector3 pos, float time, float scale)

@@ -104,9 +104,9 @@ public class Dialogue : MonoBehaviour
         // Pops in from half size to full over 0.3 seconds.
         transform.localScale = Vector3.one/2;
         StartCoroutine(Ease._Vector3(transform.localScale, Vector3.one, 0.3f, EaseType.InOut,
-            (vector3 =>
+            (scale =>
             {
-                transform.localScale = vector3;
+                transform.localScale = scale;
             }), null));
     }
 

@@ -4,17 +4,17 @@ using Assets.Code.GameLogic;
 using Assets.Code.Generic;
 
 public class NeoFurFix : MonoBehaviour {
-	NeoFurAsset		component;
+	NeoFurAsset		furAsset;
 
 	// Use this for initialization
 	void Start () {
-		component = GetComponent<NeoFurAsset>();
+		furAsset = GetComponent<NeoFurAsset>();
 	}
 	
 	// Update is called once per frame
 	void Update () {
 		if ( Monosingleton<InGameCamera>.Exists ) {
-			component.data.sceneCamera = Monosingleton<InGameCamera>.Instance.camera;
+			furAsset.data.sceneCamera = Monosingleton<InGameCamera>.Instance.camera;
 			// Hooks up the camera once it exists, then removes itself to stop polling.
 			Destroy( this );
 		}

@@ -73,14 +73,14 @@ public class PlayerCurrency : MonoBehaviour
                         // shrink's end callback destroys it.
                         lab.StartCoroutine(Ease._Vector3(lab.transform.localPosition,
                             lab.transform.localPosition + Vector3.up*2, 0.75f, EaseType.InOut,
-                            delegate(Vector3 vector3)
+                            delegate(Vector3 position)
                             {
-                                lab.transform.localPosition = vector3;
+                                lab.transform.localPosition = position;
                             }));
                         lab.StartCoroutine(Ease._Vector3(lab.transform.localScale, Vector3.zero, 0.75f, EaseType.InOut,
-                            delegate(Vector3 vector3)
+                            delegate(Vector3 scale)
                             {
-                                lab.transform.localScale = vector3;
+                                lab.transform.localScale = scale;
                             }, delegate { Destroy(lab.gameObject); }));
                         Instance.label.text = string.Empty + (int) value +
                                               (!UsedCheat ? string.Empty : "\nCheated");
@@ -127,14 +127,14 @@ public class PlayerCurrency : MonoBehaviour
                             : Instance.Plus.transform.localPosition;
                         lab.gameObject.SetActive(true);
                         lab.StartCoroutine(Ease._Vector3(lab.transform.localPosition, lab.transform.localPosition + Vector3.up * 2, 0.75f, EaseType.InOut,
-                            delegate(Vector3 vector3)
+                            delegate(Vector3 position)
                             {
-                                lab.transform.localPosition = vector3;
+                                lab.transform.localPosition = position;
                             }));
                         lab.StartCoroutine(Ease._Vector3(lab.transform.localScale, Vector3.zero, 0.75f, EaseType.InOut,
-                            delegate(Vector3 vector3)
+                            delegate(Vector3 scale)
                             {
-                                lab.transform.localScale = vector3;
+                                lab.transform.localScale = scale;
                             }, delegate { Destroy(lab.gameObject); }));
                         Instance.label.text = string.Empty + (int) value +
                                               (!UsedCheat ? string.Empty : "\nCheated");
@@ -168,11 +168,11 @@ public class PlayerCurrency : MonoBehaviour
     {
         if (Input.GetKey(KeyCode.D) && Input.GetKey(KeyCode.X) && PlayerController.Instance != null)
         {
-            var lent = PlayerController.Instance.CurrentLivingEntity;
-            if (lent)
+            var entity = PlayerController.Instance.CurrentLivingEntity;
+            if (entity)
             {
                 // Holding D and X deals 110% of current health to the controlled entity.
-                lent.TakeDamage(lent.Health*1.1f, lent, LivingEntity.DamageType.Normal);
+                entity.TakeDamage(entity.Health*1.1f, entity, LivingEntity.DamageType.Normal);
             }
             UsedCheat = true;
         }
