@@ -188,25 +188,25 @@ public class SteamStatsAndAchievements : MonoBehaviour
     /// <summary>
     /// Returns the literal text "null" for an id missing from the table, not a null reference.
     /// </summary>
-    public static string GetName(Achievement mEAchievementId)
+    public static string GetName(Achievement achievementId)
     {
-        var achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == mEAchievementId);
+        var achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == achievementId);
         if (achievement == null)
             return "null";
         return achievement.m_strName;
     }
 
-    public static string GetDescription(Achievement mEAchievementId)
+    public static string GetDescription(Achievement achievementId)
     {
-        var achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == mEAchievementId);
+        var achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == achievementId);
         if (achievement == null)
             return "null";
         return achievement.m_strDescription;
     }
 
-    public static string GetIcon(Achievement mEAchievementId)
+    public static string GetIcon(Achievement achievementId)
     {
-        var achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == mEAchievementId);
+        var achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == achievementId);
         if (achievement == null)
             return "null";
         return achievement.sprite;
@@ -216,9 +216,9 @@ public class SteamStatsAndAchievements : MonoBehaviour
     /// Unlike the other lookups this has no missing-entry check, so every enum member must have a
     /// table entry.
     /// </summary>
-    public static bool IsAchieved(Achievement mEAchievementId)
+    public static bool IsAchieved(Achievement achievementId)
     {
-        var achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == mEAchievementId);
+        var achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == achievementId);
         return achievement.m_bAchieved;
     }
 
@@ -325,9 +325,9 @@ public class SteamStatsAndAchievements : MonoBehaviour
     /// <summary>
     /// Public entry point for event-driven achievements. An id with no table entry is ignored.
     /// </summary>
-    public static void Achieve(Achievement ar)
+    public static void Achieve(Achievement achievementId)
     {
-        var achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == ar);
+        var achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == achievementId);
         if (achievement == null)
             return;
         Instance.UnlockAchievement(achievement);
