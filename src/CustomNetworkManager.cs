@@ -236,10 +236,10 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 	    NetworkServer.SendToAll(ServerMessage.OPCODE,new ServerMessage(){Message = "Server host has changed the rules.\nEcosystem will be reset in 10 seconds."});
 	    for (int i = 9; i >0 ; i--)
 	    {
-		    int num = i;
+		    int secondsLeft = i;
 		    RunOnUnity.RunDelayed(10-i,()=>
 		    {
-			    NetworkServer.SendToAll(ServerMessage.OPCODE,new ServerMessage(){Message="Server host has changed the rules.\nEcosystem will be reset in "+num+" seconds."});
+			    NetworkServer.SendToAll(ServerMessage.OPCODE,new ServerMessage(){Message="Server host has changed the rules.\nEcosystem will be reset in "+secondsLeft+" seconds."});
 		    });
 	    }
 	    RunOnUnity.RunDelayed(9, () =>
@@ -248,11 +248,11 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 		    {
 			    throw new Exception("Is not server");
 		    }
-		    foreach (var VARIABLE in Assets.Code.Maps.Map.Instance.ActiveThings)
+		    foreach (var thing in Assets.Code.Maps.Map.Instance.ActiveThings)
 		    {
-			    if (VARIABLE!=null)
+			    if (thing!=null)
 			    {
-				    Destroy(VARIABLE.gameObject);
+				    Destroy(thing.gameObject);
 			    }
 		    }
 		    
@@ -262,11 +262,11 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 			    {
 				    throw new Exception("Is not server");
 			    }
-			    foreach (var VARIABLE in Assets.Code.Maps.Map.Instance.ActiveThings)
+			    foreach (var thing in Assets.Code.Maps.Map.Instance.ActiveThings)
 			    {
-				    if (VARIABLE!=null)
+				    if (thing!=null)
 				    {
-					    Destroy(VARIABLE.gameObject);
+					    Destroy(thing.gameObject);
 				    }
 			    }
 			    NetworkServer.SendToAll(ServerMessage.OPCODE,new ServerMessage(){Message="Ecosystem has been reset."});

@@ -59,17 +59,17 @@ public class Drink : ThingAction
     {
         base.LateUpdate();
         
-        var num = Time.deltaTime * Thing.AttackSpeed;
-        Progress += num;
+        var step = Time.deltaTime * Thing.AttackSpeed;
+        Progress += step;
 
         if (Thing.MouthStrenght > 0.5)
         {
             // Above half strength, the mouth closes three times faster than below it.
-            Thing.MouthStrenght -= num * 3;
+            Thing.MouthStrenght -= step * 3;
         }
         else
         {
-            Thing.MouthStrenght -= num;
+            Thing.MouthStrenght -= step;
         }
         Thing.Focus -= Time.deltaTime * 10;
         

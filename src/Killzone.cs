@@ -14,11 +14,11 @@ public class Killzone : MonoBehaviour
         Assets.Code.ActiveThing at = other.attachedRigidbody.GetComponent<Assets.Code.ActiveThing>();
         if (at != null)
         {
-            Assets.Code.LivingEntity LivingEntity = at as Assets.Code.LivingEntity;
+            Assets.Code.LivingEntity entity = at as Assets.Code.LivingEntity;
             if (Teleport == null)
             {
-                if (LivingEntity != null)
-                    LivingEntity.TakeDamage(LivingEntity.Health*1.1f, LivingEntity,
+                if (entity != null)
+                    entity.TakeDamage(entity.Health*1.1f, entity,
                         Assets.Code.LivingEntity.DamageType.Normal);
 
                 at.DestroySelf(5.0f);
@@ -44,7 +44,7 @@ public class Killzone : MonoBehaviour
 
                 if (Assets.Code.PlayerController.Instance != null
                     && Assets.Code.PlayerController.Instance.CurrentLivingEntity != null
-                    && Assets.Code.PlayerController.Instance.CurrentLivingEntity == LivingEntity)
+                    && Assets.Code.PlayerController.Instance.CurrentLivingEntity == entity)
                     Assets.Code.PlayerController.Instance.Camera.transform.position = Teleport.position;
             }
         }

@@ -23,12 +23,12 @@ public class LightInstance : MonoBehaviour {
             GetComponent<Light>().shadows = (Graphics.Quality > 2 && Graphics.Get(Graphics.Setting.SUNSHAFTS) > 0.5f) ? LightShadows.Hard : LightShadows.None;
     }
 
-    private void QualityCHange(int obj)
+    private void QualityCHange(int quality)
     {
         // Quality 0 and 1 disable the whole object; hard shadows need quality 3 or higher and sun
         // shafts above 0.5.
-        gameObject.SetActive(obj > 1);
-        GetComponent<Light>().shadows = (obj > 2 && Graphics.Get(Graphics.Setting.SUNSHAFTS) > 0.5f) ? LightShadows.Hard : LightShadows.None;
+        gameObject.SetActive(quality > 1);
+        GetComponent<Light>().shadows = (quality > 2 && Graphics.Get(Graphics.Setting.SUNSHAFTS) > 0.5f) ? LightShadows.Hard : LightShadows.None;
     }
 
 	void OnDestroy ()

@@ -23,14 +23,14 @@ public class MainMenuImage : MonoBehaviour {
     private int selected;
 	void Update ()
 	{ 
-        bool delta = Button.MiddlePanelOpened;
+        bool panelOpened = Button.MiddlePanelOpened;
 	    for (int i = 0; i < Sprites.Count; i++)
 	    {
 	        Color tmpColor = Sprites[i].color;
 
 	        // Only RGB is lerped toward the tint; alpha is handled separately so tinting and slide
 	        // fading stay independent.
-	        Color desireColor = Color.Lerp(tmpColor, delta ? Dark : Light, Time.unscaledDeltaTime*4f);
+	        Color desireColor = Color.Lerp(tmpColor, panelOpened ? Dark : Light, Time.unscaledDeltaTime*4f);
             tmpColor.r = desireColor.r;
             tmpColor.g = desireColor.g;
             tmpColor.b = desireColor.b;

@@ -31,12 +31,12 @@ public class MyActive : MonoBehaviour
     {
         if (PlayerController.Instance != null)
         {
-            var l = PlayerController.Instance.CurrentLivingEntity;
+            var entity = PlayerController.Instance.CurrentLivingEntity;
             // Shows the key bound to Action2 as the hotkey label.
             HotKey.text = ((KeyCode)Assets.Code.Generic.Monosingleton<Assets.Code.UI.Settings.Controls>.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Action2)).ToString();
-            if (l != null && l.Active != null)
+            if (entity != null && entity.Active != null)
             {
-                icon.Texture = l.Active.Icon;
+                icon.Texture = entity.Active.Icon;
             }
         }
     }
@@ -46,13 +46,13 @@ public class MyActive : MonoBehaviour
     {
         if (PlayerController.Instance != null)
         {
-            var l = PlayerController.Instance.CurrentLivingEntity;
+            var entity = PlayerController.Instance.CurrentLivingEntity;
 
-            if (l != null && l.Active != null)
+            if (entity != null && entity.Active != null)
             {
                 // Width grows as the cooldown drains, e.g. cooldown 10 with 4 remaining gives 60%
                 // of the full width.
-                slided.dimensions = new Vector2((l.Active.Cooldown - l.ActiveCooldown) / l.Active.Cooldown * maxTile.x, maxTile.y);
+                slided.dimensions = new Vector2((entity.Active.Cooldown - entity.ActiveCooldown) / entity.Active.Cooldown * maxTile.x, maxTile.y);
             }
         }
     }

@@ -30,17 +30,17 @@ public class MyPassive : MonoBehaviour
     {
         if (PlayerController.Instance != null)
         {
-            var l = PlayerController.Instance.CurrentLivingEntity;
-            if (l != null)
+            var entity = PlayerController.Instance.CurrentLivingEntity;
+            if (entity != null)
             {
                 // The icon follows the creature, which changes when the player takes over another.
-                if (l.Passive != null && l.Passive.Icon != _shownIcon)
+                if (entity.Passive != null && entity.Passive.Icon != _shownIcon)
                 {
-                    _shownIcon = l.Passive.Icon;
+                    _shownIcon = entity.Passive.Icon;
                     icon.Texture = _shownIcon;
                 }
                 // PassiveValue runs from 0 to 1, e.g. 0.4 gives 40% of the full width.
-                slided.dimensions = new Vector2(l.PassiveValue * _maxTile.x, _maxTile.y);
+                slided.dimensions = new Vector2(entity.PassiveValue * _maxTile.x, _maxTile.y);
             }
         }
     }

@@ -22,16 +22,16 @@ public class MyUltimate : MonoBehaviour
     {
         if (PlayerController.Instance != null)
         {
-            var l = PlayerController.Instance.CurrentLivingEntity;
-            if (l != null)
+            var entity = PlayerController.Instance.CurrentLivingEntity;
+            if (entity != null)
             {
                 // The icon follows the creature, which changes when the player takes over another.
-                if (l.Ultimate != null && l.Ultimate.Icon != _shownIcon)
+                if (entity.Ultimate != null && entity.Ultimate.Icon != _shownIcon)
                 {
-                    _shownIcon = l.Ultimate.Icon;
+                    _shownIcon = entity.Ultimate.Icon;
                     icon.Texture = _shownIcon;
                 }
-                On.SetActive(l.UlimateOn);
+                On.SetActive(entity.UlimateOn);
             }
         }
     }

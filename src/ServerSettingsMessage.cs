@@ -64,12 +64,12 @@ public class ServerSettingsMessage : MessageBase
 	    for (int i = 0; i < size; i++)
 	    {
 		    string name = reader.ReadString();
-		    bool allowskin = reader.ReadByte() == 1;
-		    bool allowplayer = reader.ReadByte() == 1;
+		    bool allowBot = reader.ReadByte() == 1;
+		    bool allowPlayer = reader.ReadByte() == 1;
 		    int min = reader.ReadByte();
 		    int max = reader.ReadUInt16();
 		    int price = reader.ReadUInt16();
-		    _fishSpawnsEnabled.Add(name,new FishSetting(){AllowBotSpawn = allowskin,AllowPlayerSpawn = allowplayer,MinCount = min,MaxCount = max,Price = price});
+		    _fishSpawnsEnabled.Add(name,new FishSetting(){AllowBotSpawn = allowBot,AllowPlayerSpawn = allowPlayer,MinCount = min,MaxCount = max,Price = price});
 	    }	    
 	    
 	    

@@ -13,7 +13,7 @@ public class Tail : MonoBehaviour
     public LivingEntity Thing;
     private Quaternion Default;
     
-    protected Quaternion[] na;
+    protected Quaternion[] rotations;
     private float Lerp;
     protected float subStrenght;
 
@@ -41,13 +41,13 @@ public class Tail : MonoBehaviour
     {
         // The history buffer is sized once, so changing memory after the first enable has no
         // effect on its length.
-        if (na == null)
-            na = new Quaternion[memory];
+        if (rotations == null)
+            rotations = new Quaternion[memory];
         
         // Fills the history with the current pose so the first frames after enabling do not swing
         // toward identity rotations.
         for (int i = 0; i < memory; i++)
-            na[i] = transform.rotation;
+            rotations[i] = transform.rotation;
     }
 
     protected virtual void LateUpdate()
@@ -64,7 +64,7 @@ public class Tail : MonoBehaviour
 
             Push();
 
-            na[0] = rot;
+            rotations[0] = rot;
 
             FinalRoatation(rot);
         }
@@ -84,7 +84,7 @@ public class Tail : MonoBehaviour
     {
         // Turns at most MaxDegree toward the pose from memory-1 frames ago, then blends by
         // subStrenght, so 0 means no lag and 1 means the full capped lag.
-        transform.rotation = Quaternion.Lerp(rot, Quaternion.RotateTowards(rot, na[memory - 1], MaxDegree),
+        transform.rotation = Quaternion.Lerp(rot, Quaternion.RotateTowards(rot, rotations[memory - 1], MaxDegree),
             subStrenght);
     }
 
@@ -92,6 +92,6 @@ public class Tail : MonoBehaviour
     {
         // Runs from the back toward the front so each entry is copied before it is overwritten.
         for (int i = memory - 1; i >= 1; i--)
-            na[i] = na[i - 1];
+            rotations[i] = rotations[i - 1];
     }   
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class TerrainUtilities : MonoBehaviour {
     public enum TerrainType { unity, cubiquity };
-    private TerrainType t;
+    private TerrainType type;
     private Terrain terrain;
     private TerrainData terrainData;
     private Vector3 terrainPos;
@@ -14,13 +14,13 @@ public class TerrainUtilities : MonoBehaviour {
 
     void Start() {
         if (GetComponent<Terrain>() != null) {
-            t = TerrainType.unity;
+            type = TerrainType.unity;
             terrain = GetComponent<Terrain>();
             terrainData = terrain.terrainData;
             terrainPos = terrain.transform.position;
         }
         if (GetComponent<Cubiquity.TerrainVolume>() != null) {
-            t = TerrainType.cubiquity;
+            type = TerrainType.cubiquity;
             _terrainVolume = GetComponent<Cubiquity.TerrainVolume>();
             terrainPos = _terrainVolume.transform.position;
         }
@@ -31,7 +31,7 @@ public class TerrainUtilities : MonoBehaviour {
     /// the lookup throws.
     /// </summary>
     public float GetSandAmount(Vector3 worldPos) {
-        switch (t) {
+        switch (type) {
             case TerrainType.unity:
                 return GetTextureMix(worldPos)[4];
             case TerrainType.cubiquity:
@@ -41,7 +41,7 @@ public class TerrainUtilities : MonoBehaviour {
     }
 
     private float[] GetTextureMix(Vector3 WorldPos) {
-        switch (t) {
+        switch (type) {
             case TerrainType.unity:
                 // World XZ is mapped to alphamap cells. A point off the terrain gives out-of-range
                 // coordinates for GetAlphamaps.
@@ -65,13 +65,13 @@ public class TerrainUtilities : MonoBehaviour {
 
                 Cubiquity.MaterialSet cellMatSet = _terrainVolume.data.GetVoxel(mapX2, mapY2, mapZ2);
 
-                float[] cellMixo = new float[cellMatSet.weights.Length];
+                float[] voxelMix = new float[cellMatSet.weights.Length];
                 for (uint n = 0; n < cellMatSet.weights.Length; n++) {
                     // Voxel weights are bytes, scaled to 0–1 to match splat weights.
-                    cellMixo[n] = cellMatSet.weights[n] / 255f;
+                    voxelMix[n] = cellMatSet.weights[n] / 255f;
                 }
 
-                return cellMixo;
+                return voxelMix;
         }
         return null;
     }
