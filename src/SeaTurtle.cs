@@ -143,9 +143,9 @@ public class SeaTurtle : Assets.Code.Things.Fish {
     }
     bool tempWalking = IsWalking;
     IsWalking = false;
-    // Layer mask 256 is layer 8 only. The ray reaches 1.7 × Scale and only counts while above
+    // The layer mask is layer 8 only. The ray reaches 1.7 × Scale and only counts while above
     // water level.
-    if (IsAboveWaterLevel&&Physics.Raycast(transform.position, Vector3.down, out hit, 1.7f*Scale, 256))
+    if (IsAboveWaterLevel&&Physics.Raycast(transform.position, Vector3.down, out hit, 1.7f*Scale, layerMask))
     {
       IsWalking = true;
     }
@@ -177,7 +177,7 @@ public class SeaTurtle : Assets.Code.Things.Fish {
 
     // Each offset is from -1 to 1, so the probe ray leans toward any side.
     if (UnityEngine.Random.Range(0f, 100f) < 70f &&
-        Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))), out hit, 2.5f * Scale+1+Magnitude, 256))
+        Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))), out hit, 2.5f * Scale+1+Magnitude, layerMask))
     {
       Vector3 evasionDir = hit.normal;
 
