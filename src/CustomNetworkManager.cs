@@ -141,8 +141,7 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 				    packet.Names[i] = kvp.Value.Name;
 				    packet.Fish[i] = kvp.Value.LivingEntity != null ? kvp.Value.LivingEntity.name : "-";
 				    byte error;
-				    int time = NetworkTransport.GetCurrentRtt(Mathf.Clamp(kvp.Key.hostId,0,9999),kvp.Key.connectionId, out error);
-				    packet.Pings[i] = time;
+				    packet.Pings[i] = NetworkTransport.GetCurrentRtt(Mathf.Clamp(kvp.Key.hostId,0,9999),kvp.Key.connectionId, out error);
 				    packet.Levels[i] = kvp.Value.LivingEntity != null ? kvp.Value.LivingEntity.Level : 0;
 				    i++;
 			    }

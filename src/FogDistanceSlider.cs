@@ -19,10 +19,8 @@ public class FogDistanceSlider : MonoBehaviour
 
     private void LateUpdate()
     {
-        Vector3 localPosition = this.Slider.transform.localPosition;
-
         // The setter clamps to 0..1 and the knob is then snapped back inside the track.
-        Graphics.FogDistance = localPosition.x / (this.background.dimensions.x * this.background.scale.x / 20);
+        Graphics.FogDistance = this.Slider.transform.localPosition.x / (this.background.dimensions.x * this.background.scale.x / 20);
         this.Slider.transform.localPosition = new Vector3(this.background.dimensions.x * this.background.scale.x / 20 * Graphics.FogDistance, 0, 0);
         // Shown as 50% to 100%: 0 gives 50%, 0.5 gives 75%.
         this.TextMesh.text = (int)(100 * (0.5f + 0.5f * Graphics.FogDistance)) + "%";

@@ -28,9 +28,7 @@ public class Hypnose : Passive
 		{
 			// The meter charges only while the entity's Action object is active; otherwise it
 			// drains one unit per second.
-			var currentDigesting = (en.Action != null && en.Action.gameObject.activeSelf) ? true : false;
-			
-			if (currentDigesting)
+			if (en.Action != null && en.Action.gameObject.activeSelf)
 			{
 				if (thingsIn.Count > 0)
 				{
