@@ -50,9 +50,9 @@ public class Hypnose : Passive
 				{
                     // Layer mask 1024 is layer 10. The sphere cast reaches 5 times the entity's
                     // scale.
-                    var size = Physics.SphereCastNonAlloc(en.transform.position, 2, en.Forward, hits, 5 * en.Scale, 1024,
+                    var hitCount = Physics.SphereCastNonAlloc(en.transform.position, 2, en.Forward, hits, 5 * en.Scale, 1024,
                         QueryTriggerInteraction.Ignore);
-					for (int i = 0; i < size; i++) 
+					for (int i = 0; i < hitCount; i++) 
 					{
                         var rigid = hits[i].rigidbody;
 						if (rigid != null)

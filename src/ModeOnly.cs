@@ -1,5 +1,4 @@
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Libaries.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -16,7 +15,7 @@ public class ModeOnly : Assets.Code.Thing
         if (Application.isPlaying)
         {
             base.Awake();
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode != Mode && Mode != Gameplay.Mode.Sandbox) Destroy(gameObject);
+            if (Gameplay.Instance.GameMode != Mode && Mode != Gameplay.Mode.Sandbox) Destroy(gameObject);
         }
     }
     private void OnValidate()

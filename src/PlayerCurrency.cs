@@ -1,6 +1,5 @@
 using Assets.Code;
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Libaries.Generic;
 using UnityEngine;
 
 public class PlayerCurrency : MonoBehaviour
@@ -56,16 +55,16 @@ public class PlayerCurrency : MonoBehaviour
                     // The change is measured in whole units. For example, 10.7 → 12.2 gives 12 −
                     // 10 = +2, while 10.2 → 10.9 gives 0, so nothing is shown and the label keeps
                     // its old text.
-                    var amount = (int) value - (int) _survivalAmount;
-                    if (amount != 0)
+                    var change = (int) value - (int) _survivalAmount;
+                    if (change != 0)
                     {
-                        var lab = Instantiate(amount <= 0 ? Instance.Minus.gameObject : Instance.Plus.gameObject)
+                        var lab = Instantiate(change <= 0 ? Instance.Minus.gameObject : Instance.Plus.gameObject)
                             .GetComponent<tk2dTextMesh>();
                         // A negative number carries its own minus sign, so only gains get a "+": 4
                         // shows as "+4" and -3 as "-3".
-                        lab.text = (amount <= 0 ? string.Empty : "+") + amount;
+                        lab.text = (change <= 0 ? string.Empty : "+") + change;
                         lab.transform.parent = Instance.transform;
-                        lab.transform.localPosition = amount <= 0
+                        lab.transform.localPosition = change <= 0
                             ? Instance.Minus.transform.localPosition
                             : Instance.Plus.transform.localPosition;
                         lab.gameObject.SetActive(true);
@@ -116,13 +115,13 @@ public class PlayerCurrency : MonoBehaviour
                     Instance.sprite.SetSprite("currency");
                     // Same whole-unit difference and popup as for the survival score, but with the
                     // first currency sprite.
-                    var amount = (int)value - (int)_amount;
-                    if (amount != 0)
+                    var change = (int)value - (int)_amount;
+                    if (change != 0)
                     {
-                        var lab = Instantiate(amount <= 0 ? Instance.Minus.gameObject : Instance.Plus.gameObject).GetComponent<tk2dTextMesh>();
-                        lab.text = (amount <= 0 ? string.Empty : "+") + amount;
+                        var lab = Instantiate(change <= 0 ? Instance.Minus.gameObject : Instance.Plus.gameObject).GetComponent<tk2dTextMesh>();
+                        lab.text = (change <= 0 ? string.Empty : "+") + change;
                         lab.transform.parent = Instance.transform;
-                        lab.transform.localPosition = amount <= 0
+                        lab.transform.localPosition = change <= 0
                             ? Instance.Minus.transform.localPosition
                             : Instance.Plus.transform.localPosition;
                         lab.gameObject.SetActive(true);
@@ -157,7 +156,7 @@ public class PlayerCurrency : MonoBehaviour
         // Starts with the session currency. In Survival this is replaced by the saved score, and
         // reading it loads that score from PlayerPrefs.
         label.text = string.Empty + (int)Amount;
-        if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival)
+        if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
         {
             Instance.sprite.SetSprite("currency2");
             label.text = string.Empty + (int)SurvivalAmount;
@@ -179,7 +178,7 @@ public class PlayerCurrency : MonoBehaviour
         if (Input.GetKey(KeyCode.L) && Input.GetKey(KeyCode.I))
         {
             UsedCheat = true;
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival)
+            if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
             {
                 SurvivalAmount++;
                 return;

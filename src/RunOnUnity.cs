@@ -91,13 +91,13 @@ public class RunOnUnity : Monosingleton<RunOnUnity> {
     /// The delay uses scaled time, so a time scale of zero holds the action indefinitely; the
     /// coroutine stops if the runner is destroyed.
     /// </summary>
-    public static Coroutine RunDelayed(float f, Action a)
+    public static Coroutine RunDelayed(float delay, Action a)
     {
         if (_instance == null)
         {
             Create();
         }
-        return _instance.StartCoroutine(_coroutineAction(a, f));
+        return _instance.StartCoroutine(_coroutineAction(a, delay));
     }
     static IEnumerator _coroutineAction(Action a, float delay)
     {

@@ -42,9 +42,9 @@ public class SpectateController : MonoBehaviour {
         targetRotation *= rot;
         // Roll is bled out gradually toward zero rather than cut at once, so the horizon levels
         // without a snap.
-        Vector3 w = targetRotation.eulerAngles;
-        w.z = 0;
-        targetRotation = Quaternion.Lerp(targetRotation, Quaternion.Euler(w), Time.unscaledDeltaTime);
+        Vector3 euler = targetRotation.eulerAngles;
+        euler.z = 0;
+        targetRotation = Quaternion.Lerp(targetRotation, Quaternion.Euler(euler), Time.unscaledDeltaTime);
         transform.rotation = Quaternion.Lerp(lastRot, targetRotation,Time.unscaledDeltaTime * 3);
 
         if (Input.GetKey((KeyCode)Assets.Code.Generic.Monosingleton<Assets.Code.UI.Settings.Controls>.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Forward))) {
