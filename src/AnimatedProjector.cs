@@ -10,12 +10,12 @@ public class AnimatedProjector : MonoBehaviour
 	public Texture2D[] frames;
 	public float fps = 30;
 	private int frameIndex;
-	private Light l;
+	private Light cookieLight;
 	
 	// Use this for initialization
 	void Start ()
 	{
-		l = GetComponent<Light> ();
+		cookieLight = GetComponent<Light> ();
 		NextFrame ();
 		InvokeRepeating ("NextFrame", 1 / fps, 1 / fps);
 	}
@@ -26,7 +26,7 @@ public class AnimatedProjector : MonoBehaviour
 		// With no frames assigned there is nothing to show.
 		if ( frames.Length == 0 )
 			return;
-		l.cookie = frames [frameIndex];
+		cookieLight.cookie = frames [frameIndex];
 		frameIndex = (frameIndex + 1) % frames.Length;
 	}
 }

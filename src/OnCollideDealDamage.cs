@@ -14,16 +14,16 @@ public class OnCollideDealDamage : MonoBehaviour
     private void OnCollisionEnter(Collision collision)
     {
         var col = collision.collider;
-        var r = col.attachedRigidbody;
+        var body = col.attachedRigidbody;
 
-        if (r == null)
+        if (body == null)
             return;
         // The owner's own body is skipped so a creature never damages itself through its own
         // collider.
-        if (r == Main.rigidbody)
+        if (body == Main.rigidbody)
             return;
 
-        var at = r.GetComponent<ActiveThing>();
+        var at = body.GetComponent<ActiveThing>();
 
         if (at == null)
             return;
@@ -44,7 +44,7 @@ public class OnCollideDealDamage : MonoBehaviour
         {
             var force = (col.transform.position - Main.transform.position).normalized * ForceMultiplier;
 
-            r.AddForceAtPosition(force, transform.position, ForceMode.VelocityChange);
+            body.AddForceAtPosition(force, transform.position, ForceMode.VelocityChange);
         }
     }
 }

@@ -141,7 +141,7 @@ public class SeaTurtle : Assets.Code.Things.Fish {
       if (!hasAuthority)
         return;
     }
-    bool tempWalking = IsWalking;
+    bool wasWalking = IsWalking;
     IsWalking = false;
     // The layer mask is layer 8 only. The ray reaches 1.7 × Scale and only counts while above
     // water level.
@@ -157,7 +157,7 @@ public class SeaTurtle : Assets.Code.Things.Fish {
 
     // The radius is halved or doubled only when the state changes, so the two steps cancel out;
     // changing it every frame would shrink or grow it without limit.
-    if (tempWalking != IsWalking)
+    if (wasWalking != IsWalking)
     {
       if(IsWalking)
         GetComponent<CapsuleCollider>().radius *= 0.5f;
@@ -194,9 +194,9 @@ public class SeaTurtle : Assets.Code.Things.Fish {
       return;
     rigidbody.angularVelocity = Vector3.zero;
 
-    Vector3 vecter = TargetRotation.eulerAngles;
+    Vector3 euler = TargetRotation.eulerAngles;
     // Bleeds roll out of the target so the creature settles upright.
-    TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(vecter.x, vecter.y, 0)), 3 * Time.deltaTime*(!IsContolledExternaly?0.85f:1f));
+    TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(euler.x, euler.y, 0)), 3 * Time.deltaTime*(!IsContolledExternaly?0.85f:1f));
 
     float force = 1;
 
