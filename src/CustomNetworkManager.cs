@@ -141,8 +141,7 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 				    packet.Names[i] = kvp.Value.Name;
 				    packet.Fish[i] = kvp.Value.LivingEntity != null ? kvp.Value.LivingEntity.name : "-";
 				    byte error;
-				    int time = NetworkTransport.GetCurrentRtt(Mathf.Clamp(kvp.Key.hostId,0,9999),kvp.Key.connectionId, out error);
-				    packet.Pings[i] = time;
+				    packet.Pings[i] = NetworkTransport.GetCurrentRtt(Mathf.Clamp(kvp.Key.hostId,0,9999),kvp.Key.connectionId, out error);
 				    packet.Levels[i] = kvp.Value.LivingEntity != null ? kvp.Value.LivingEntity.Level : 0;
 				    i++;
 			    }
@@ -236,10 +235,10 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 	    NetworkServer.SendToAll(ServerMessage.OPCODE,new ServerMessage(){Message = "Server host has changed the rules.\nEcosystem will be reset in 10 seconds."});
 	    for (int i = 9; i >0 ; i--)
 	    {
-		    int num = i;
+		    int secondsLeft = i;
 		    RunOnUnity.RunDelayed(10-i,()=>
 		    {
-			    NetworkServer.SendToAll(ServerMessage.OPCODE,new ServerMessage(){Message="Server host has changed the rules.\nEcosystem will be reset in "+num+" seconds."});
+			    NetworkServer.SendToAll(ServerMessage.OPCODE,new ServerMessage(){Message="Server host has changed the rules.\nEcosystem will be reset in "+secondsLeft+" seconds."});
 		    });
 	    }
 	    RunOnUnity.RunDelayed(9, () =>
@@ -248,11 +247,11 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 		    {
 			    throw new Exception("Is not server");
 		    }
-		    foreach (var VARIABLE in Assets.Code.Maps.Map.Instance.ActiveThings)
+		    foreach (var thing in Assets.Code.Maps.Map.Instance.ActiveThings)
 		    {
-			    if (VARIABLE!=null)
+			    if (thing!=null)
 			    {
-				    Destroy(VARIABLE.gameObject);
+				    Destroy(thing.gameObject);
 			    }
 		    }
 		    
@@ -262,11 +261,11 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 			    {
 				    throw new Exception("Is not server");
 			    }
-			    foreach (var VARIABLE in Assets.Code.Maps.Map.Instance.ActiveThings)
+			    foreach (var thing in Assets.Code.Maps.Map.Instance.ActiveThings)
 			    {
-				    if (VARIABLE!=null)
+				    if (thing!=null)
 				    {
-					    Destroy(VARIABLE.gameObject);
+					    Destroy(thing.gameObject);
 				    }
 			    }
 			    NetworkServer.SendToAll(ServerMessage.OPCODE,new ServerMessage(){Message="Ecosystem has been reset."});

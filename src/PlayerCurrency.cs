@@ -1,6 +1,5 @@
 using Assets.Code;
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Libaries.Generic;
 using UnityEngine;
 
 public class PlayerCurrency : MonoBehaviour
@@ -56,16 +55,16 @@ public class PlayerCurrency : MonoBehaviour
                     // The change is measured in whole units. For example, 10.7 → 12.2 gives 12 −
                     // 10 = +2, while 10.2 → 10.9 gives 0, so nothing is shown and the label keeps
                     // its old text.
-                    var amount = (int) value - (int) _survivalAmount;
-                    if (amount != 0)
+                    var change = (int) value - (int) _survivalAmount;
+                    if (change != 0)
                     {
-                        var lab = Instantiate(amount <= 0 ? Instance.Minus.gameObject : Instance.Plus.gameObject)
+                        var lab = Instantiate(change <= 0 ? Instance.Minus.gameObject : Instance.Plus.gameObject)
                             .GetComponent<tk2dTextMesh>();
                         // A negative number carries its own minus sign, so only gains get a "+": 4
                         // shows as "+4" and -3 as "-3".
-                        lab.text = (amount <= 0 ? string.Empty : "+") + amount;
+                        lab.text = (change <= 0 ? string.Empty : "+") + change;
                         lab.transform.parent = Instance.transform;
-                        lab.transform.localPosition = amount <= 0
+                        lab.transform.localPosition = change <= 0
                             ? Instance.Minus.transform.localPosition
                             : Instance.Plus.transform.localPosition;
                         lab.gameObject.SetActive(true);
@@ -73,14 +72,14 @@ public class PlayerCurrency : MonoBehaviour
                         // shrink's end callback destroys it.
                         lab.StartCoroutine(Ease._Vector3(lab.transform.localPosition,
                             lab.transform.localPosition + Vector3.up*2, 0.75f, EaseType.InOut,
-                            delegate(Vector3 vector3)
+                            delegate(Vector3 position)
                             {
-                                lab.transform.localPosition = vector3;
+                                lab.transform.localPosition = position;
                             }));
                         lab.StartCoroutine(Ease._Vector3(lab.transform.localScale, Vector3.zero, 0.75f, EaseType.InOut,
-                            delegate(Vector3 vector3)
+                            delegate(Vector3 scale)
                             {
-                                lab.transform.localScale = vector3;
+                                lab.transform.localScale = scale;
                             }, delegate { Destroy(lab.gameObject); }));
                         Instance.label.text = string.Empty + (int) value +
                                               (!UsedCheat ? string.Empty : "\nCheated");
@@ -116,25 +115,25 @@ public class PlayerCurrency : MonoBehaviour
                     Instance.sprite.SetSprite("currency");
                     // Same whole-unit difference and popup as for the survival score, but with the
                     // first currency sprite.
-                    var amount = (int)value - (int)_amount;
-                    if (amount != 0)
+                    var change = (int)value - (int)_amount;
+                    if (change != 0)
                     {
-                        var lab = Instantiate(amount <= 0 ? Instance.Minus.gameObject : Instance.Plus.gameObject).GetComponent<tk2dTextMesh>();
-                        lab.text = (amount <= 0 ? string.Empty : "+") + amount;
+                        var lab = Instantiate(change <= 0 ? Instance.Minus.gameObject : Instance.Plus.gameObject).GetComponent<tk2dTextMesh>();
+                        lab.text = (change <= 0 ? string.Empty : "+") + change;
                         lab.transform.parent = Instance.transform;
-                        lab.transform.localPosition = amount <= 0
+                        lab.transform.localPosition = change <= 0
                             ? Instance.Minus.transform.localPosition
                             : Instance.Plus.transform.localPosition;
                         lab.gameObject.SetActive(true);
                         lab.StartCoroutine(Ease._Vector3(lab.transform.localPosition, lab.transform.localPosition + Vector3.up * 2, 0.75f, EaseType.InOut,
-                            delegate(Vector3 vector3)
+                            delegate(Vector3 position)
                             {
-                                lab.transform.localPosition = vector3;
+                                lab.transform.localPosition = position;
                             }));
                         lab.StartCoroutine(Ease._Vector3(lab.transform.localScale, Vector3.zero, 0.75f, EaseType.InOut,
-                            delegate(Vector3 vector3)
+                            delegate(Vector3 scale)
                             {
-                                lab.transform.localScale = vector3;
+                                lab.transform.localScale = scale;
                             }, delegate { Destroy(lab.gameObject); }));
                         Instance.label.text = string.Empty + (int) value +
                                               (!UsedCheat ? string.Empty : "\nCheated");
@@ -157,7 +156,7 @@ public class PlayerCurrency : MonoBehaviour
         // Starts with the session currency. In Survival this is replaced by the saved score, and
         // reading it loads that score from PlayerPrefs.
         label.text = string.Empty + (int)Amount;
-        if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival)
+        if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
         {
             Instance.sprite.SetSprite("currency2");
             label.text = string.Empty + (int)SurvivalAmount;
@@ -168,18 +167,18 @@ public class PlayerCurrency : MonoBehaviour
     {
         if (Input.GetKey(KeyCode.D) && Input.GetKey(KeyCode.X) && PlayerController.Instance != null)
         {
-            var lent = PlayerController.Instance.CurrentLivingEntity;
-            if (lent)
+            var entity = PlayerController.Instance.CurrentLivingEntity;
+            if (entity)
             {
                 // Holding D and X deals 110% of current health to the controlled entity.
-                lent.TakeDamage(lent.Health*1.1f, lent, LivingEntity.DamageType.Normal);
+                entity.TakeDamage(entity.Health*1.1f, entity, LivingEntity.DamageType.Normal);
             }
             UsedCheat = true;
         }
         if (Input.GetKey(KeyCode.L) && Input.GetKey(KeyCode.I))
         {
             UsedCheat = true;
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival)
+            if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
             {
                 SurvivalAmount++;
                 return;
