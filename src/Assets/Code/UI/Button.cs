@@ -115,7 +115,7 @@ namespace Assets.Code.UI
 
             // With a controller, the arrow keys move hover to the neighbouring sibling. A
             // neighbour without a Button leaves hover where it is.
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.ControllerOn && _hover)
+            if (Gameplay.Instance.ControllerOn && _hover)
             {
                 if (Input.GetKeyDown(KeyCode.RightArrow))
                 {
@@ -174,10 +174,10 @@ namespace Assets.Code.UI
         {
             if (Application.isPlaying)
             {
-                HandleControllerChange(JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.ControllerOn);
+                HandleControllerChange(Gameplay.Instance.ControllerOn);
                 // This is paired with the unsubscribe in OnDisable, so disabled buttons stop
                 // reacting to controller changes.
-                JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.OnControllerChange += HandleControllerChange;
+                Gameplay.Instance.OnControllerChange += HandleControllerChange;
             }
             _textMesh = GetComponent<tk2dTextMesh>();
             GetComponent<tk2dUIItem>().isHoverEnabled = true;
@@ -215,7 +215,7 @@ namespace Assets.Code.UI
         {
             if (Application.isPlaying)
             {
-                JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.OnControllerChange -= HandleControllerChange;
+                Gameplay.Instance.OnControllerChange -= HandleControllerChange;
             }
         }
 

@@ -47,7 +47,7 @@ namespace Assets.Code.UI
                 ChatInterfaces.Instance.gameObject.SetActive(true);
                 return;
             }
-            if (Input.GetKeyDown((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Menu)))
+            if (Input.GetKeyDown((KeyCode)Controls.Instance.Get(Controls.Setting.Menu)))
             {
                 Turn(!STATE);
             }

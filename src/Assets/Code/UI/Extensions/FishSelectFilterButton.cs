@@ -122,7 +122,7 @@ namespace Assets.Code.UI.Extensions
             var entities = new List<LivingEntity>();
             entities.AddRange(Resources.LoadAll<LivingEntity>("NPCS"));
             entities.Sort((fish, fish1) => fish.Cost.CompareTo(fish1.Cost));
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival)
+            if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
             {
                 // In Survival the list is sorted again by survival cost, and that order replaces
                 // the Cost order. List.Sort is not stable, so creatures with equal survival cost
@@ -314,7 +314,7 @@ namespace Assets.Code.UI.Extensions
         /// </summary>
         private static Boolean CanBeSelected(LivingEntity fish)
         {
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival)
+            if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
             {
                 return fish.SpawnType != LivingEntity.SurvivalSpawnType.NONE && fish.IsPlayable;
             }
@@ -400,7 +400,7 @@ namespace Assets.Code.UI.Extensions
             if (Buttons.Contains(b))
             {
                 Selected      = Buttons.IndexOf(b);
-                Monosingleton<Audiomanager>.Instance.PlaySoundEffect("SelectFish", 1f);
+                Audiomanager.Instance.PlaySoundEffect("SelectFish", 1f);
                 RefreshDetails();
                 return;
             }
@@ -458,7 +458,7 @@ namespace Assets.Code.UI.Extensions
                 }
             }
 
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival)
+            if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
             {
                 Price.text = l.SurivivalCost != 0 ? l.SurivivalCost + string.Empty : "Free";
                 // Red means the player cannot afford it, yellow means exactly enough, and green
@@ -513,7 +513,7 @@ namespace Assets.Code.UI.Extensions
                     + SteamStatsAndAchievements.GetName(selectedAchievement.Achievement) + ": "
                     + SteamStatsAndAchievements.GetDescription(selectedAchievement.Achievement);
             }
-            CurrencySprite.SetSprite(!isUnlockedViaSteam ? "locked" : JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival ? "currency2" : "currency");
+            CurrencySprite.SetSprite(!isUnlockedViaSteam ? "locked" : Gameplay.Instance.GameMode == Gameplay.Mode.Survival ? "currency2" : "currency");
             LockedAnchor.SetActive(!isUnlockedViaSteam);
             UnlockedAnchor.SetActive(isUnlockedViaSteam);
             // The shown bite rate is 75% of AttackSpeed, so an AttackSpeed of 2 shows "1.5/s".
@@ -848,7 +848,7 @@ namespace Assets.Code.UI.Extensions
                 buyable = CustomNetworkManager.Instance.LoadedServerSettings.FishSpawnsEnabled.ContainsKey(l.name) &&  CustomNetworkManager.Instance.LoadedServerSettings.FishSpawnsEnabled[l.name].Price <= PlayerCurrency.Amount;
             } 
             
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival)
+            if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
             {
                 buyable = l.SurivivalCost <= PlayerCurrency.SurvivalAmount;
             }
@@ -871,7 +871,7 @@ namespace Assets.Code.UI.Extensions
                 }
             }
             // The click sound plays even when the spawn is refused.
-            Assets.Code.Generic.Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Click_Play", 1f);
+            Audiomanager.Instance.PlaySoundEffect("Click_Play", 1f);
         }
     }
 }

@@ -24,8 +24,8 @@ namespace Assets.Code.GameLogic.UI.Settings
         public int Value
         {
             // Reading goes through Controls, so the label shows the stored binding or its default.
-            get { return Monosingleton<Controls>.Instance.Get(this._setting); }
-            set { Monosingleton<Controls>.Instance.Set(this._setting, (KeyCode)value); }
+            get { return Controls.Instance.Get(this._setting); }
+            set { Controls.Instance.Set(this._setting, (KeyCode)value); }
         }
 
         private void OnEnable()

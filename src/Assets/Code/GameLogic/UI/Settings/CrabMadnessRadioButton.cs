@@ -28,9 +28,9 @@ namespace Assets.Code.GameLogic.UI.Settings
         {
             // Checked each frame, so switching to Easy or another map moves the choice to
             // AlternativeButton.
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Crab_madness)
+            if (Gameplay.Instance.GameMode == Gameplay.Mode.Crab_madness)
             {
-                if ((int)JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == 0
+                if (Gameplay.Instance.Difficulty == Gameplay.Difficult.Easy
                     || (NewGameClick.SinglePlayerScenename != "Alpha map" && NewGameClick.SinglePlayerScenename != "Great map"))
                 {
                     this.Group.ClickedOn(this.AlternativeButton);
@@ -49,12 +49,12 @@ namespace Assets.Code.GameLogic.UI.Settings
             {
                 // Clicking forces Normal and switches to Alpha map when the current map does not
                 // support the mode.
-                JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty = Gameplay.Difficult.Normal;
+                Gameplay.Instance.Difficulty = Gameplay.Difficult.Normal;
                 if ((NewGameClick.SinglePlayerScenename != "Alpha map" && NewGameClick.SinglePlayerScenename != "Great map"))
                 {
                     NewGameClick.SinglePlayerScenename = "Alpha map";
                 }
-                if ((int)JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty >= (int)Gameplay.Difficult.Normal)
+                if (Gameplay.Instance.Difficulty >= Gameplay.Difficult.Normal)
                     if ((NewGameClick.SinglePlayerScenename == "Alpha map" || NewGameClick.SinglePlayerScenename == "Great map"))
                     {
                         this.Group.ClickedOn(this);

@@ -11,7 +11,7 @@ namespace Assets.Code.GameLogic.UI.Settings
         private void OnEnable()
         {
             // Sets the label and subscribes Click, which OnDisable removes.
-            GetComponent<tk2dTextMesh>().text = JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty.ToString();
+            GetComponent<tk2dTextMesh>().text = Gameplay.Instance.Difficulty.ToString();
             GetComponent<tk2dUIItem>().OnClick += Click;
         }
         private void OnDisable()
@@ -21,16 +21,16 @@ namespace Assets.Code.GameLogic.UI.Settings
 
         private void Click()
         {
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficult.Easy)
+            if (Gameplay.Instance.Difficulty == Gameplay.Difficult.Easy)
             {
-                JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty = Gameplay.Difficult.Normal;
+                Gameplay.Instance.Difficulty = Gameplay.Difficult.Normal;
             }
             else
             {
-                JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty = Gameplay.Difficult.Easy;
+                Gameplay.Instance.Difficulty = Gameplay.Difficult.Easy;
             }
 
-            GetComponent<tk2dTextMesh>().text = JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty.ToString();
+            GetComponent<tk2dTextMesh>().text = Gameplay.Instance.Difficulty.ToString();
         }
     }
 }

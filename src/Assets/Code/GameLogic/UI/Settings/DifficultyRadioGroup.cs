@@ -12,14 +12,14 @@ namespace Assets.Code.GameLogic.UI.Settings
         protected override void Start()
         {
             base.Start();
-            this.Selected = this.Buttons.Find(button => button.name == JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty.ToString());
-            this.OnChange += s => JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty = EnumHelper.FromString<Gameplay.Difficult>(s);
+            this.Selected = this.Buttons.Find(button => button.name == Gameplay.Instance.Difficulty.ToString());
+            this.OnChange += s => Gameplay.Instance.Difficulty = EnumHelper.FromString<Gameplay.Difficult>(s);
         }
 
         private void FixedUpdate()
         {
             // Re-read each physics step so changes made elsewhere show in the group.
-            this.Selected = this.Buttons.Find(button => button.name == JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty.ToString());
+            this.Selected = this.Buttons.Find(button => button.name == Gameplay.Instance.Difficulty.ToString());
         }
     }
 }
