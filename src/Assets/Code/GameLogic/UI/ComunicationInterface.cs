@@ -65,13 +65,13 @@ namespace Assets.Code.GameLogic.UI
 
         private void Update()
         {
-            bool b = Input.GetKey(KeyCode.G);
+            bool held = Input.GetKey(KeyCode.G);
 
             // Acts only on the frame G changes state: the press records the origin, and the
             // release fires the pick.
-            if (b != Visible)
+            if (held != Visible)
             {
-                if (b) //false to true
+                if (held) //false to true
                 {
                     _startMousePos = Input.mousePosition;
                 }
@@ -92,7 +92,7 @@ namespace Assets.Code.GameLogic.UI
                 }
             }
 
-            if (b)
+            if (held)
             {
                 Vector2 diff = ((Vector2) Input.mousePosition) - _startMousePos;
                 // Within 20 pixels of the press point counts as the centre; on the press frame
@@ -143,10 +143,10 @@ namespace Assets.Code.GameLogic.UI
 
             // The whole wheel scales in while G is held and out once it is released.
             anchor.transform.localScale = Vector3.MoveTowards(anchor.transform.localScale,
-                !b ? Vector3.zero : Vector3.one, Time.unscaledDeltaTime*7);
+                !held ? Vector3.zero : Vector3.one, Time.unscaledDeltaTime*7);
 
             // Stored last so the next frame can detect the press or release edge.
-            Visible = b;
+            Visible = held;
         }
     }
 }
