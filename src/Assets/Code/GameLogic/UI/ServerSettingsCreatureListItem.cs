@@ -61,7 +61,7 @@ namespace Assets.Code.GameLogic.UI
             // never Turtle, min half of rarity (rarity 9 gives 4), max rarity, price the entity
             // cost.
             if (!CustomNetworkManager.Instance.ChangedServerSettings.FishSpawnsEnabled.ContainsKey(this._entity.name))
-                CustomNetworkManager.Instance.ChangedServerSettings.FishSpawnsEnabled.Add(this._entity.name, new ServerSettingsMessage.FishSetting() { AllowBotSpawn = this._entity is Crab || this._entity is Blue, AllowPlayerSpawn = (this._entity.IsPlayable || this._entity is Crab) && !(this._entity is Turtle), MinCount = (int)(this._entity.rarity * (float)0.5), MaxCount = this._entity.rarity, Price = this._entity.Cost });
+                CustomNetworkManager.Instance.ChangedServerSettings.FishSpawnsEnabled.Add(this._entity.name, new ServerSettingsMessage.FishSetting() { AllowBotSpawn = this._entity is Crab || this._entity is Blue, AllowPlayerSpawn = (this._entity.IsPlayable || this._entity is Crab) && !(this._entity is Turtle), MinCount = (int)(this._entity.rarity * 0.5f), MaxCount = this._entity.rarity, Price = this._entity.Cost });
             var setting = CustomNetworkManager.Instance.ChangedServerSettings.FishSpawnsEnabled[this._entity.name];
             // Min is limited to max first, then max is pushed to at least min, plus one when
             // players may spawn, and capped at 200.
@@ -151,8 +151,7 @@ namespace Assets.Code.GameLogic.UI
             // After a bot toggle click the labels are redrawn, since the minimum label depends on
             // AllowBotSpawn.
             this.AllowBots.GetComponent<tk2dUIItem>().OnRelease += new System.Action(this.UpdateLabels);
-            var entity = this._entity;
-            var setting = CustomNetworkManager.Instance.ChangedServerSettings.FishSpawnsEnabled[entity.name];
+            var setting = CustomNetworkManager.Instance.ChangedServerSettings.FishSpawnsEnabled[this._entity.name];
             // Each button sets the pressed flag and which action repeats on down; any release
             // stops the repeat.
             this.MinMinus.OnRelease += () => { this.isPressed = false; };
