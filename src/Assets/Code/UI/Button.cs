@@ -160,11 +160,11 @@ namespace Assets.Code.UI
             }
         }
 
-        private void HandleControllerChange(bool contollerOn)
+        private void HandleControllerChange(bool controllerOn)
         {
             // Only the first button takes hover when a controller is switched on. Switching the
             // controller off leaves hover unchanged.
-            if (contollerOn && isFirstButton)
+            if (controllerOn && isFirstButton)
             {
                 OnHoverOn();
             }
@@ -316,9 +316,9 @@ namespace Assets.Code.UI
             p.StopAllCoroutines();
             if (p.gameObject.activeInHierarchy)
             p.StartCoroutine(Ease._Vector3(p.transform.localScale, Vector3.zero, 0.5f, EaseType.InOut,
-                delegate(Vector3 vector3)
+                delegate(Vector3 scale)
                 {
-                    p.transform.localScale = vector3;
+                    p.transform.localScale = scale;
                 }, delegate
                 {
                     p.gameObject.SetActive(false);
@@ -346,9 +346,9 @@ namespace Assets.Code.UI
             // Reset to zero so every open animates from closed, even one interrupted halfway.
             p.gameObject.transform.localScale = Vector3.zero;
             p.gameObject.SetActive(true);
-            p.StartCoroutine(Ease._Vector3(p.transform.localScale, Vector3.one, 0.5f, EaseType.InOut, delegate (Vector3 vector3)
+            p.StartCoroutine(Ease._Vector3(p.transform.localScale, Vector3.one, 0.5f, EaseType.InOut, delegate (Vector3 scale)
             {
-                p.transform.localScale = vector3;
+                p.transform.localScale = scale;
             }, delegate
             {
                 p.gameObject.SetActive(true);

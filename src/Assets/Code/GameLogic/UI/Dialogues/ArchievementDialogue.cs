@@ -15,13 +15,13 @@ namespace Assets.Code.GameLogic.UI.Dialogues
         /// </summary>
         public static Dialogue Show(string name, string description, string sprite)
         {
-            var returnObj = ((GameObject)Instantiate(Resources.Load(("UI/Dialogues/ArchievementDialogue")))).GetComponent<ArchievementDialogue>();
+            var dialogue = ((GameObject)Instantiate(Resources.Load(("UI/Dialogues/ArchievementDialogue")))).GetComponent<ArchievementDialogue>();
 
-            returnObj.label.text = name;
-            returnObj.description.text = description;
-            returnObj.sprite.SetSprite(sprite);
+            dialogue.label.text = name;
+            dialogue.description.text = description;
+            dialogue.sprite.SetSprite(sprite);
 
-            return (returnObj);
+            return dialogue;
         }
 
         /// <summary>

@@ -56,9 +56,9 @@ namespace Assets.Code.GameLogic.UI.Dialogues
             // is kept.
             for (int i = 0; i < container.childCount; i++)
             {
-                var obj = container.GetChild(i).gameObject;
-                if (obj != Example.gameObject)
-                    Destroy(obj);
+                var child = container.GetChild(i).gameObject;
+                if (child != Example.gameObject)
+                    Destroy(child);
             }
 
             float curHeight = 0;
