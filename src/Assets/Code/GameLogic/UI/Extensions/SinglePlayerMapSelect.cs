@@ -17,7 +17,7 @@ namespace Assets.Code.GameLogic.UI.Extensions
 
         public bool IsDefault = false;
 
-        tk2dUIItem i;
+        tk2dUIItem item;
 
         public bool CannotBeStartedWithoutTut = false;
         public string SceneName = "Alpha map";
@@ -29,20 +29,20 @@ namespace Assets.Code.GameLogic.UI.Extensions
             {
                 NewGameClick.SinglePlayerScenename = SceneName + (Gameplay.Instance.GameMode == Gameplay.Mode.Halloween ? "-halloween" : string.Empty);
             }
-            i = GetComponent<tk2dUIItem>();
+            item = GetComponent<tk2dUIItem>();
 
             if (CannotBeStartedWithoutTut)
             {
                 // Only entries that require the tutorial are gated; the lock icon then follows
                 // whether the item can be clicked.
-                i.enabled = TutorialState.Completed;
+                item.enabled = TutorialState.Completed;
             }
 
             if (Lock != null)
             {
-                Lock.gameObject.SetActive(!i.enabled);
+                Lock.gameObject.SetActive(!item.enabled);
             }
-            i.OnClick += () =>
+            item.OnClick += () =>
             {
                 // In Halloween mode the stored scene is the seasonal variant, e.g. "Alpha map"
                 // becomes "Alpha map-halloween".
