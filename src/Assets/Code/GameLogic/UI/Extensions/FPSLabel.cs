@@ -22,16 +22,16 @@ namespace Assets.Code.GameLogic.UI.Extensions
             TextMesh = GetComponent<tk2dTextMesh>();
 
             // Settings are stored as floats, so anything above 0.5 counts as on.
-            gameObject.SetActive(Graphics.Get(Assets.Code.GameLogic.UI.Settings.Graphics.Setting.DISPLAY_FPS) > 0.5f);
+            gameObject.SetActive(Graphics.Get(Graphics.Setting.DISPLAY_FPS) > 0.5f);
             // Subscribing here lets a hidden label be shown again; the static event holds this
             // instance until OnDestroy unsubscribes.
             Graphics.OnChange += OnChange;
         }
 
-        private void OnChange(Graphics.Setting setting, float f)
+        private void OnChange(Graphics.Setting setting, float value)
         {
             if(setting == Graphics.Setting.DISPLAY_FPS)
-                gameObject.SetActive(f > 0.5f);
+                gameObject.SetActive(value > 0.5f);
         }
 
         private void OnDestroy()
