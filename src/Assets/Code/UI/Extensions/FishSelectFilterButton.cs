@@ -1,5 +1,3 @@
-#region
-
 using System;
 using System.Collections.Generic;
 using Assets.Code.GameLogic.Audio;
@@ -16,8 +14,6 @@ using Assets.Code.Things;
 using Assets.Game.Code.Entities.Display;
 using Code.Core.Client.UI.Scripts;
 using UnityEngine;
-
-#endregion
 
 namespace Assets.Code.UI.Extensions
 {
@@ -59,8 +55,6 @@ namespace Assets.Code.UI.Extensions
 
         [SerializeField]
         private AllowedToSpawnToggleButton AllowPlayerSpawn;
-        public FishSelectFilterButton() {
-        }
 
         /// <summary>
         /// Loaded lazily from Resources on first use and cached in a static field shared by all
