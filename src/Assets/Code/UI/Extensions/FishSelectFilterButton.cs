@@ -103,64 +103,64 @@ namespace Assets.Code.UI.Extensions
             // stay stable during this loop.
             for (int i = 0; i < exampleButton.transform.parent.childCount; i++)
             {
-                var g = exampleButton.transform.parent.GetChild(i).gameObject;
-                if (g != exampleButton.gameObject)
+                var child = exampleButton.transform.parent.GetChild(i).gameObject;
+                if (child != exampleButton.gameObject)
                 {
-                    Destroy(g);
+                    Destroy(child);
                 }
             }
             // The template is shown so the clones made from it start active. It is hidden again
             // once the list is built.
             exampleButton.gameObject.SetActive(true);
-            Vector3 v = Vector3.zero;
+            Vector3 offset = Vector3.zero;
             var entities = new List<LivingEntity>();
             entities.AddRange(Resources.LoadAll<LivingEntity>("NPCS"));
-            entities.Sort((fish, fish1) => fish.Cost.CompareTo(fish1.Cost));
+            entities.Sort((a, b) => a.Cost.CompareTo(b.Cost));
             if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
             {
                 // In Survival the list is sorted again by survival cost, and that order replaces
                 // the Cost order. List.Sort is not stable, so creatures with equal survival cost
                 // do not keep their Cost order.
-                entities.Sort((fish, fish1) => fish.SurivivalCost.CompareTo(fish1.SurivivalCost));
+                entities.Sort((a, b) => a.SurivivalCost.CompareTo(b.SurivivalCost));
             }
             Buttons = new List<FishSelectButton>();
             foreach (var livingEntity in entities)
             {
                 try
                 {
-                    var fish = Instantiate(exampleButton.gameObject).GetComponent<FishSelectButton>();
-                    fish.transform.parent        = exampleButton.transform.parent;
-                    // v grows by STEP for each creature, so the nth button starts at n * (5, 0, 0)
+                    var button = Instantiate(exampleButton.gameObject).GetComponent<FishSelectButton>();
+                    button.transform.parent        = exampleButton.transform.parent;
+                    // offset grows by STEP for each creature, so the nth button starts at n * (5, 0, 0)
                     // from the template.
-                    fish.transform.localPosition = exampleButton.transform.localPosition + v;
-                    fish.transform.localScale    = Vector3.one;
-                    fish.Filter                  = this;
-                    v                            += STEP;
-                    fish.ThisLivingEntity        = livingEntity;
+                    button.transform.localPosition = exampleButton.transform.localPosition + offset;
+                    button.transform.localScale    = Vector3.one;
+                    button.Filter                  = this;
+                    offset                         += STEP;
+                    button.ThisLivingEntity        = livingEntity;
 
                     var achieveCheck = livingEntity.GetComponents<RequiresAchievement>();
                     var shouldBeenabled = true;
                     if (achieveCheck.Length > 0)
                     {
-                        for (var index1 = 0; index1 < achieveCheck.Length; index1++)
+                        for (var index = 0; index < achieveCheck.Length; index++)
                         {
-                            var a = achieveCheck[index1];
-                            shouldBeenabled = SteamStatsAndAchievements.IsAchieved(a.Achievement);
+                            var requirement = achieveCheck[index];
+                            shouldBeenabled = SteamStatsAndAchievements.IsAchieved(requirement.Achievement);
                             if (!shouldBeenabled) break;
                         }
-                        fish.LockedSprite.gameObject.SetActive(!shouldBeenabled);
+                        button.LockedSprite.gameObject.SetActive(!shouldBeenabled);
                     }
                     else
                     {
-                        fish.LockedSprite.gameObject.SetActive(false);
+                        button.LockedSprite.gameObject.SetActive(false);
                     }
                     if (shouldBeenabled)
                     {
-                        fish.GetComponent<tk2dTextMesh>().text = livingEntity.name;
+                        button.GetComponent<tk2dTextMesh>().text = livingEntity.name;
                     }
                     else
                     {
-                        fish.GetComponent<tk2dTextMesh>().text = string.Empty;
+                        button.GetComponent<tk2dTextMesh>().text = string.Empty;
                     }
                     // The first child of the prefab is taken as its visual model and cloned for
                     // the thumbnail.
@@ -175,7 +175,7 @@ namespace Assets.Code.UI.Extensions
                     {
                         Destroy(component);
                     }
-                    targetModel.transform.parent      = fish.transform;
+                    targetModel.transform.parent      = button.transform;
                     targetModel.transform.localScale  = Vector3.one * 3;
                     // The prefab child's offset is scaled by 5 to match the enlarged model. A
                     // child at (0, 0.2, 0) ends up at (0, 2, 3).
@@ -200,7 +200,7 @@ namespace Assets.Code.UI.Extensions
                     {
                         targetModel.GetComponent<Animation>()["Drink"].speed = 1f / Time.timeScale;
                     }
-                    fish.Animation = targetModel.GetComponent<Animation>();
+                    button.Animation = targetModel.GetComponent<Animation>();
 
                     if (livingEntity is MantisShrimp)
                     {
@@ -285,7 +285,7 @@ namespace Assets.Code.UI.Extensions
                             r.material = LockedMaterial;
                         }
                     }
-                    Buttons.Add(fish);
+                    Buttons.Add(button);
                 }
                 catch (NullReferenceException e)
                 {
@@ -344,20 +344,19 @@ namespace Assets.Code.UI.Extensions
                 var           fishSelectButton = Buttons[i];
                 if (fishSelectButton == null) continue;
                 Boolean       selected         = Selected == i;
-                int           v                = i;
-                int           aa               = (v - Selected);
+                int           offset           = i - Selected;
                 // Only buttons within two slots of the selection are shown, so at most five are
                 // active at once.
-                Boolean       visible          = Math.Abs(aa) <= 2;
+                Boolean       visible          = Math.Abs(offset) <= 2;
                 if (selected)
                 {
                     // unscaledDeltaTime keeps the carousel animating while the game is slowed or
                     // paused. A factor of 5 * dt closes about 5% of the gap per frame at 100 fps.
                     fishSelectButton.Text.scale = Vector3.Lerp(fishSelectButton.Text.scale, Vector3.one * 0.4f, Time.unscaledDeltaTime * 5f);
                     fishSelectButton.transform.localScale = Vector3.Lerp(fishSelectButton.transform.localScale, Vector3.one * 1.5f, Time.unscaledDeltaTime * 5f);
-                    // aa is always 0 for the selected button, so it eases toward (0, -1, 0),
+                    // offset is always 0 for the selected button, so it eases toward (0, -1, 0),
                     // centred and slightly lowered.
-                    fishSelectButton.transform.localPosition = Vector3.Lerp(fishSelectButton.transform.localPosition, aa * STEP + Vector3.down * 1, Time.unscaledDeltaTime * 5f);
+                    fishSelectButton.transform.localPosition = Vector3.Lerp(fishSelectButton.transform.localPosition, offset * STEP + Vector3.down * 1, Time.unscaledDeltaTime * 5f);
                 }
                 else
                 {
@@ -366,16 +365,16 @@ namespace Assets.Code.UI.Extensions
                     if (fishSelectButton.gameObject.activeSelf)
                     {
                         fishSelectButton.transform.localScale    = Vector3.Lerp(fishSelectButton.transform.localScale, Vector3.one, Time.unscaledDeltaTime * 5f);
-                        fishSelectButton.transform.localPosition = Vector3.Lerp(fishSelectButton.transform.localPosition, aa * STEP, Time.unscaledDeltaTime * 5f);
+                        fishSelectButton.transform.localPosition = Vector3.Lerp(fishSelectButton.transform.localPosition, offset * STEP, Time.unscaledDeltaTime * 5f);
                     }
                     else
                     {
                         fishSelectButton.transform.localScale = Vector3.one;
-                        var plus = aa <= 0 ? -1 : 1;
+                        var plus = offset <= 0 ? -1 : 1;
                         // A hidden button is placed one STEP further out than its slot, so when it
-                        // becomes visible it slides in from the edge. For aa = 3 it sits at 4 *
+                        // becomes visible it slides in from the edge. For offset = 3 it sits at 4 *
                         // STEP = (20, 0, 0).
-                        fishSelectButton.transform.localPosition = ((aa + (plus)) * STEP);
+                        fishSelectButton.transform.localPosition = ((offset + (plus)) * STEP);
                     }
                 }
                 fishSelectButton.gameObject.SetActive(visible);
@@ -389,11 +388,11 @@ namespace Assets.Code.UI.Extensions
         /// Only buttons built by OnClick are accepted. Any other button just logs an error and
         /// leaves the selection unchanged.
         /// </summary>
-        public void OnClicked(FishSelectButton b)
+        public void OnClicked(FishSelectButton button)
         {
-            if (Buttons.Contains(b))
+            if (Buttons.Contains(button))
             {
-                Selected      = Buttons.IndexOf(b);
+                Selected      = Buttons.IndexOf(button);
                 Audiomanager.Instance.PlaySoundEffect("SelectFish", 1f);
                 RefreshDetails();
                 return;
@@ -434,19 +433,19 @@ namespace Assets.Code.UI.Extensions
                 // without skins.
                 SelectedSkin = -1;
             }
-            var s              = l.GetComponent<Sail>();
+            var sail           = l.GetComponent<Sail>();
             var achievementComponent = l.GetComponents<RequiresAchievement>();
             var isUnlockedViaSteam = true;
             RequiresAchievement selectedAchievement = null;
-            int aaaa;
+            int index;
             if (achievementComponent.Length > 0)
             {
-                for (aaaa = 0; aaaa < achievementComponent.Length; aaaa++)
+                for (index = 0; index < achievementComponent.Length; index++)
                 {
-                    if (!SteamStatsAndAchievements.IsAchieved(achievementComponent[aaaa].Achievement))
+                    if (!SteamStatsAndAchievements.IsAchieved(achievementComponent[index].Achievement))
                     {
                         isUnlockedViaSteam = false;
-                        selectedAchievement = achievementComponent[aaaa];
+                        selectedAchievement = achievementComponent[index];
                         break;
                     }
                 }
@@ -525,11 +524,11 @@ namespace Assets.Code.UI.Extensions
             DRAG.transform.parent.gameObject.SetActive(l is Fish);
             TURN_SPEED.transform.parent.gameObject.SetActive(l is Fish);
             // A Sail component replaces the drag, max speed and steering values set above.
-            if (s)
+            if (sail)
             {
-                DRAG.text      = "-" + 1 * s.Drag + "%/s";
-                MAX_SPEED.text = 2 * s.MaxSpeed + "m/s";
-                STEERING.text  = s.SteeringStrenght + string.Empty;
+                DRAG.text      = "-" + 1 * sail.Drag + "%/s";
+                MAX_SPEED.text = 2 * sail.MaxSpeed + "m/s";
+                STEERING.text  = sail.SteeringStrenght + string.Empty;
             }
             // This works out to 25 * MinSize^6, so a MinSize of 2 shows "1600.00KG".
             WEIGHT.text = (l.MinSize * l.MinSize * l.MinSize * l.MinSize * l.MinSize * 5 * l.MinSize * 5).ToString("0.00") + "KG";
@@ -821,12 +820,12 @@ namespace Assets.Code.UI.Extensions
             var l = Buttons[Selected].ThisLivingEntity;
             var achievementComponent = l.GetComponents<RequiresAchievement>();
             var isUnlockedViaSteam = true;
-            int aaaa;
+            int index;
             if (achievementComponent.Length > 0)
             {
-                for (aaaa = 0; aaaa < achievementComponent.Length; aaaa++)
+                for (index = 0; index < achievementComponent.Length; index++)
                 {
-                    if (!SteamStatsAndAchievements.IsAchieved(achievementComponent[aaaa].Achievement))
+                    if (!SteamStatsAndAchievements.IsAchieved(achievementComponent[index].Achievement))
                     {
                         isUnlockedViaSteam = false;
                         break;
