@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Libaries.Generic;
 using UnityEngine;
 
 namespace Assets.Code.UI

@@ -1,4 +1,3 @@
-using Assets.Code.Generic;
 using Assets.Code.GameLogic.UI.Dialogues.Chat;
 using Assets.Code.UI.Extensions;
 using Assets.Code.UI.Settings;

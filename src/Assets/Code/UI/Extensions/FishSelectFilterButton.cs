@@ -8,8 +8,6 @@ using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Generic;
-using Assets.Code.Libaries.Generic;
 using Assets.Code.Things;
 using Assets.Game.Code.Entities.Display;
 using Code.Core.Client.UI.Scripts;

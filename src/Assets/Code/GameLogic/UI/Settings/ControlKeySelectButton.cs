@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using Assets.Code.Generic;
 using Assets.Code.UI.Settings;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Assets.Code.GameLogic.UI.Extensions;
 using UnityEngine;
-using Assets.Code.Libaries.Generic;
 using Assets.Code.GameLogic.UI.Settings;
 
 namespace Assets.Code.GameLogic.UI.Settings

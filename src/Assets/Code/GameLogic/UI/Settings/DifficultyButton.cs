@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Code.Libaries.Generic;
 
 namespace Assets.Code.GameLogic.UI.Settings
 {
