@@ -15,7 +15,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues
         /// </summary>
         public static Dialogue Show(string name, string description, string sprite)
         {
-            var dialogue = ((GameObject)Instantiate(Resources.Load(("UI/Dialogues/ArchievementDialogue")))).GetComponent<ArchievementDialogue>();
+            var dialogue = ((GameObject)Instantiate(Resources.Load("UI/Dialogues/ArchievementDialogue"))).GetComponent<ArchievementDialogue>();
 
             dialogue.label.text = name;
             dialogue.description.text = description;
