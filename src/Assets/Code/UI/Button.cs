@@ -124,10 +124,10 @@ namespace Assets.Code.UI
                         Debug.Log("1");
                         return;
                     }
-                    var nextSibiling = transform.parent.GetChild(transform.GetSiblingIndex() + 1);
-                    if (nextSibiling != null)
+                    var nextSibling = transform.parent.GetChild(transform.GetSiblingIndex() + 1);
+                    if (nextSibling != null)
                     {
-                        var button = nextSibiling.GetComponent<Button>();
+                        var button = nextSibling.GetComponent<Button>();
                         Debug.Log("3");
                         if (button != null)
                         {
@@ -145,10 +145,10 @@ namespace Assets.Code.UI
                     // Hover stops at the first sibling instead of wrapping.
                     if (transform.GetSiblingIndex() == 0)
                         return;
-                    var prevSibiling = transform.parent.GetChild(transform.GetSiblingIndex() - 1);
-                    if (prevSibiling != null)
+                    var prevSibling = transform.parent.GetChild(transform.GetSiblingIndex() - 1);
+                    if (prevSibling != null)
                     {
-                        var button = prevSibiling.GetComponent<Button>();
+                        var button = prevSibling.GetComponent<Button>();
                         if (button != null)
                         {
                             OnHoverOff();
