@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Libaries.Generic;
 using UnityEngine;
 
 namespace Assets.Code.UI
@@ -115,7 +114,7 @@ namespace Assets.Code.UI
 
             // With a controller, the arrow keys move hover to the neighbouring sibling. A
             // neighbour without a Button leaves hover where it is.
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.ControllerOn && _hover)
+            if (Gameplay.Instance.ControllerOn && _hover)
             {
                 if (Input.GetKeyDown(KeyCode.RightArrow))
                 {
@@ -125,10 +124,10 @@ namespace Assets.Code.UI
                         Debug.Log("1");
                         return;
                     }
-                    var nextSibiling = transform.parent.GetChild(transform.GetSiblingIndex() + 1);
-                    if (nextSibiling != null)
+                    var nextSibling = transform.parent.GetChild(transform.GetSiblingIndex() + 1);
+                    if (nextSibling != null)
                     {
-                        var button = nextSibiling.GetComponent<Button>();
+                        var button = nextSibling.GetComponent<Button>();
                         Debug.Log("3");
                         if (button != null)
                         {
@@ -146,10 +145,10 @@ namespace Assets.Code.UI
                     // Hover stops at the first sibling instead of wrapping.
                     if (transform.GetSiblingIndex() == 0)
                         return;
-                    var prevSibiling = transform.parent.GetChild(transform.GetSiblingIndex() - 1);
-                    if (prevSibiling != null)
+                    var prevSibling = transform.parent.GetChild(transform.GetSiblingIndex() - 1);
+                    if (prevSibling != null)
                     {
-                        var button = prevSibiling.GetComponent<Button>();
+                        var button = prevSibling.GetComponent<Button>();
                         if (button != null)
                         {
                             OnHoverOff();
@@ -160,11 +159,11 @@ namespace Assets.Code.UI
             }
         }
 
-        private void HandleControllerChange(bool contollerOn)
+        private void HandleControllerChange(bool controllerOn)
         {
             // Only the first button takes hover when a controller is switched on. Switching the
             // controller off leaves hover unchanged.
-            if (contollerOn && isFirstButton)
+            if (controllerOn && isFirstButton)
             {
                 OnHoverOn();
             }
@@ -174,10 +173,10 @@ namespace Assets.Code.UI
         {
             if (Application.isPlaying)
             {
-                HandleControllerChange(JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.ControllerOn);
+                HandleControllerChange(Gameplay.Instance.ControllerOn);
                 // This is paired with the unsubscribe in OnDisable, so disabled buttons stop
                 // reacting to controller changes.
-                JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.OnControllerChange += HandleControllerChange;
+                Gameplay.Instance.OnControllerChange += HandleControllerChange;
             }
             _textMesh = GetComponent<tk2dTextMesh>();
             GetComponent<tk2dUIItem>().isHoverEnabled = true;
@@ -215,7 +214,7 @@ namespace Assets.Code.UI
         {
             if (Application.isPlaying)
             {
-                JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.OnControllerChange -= HandleControllerChange;
+                Gameplay.Instance.OnControllerChange -= HandleControllerChange;
             }
         }
 
@@ -316,9 +315,9 @@ namespace Assets.Code.UI
             p.StopAllCoroutines();
             if (p.gameObject.activeInHierarchy)
             p.StartCoroutine(Ease._Vector3(p.transform.localScale, Vector3.zero, 0.5f, EaseType.InOut,
-                delegate(Vector3 vector3)
+                delegate(Vector3 scale)
                 {
-                    p.transform.localScale = vector3;
+                    p.transform.localScale = scale;
                 }, delegate
                 {
                     p.gameObject.SetActive(false);
@@ -346,9 +345,9 @@ namespace Assets.Code.UI
             // Reset to zero so every open animates from closed, even one interrupted halfway.
             p.gameObject.transform.localScale = Vector3.zero;
             p.gameObject.SetActive(true);
-            p.StartCoroutine(Ease._Vector3(p.transform.localScale, Vector3.one, 0.5f, EaseType.InOut, delegate (Vector3 vector3)
+            p.StartCoroutine(Ease._Vector3(p.transform.localScale, Vector3.one, 0.5f, EaseType.InOut, delegate (Vector3 scale)
             {
-                p.transform.localScale = vector3;
+                p.transform.localScale = scale;
             }, delegate
             {
                 p.gameObject.SetActive(true);

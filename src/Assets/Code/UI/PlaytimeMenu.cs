@@ -1,4 +1,3 @@
-using Assets.Code.Generic;
 using Assets.Code.GameLogic.UI.Dialogues.Chat;
 using Assets.Code.UI.Extensions;
 using Assets.Code.UI.Settings;
@@ -47,7 +46,7 @@ namespace Assets.Code.UI
                 ChatInterfaces.Instance.gameObject.SetActive(true);
                 return;
             }
-            if (Input.GetKeyDown((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Menu)))
+            if (Input.GetKeyDown((KeyCode)Controls.Instance.Get(Controls.Setting.Menu)))
             {
                 Turn(!STATE);
             }
