@@ -15,13 +15,13 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         {
             if (Group.Leader == this)
                 return;
-            bool flag = false;
+            bool goBack = false;
             float distance = Vector3.Distance(Position, Group.Center);
 
             // Beyond 1 unit from the centre it swims, and beyond 2 it sprints to catch up.
             if (distance > 1f)
             {
-                flag = true;
+                goBack = true;
                 IsSwimming = true;
                 if (distance > 2f)
                     IsSprinting = true;               
@@ -29,10 +29,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
             // Even when close, it turns if it is nearer the point behind the centre than the point
             // ahead.
-            if (!flag && Vector3.Distance(Position, Group.Center + Group.Direction) > Vector3.Distance(Position, Group.Center - Group.Direction))
-                flag = true;
+            if (!goBack && Vector3.Distance(Position, Group.Center + Group.Direction) > Vector3.Distance(Position, Group.Center - Group.Direction))
+                goBack = true;
 
-            if (flag)
+            if (goBack)
             {
                 TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.LookRotation(Group.Center + Group.Direction - Position), 0.9f);
             }
@@ -58,9 +58,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            bool flag2 = base.OnSerialize(writer, forceAll);
-            return flag || flag2;
+            bool didWrite = false;
+            bool baseDidWrite = base.OnSerialize(writer, forceAll);
+            return didWrite || baseDidWrite;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

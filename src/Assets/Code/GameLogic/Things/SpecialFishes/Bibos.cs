@@ -17,22 +17,22 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 return;
             if (Group.Leader == this || Group.Leader == null )
                 return;
-            bool flag = false;
+            bool goBack = false;
             float distance = Vector3.Distance(Position, Center());
 
             // Looser than the other schools: it swims beyond 2 units and sprints beyond 5.
             if (distance > 2f)
             {
-                flag = true;
+                goBack = true;
                 IsSwimming = true;
                 if (distance > 5f)
                     IsSprinting = true;
             }
 
-            if (!flag && Vector3.Distance(Position, Group.Leader.Position + Group.Leader.Forward) > Vector3.Distance(Position, Group.Leader.Position - Group.Leader.Forward))
-                flag = true;
+            if (!goBack && Vector3.Distance(Position, Group.Leader.Position + Group.Leader.Forward) > Vector3.Distance(Position, Group.Leader.Position - Group.Leader.Forward))
+                goBack = true;
 
-            if (flag)
+            if (goBack)
             {
                 // Turns at most 30 degrees per call toward the point ahead of the centre.
                 TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(Center() + Group.Direction - Position), 30f);
@@ -75,9 +75,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            bool flag2 = base.OnSerialize(writer, forceAll);
-            return flag || flag2;
+            bool didWrite = false;
+            bool baseDidWrite = base.OnSerialize(writer, forceAll);
+            return didWrite || baseDidWrite;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -17,9 +17,8 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
         public override bool ShouldGetScared(LivingEntity other)
         {
-            bool flag = base.ShouldGetScared(other);
             // Any predator bigger than an absolute 0.7 scares it, whatever its own size.
-            return flag || (other is Predator && other.Scale > 0.7f); 
+            return base.ShouldGetScared(other) || (other is Predator && other.Scale > 0.7f); 
         }
 
         private void UNetVersion()
@@ -28,9 +27,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            bool flag2 = base.OnSerialize(writer, forceAll);
-            return flag || flag2;
+            bool didWrite = false;
+            bool baseDidWrite = base.OnSerialize(writer, forceAll);
+            return didWrite || baseDidWrite;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -34,22 +34,22 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         {
             if (Group.Leader == this)
                 return;
-            bool flag = false;
+            bool goBack = false;
             float distance = Vector3.Distance(Position, Group.Center);
 
             if (distance > 1f)
             {
-                flag = true;
+                goBack = true;
                 IsSwimming = true;
                 if (distance > 2f)
                     IsSprinting = true;
                 
             }
 
-            if (!flag && Vector3.Distance(Position, Center() + Group.Direction) > Vector3.Distance(Position, Center() - Group.Direction))
-                flag = true;
+            if (!goBack && Vector3.Distance(Position, Center() + Group.Direction) > Vector3.Distance(Position, Center() - Group.Direction))
+                goBack = true;
 
-            if (flag)
+            if (goBack)
             {
                 // Turns at most 15 degrees per call, so the school bends slowly.
                 TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(Center() + Group.Direction - Position), 15f);
@@ -62,9 +62,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            bool flag2 = base.OnSerialize(writer, forceAll);
-            return flag || flag2;
+            bool didWrite = false;
+            bool baseDidWrite = base.OnSerialize(writer, forceAll);
+            return didWrite || baseDidWrite;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
