@@ -167,7 +167,7 @@ namespace Assets.Code.GameLogic.Things.Babies
             Standing = false;
             if (IsAboveWaterLevel)
                 if (Physics.Raycast(transform.position+Vector3.up, Vector3.down, out hit, 1 + 1 * Scale,
-                        256))
+                        layerMask))
             {
                 Standing = true;
             }
@@ -200,7 +200,7 @@ namespace Assets.Code.GameLogic.Things.Babies
                 RaycastHit hit1;
                 if (Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f)))
                     , out hit1, 2.5f * Scale + 1 + Magnitude,
-                        256))
+                        layerMask))
                 {
                     Vector3 normal = hit1.normal;
                     // Turns up to 10 degrees toward the surface normal twice with opposite up

@@ -264,7 +264,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
             // Ground check straight down along the crab's own up axis, half its scale long,
             // against layer mask 256 only.
             Grounded = Physics.Raycast(Position, transform.up * -1, out hit, Scale * 0.5f,
-                256);
+                layerMask);
 
             if (Grounded)
             {
@@ -284,7 +284,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
                 }
             }
             else if (Physics.Raycast(Position, transform.up * -1, out hit, Scale * 1.5f,
-                         256))
+                         layerMask))
             {
                 // Ground is near but not touching: push into the surface so the crab sticks to
                 // slopes and walls.
@@ -345,7 +345,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
                     if (Physics.Raycast(Position,
                             Random.Range(0, 100) <= 50 ? -transform.up : transform.up, out hit,
                             Scale * 0.75f,
-                            256))
+                            layerMask))
                     {
                         TargetRotation = Quaternion.Lerp(TargetRotation,
                             Quaternion.LookRotation(
@@ -372,7 +372,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
             if (Random.Range(0f, 100f) < 10f && Physics.Raycast(
                     new Ray(Position,
                         Vector3.LerpUnclamped(Forward, -transform.up, Random.Range(0f, 1f))),
-                    out hit, 1.5f * Scale + 1 + Magnitude, 256))
+                    out hit, 1.5f * Scale + 1 + Magnitude, layerMask))
             {
                 Vector3 point = hit.normal;
                 TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(point, Vector3.up),

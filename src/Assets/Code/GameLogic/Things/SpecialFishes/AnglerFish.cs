@@ -76,7 +76,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                         RaycastHit hit;
                         // Any hit on layer mask 256 between here and the food counts as blocked,
                         // and the next item is tried.
-                        if (Physics.Raycast(new Ray(Position, dir.normalized), out hit, distancee, 256))
+                        if (Physics.Raycast(new Ray(Position, dir.normalized), out hit, distancee, layerMask))
                             continue;
                         StartHunting(food);
                         break;

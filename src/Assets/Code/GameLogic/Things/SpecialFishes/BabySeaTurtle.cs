@@ -135,7 +135,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             IsWalking = false;
             if (IsAboveWaterLevel)
                 if (Physics.Raycast(transform.position, Vector3.down, out hit, 1.7f * Scale,
-                        256))
+                        layerMask))
                 {
                     IsWalking = true;
                 }
@@ -171,7 +171,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 RaycastHit hit1;
                 if (Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f)))
                     , out hit1, 2.5f * Scale + 1 + Magnitude,
-                        256))
+                        layerMask))
                 {
                     Vector3 normal = hit1.normal;
                     TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(normal, Vector3.up), 10);

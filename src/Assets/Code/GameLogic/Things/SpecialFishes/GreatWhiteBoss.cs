@@ -65,7 +65,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             // Each offset axis is jittered from -1 to 1. The ray is cast on 70% of calls, on layer
             // mask 256, with a reach that grows with scale and speed, e.g. scale 2 and magnitude 3
             // gives 9.
-            if (Random.Range(0f, 100f) < 70f && Physics.Raycast(new Ray(this.Position, this.Forward + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f))), out hit, (2.5f * Scale) + 1f + Magnitude, 256))
+            if (Random.Range(0f, 100f) < 70f && Physics.Raycast(new Ray(this.Position, this.Forward + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f))), out hit, (2.5f * Scale) + 1f + Magnitude, layerMask))
             {
                 Vector3 normal = hit.normal;
                 // Turns up to 10 degrees toward the surface normal with each of two up vectors, 20

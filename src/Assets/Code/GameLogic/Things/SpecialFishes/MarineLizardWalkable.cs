@@ -112,7 +112,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 {
                     // The probe starts ahead in the walking direction, so the feet follow terrain
                     // the lizard is about to step onto.
-                    if (Physics.Raycast(this.transform.position + Vector3.up * this.Scale + (IsSwimming ? 1 : 0) * (transform.rotation * GoVector * 0.2f), Vector3.down, out _helpHit, 2 * Scale, 256))
+                    if (Physics.Raycast(this.transform.position + Vector3.up * this.Scale + (IsSwimming ? 1 : 0) * (transform.rotation * GoVector * 0.2f), Vector3.down, out _helpHit, 2 * Scale, layerMask))
                     { /*Stepped on terrain*/
                         point = _helpHit.point;
                         normal = _helpHit.normal;
@@ -276,7 +276,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
             // Standing needs oxygen above 0.3; on land the slope must also be under 35 degrees,
             // while underwater any slope counts.
-            if (breathing.Oxygen > 0.3f && Physics.Raycast(this.transform.position + Vector3.up * 0.2f * Scale, Vector3.down, out hit, 1 * Scale, 256))
+            if (breathing.Oxygen > 0.3f && Physics.Raycast(this.transform.position + Vector3.up * 0.2f * Scale, Vector3.down, out hit, 1 * Scale, layerMask))
             {
                 if (Vector3.Angle(Vector3.up, this.hit.normal) < 35 || !IsAboveWaterLevel)
                     this.Standing = true;

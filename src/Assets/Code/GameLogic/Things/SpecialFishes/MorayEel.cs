@@ -58,9 +58,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             // (layer 256). Its saved rotation is flipped 180 degrees in pitch with a roll of 180.
             if (!FoundFavorite)
             {
-                if (Physics.Raycast(Position, transform.up, 1, 256) || Physics.Raycast(Position, -transform.up, 1, 256))
+                if (Physics.Raycast(Position, transform.up, 1, layerMask) || Physics.Raycast(Position, -transform.up, 1, layerMask))
                 {
-                    if (Physics.Raycast(Position, transform.right, 1, 256) && Physics.Raycast(Position, -transform.right, 1, 256))
+                    if (Physics.Raycast(Position, transform.right, 1, layerMask) && Physics.Raycast(Position, -transform.right, 1, layerMask))
                     {
                         this.FoundFavorite = true;
                         this.Home = transform.position;

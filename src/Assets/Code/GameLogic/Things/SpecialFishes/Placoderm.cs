@@ -135,7 +135,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 				RaycastHit hit;
 				// Occasionally checks for obstacles on layer mask 256 between it and the target,
 				// giving up if one is hit.
-				if (Chance(10) && Physics.Raycast(new Ray(Position, attackPosition.normalized), out hit, Dist, 256))
+				if (Chance(10) && Physics.Raycast(new Ray(Position, attackPosition.normalized), out hit, Dist, layerMask))
 				{
 					StopHunting(TargetToEat);
 					return;

@@ -144,7 +144,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             float RayDis = RayDir.magnitude;
             // Layer mask 256 is layer 8 only; anything on that layer between the two blocks the
             // hunt.
-            if (Physics.Raycast(new Ray(Position, RayDir.normalized), out var hit, RayDis, 256))
+            if (Physics.Raycast(new Ray(Position, RayDir.normalized), out var hit, RayDis, layerMask))
             {
                 return false;
             }

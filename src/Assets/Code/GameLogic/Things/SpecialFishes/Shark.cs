@@ -118,7 +118,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
                 // A blocked line on layer 8 ends the chase, checked on only 10% of calls to save
                 // raycasts.
-                if (Chance(10) && Physics.Raycast(new Ray(Position, DeltaV.normalized), out var hit, DDV, 256))
+                if (Chance(10) && Physics.Raycast(new Ray(Position, DeltaV.normalized), out var hit, DDV, layerMask))
                 {
                     StopHunting(TargetToEat);
                     return;

@@ -58,7 +58,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 // Casts in a 70% of calls along the forward direction with a random jitter of -1 to
                 // 1 per axis.
-                if (Physics.Raycast(new Ray(Position, Forward + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f))), out var hit, 2.5f * Scale + 1 + Magnitude, 256))
+                if (Physics.Raycast(new Ray(Position, Forward + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f))), out var hit, 2.5f * Scale + 1 + Magnitude, layerMask))
                 {
                     Vector3 S = hit.normal;
                     // Turns up to 10 degrees toward the hit normal twice, with opposite up
