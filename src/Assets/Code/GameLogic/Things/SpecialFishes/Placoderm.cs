@@ -45,10 +45,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 			{
 				for (int i = 0; i < View.thingsIn.Count; i++)
 				{
-					LivingEntity e = View.thingsIn[i] as LivingEntity;
-					if (CanEatThisTing(e))
+					LivingEntity prey = View.thingsIn[i] as LivingEntity;
+					if (CanEatThisTing(prey))
 					{
-						StartHunting(e);
+						StartHunting(prey);
 						return;
 					}
 				}
@@ -131,7 +131,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 					}
 				}
 
-				Food f = TargetToEat as Food;
+				Food food = TargetToEat as Food;
 				RaycastHit hit;
 				// Occasionally checks for obstacles on layer mask 256 between it and the target,
 				// giving up if one is hit.
@@ -140,42 +140,42 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 					StopHunting(TargetToEat);
 					return;
 				}
-				bool DoDir = true;
+				bool direct = true;
 				// Prey over two thirds its size that is still far is approached from an offset
 				// point two scales out, with no sprint or bite.
-				if (f == null && TargetToEat.Scale > Scale * 0.66f && Dist > TargetToEat.Scale * 4)
+				if (food == null && TargetToEat.Scale > Scale * 0.66f && Dist > TargetToEat.Scale * 4)
 				{
 					attackPosition = GetAttackPosition(2);
-					DoDir = false;
+					direct = false;
 				}
 				TargetRotation = Quaternion.LookRotation(attackPosition, Vector3.up);
 				float Angle = Vector3.Angle(Forward, attackPosition);
 				IsSwimming = Angle < 90;
-				DoDir = DoDir && IsSwimming;
+				direct = direct && IsSwimming;
 				if (Angle < 15 || Dist < Scale * 3)
 				{
 					if (Energy > 0.5f)
 					{
-						if (DoDir)
+						if (direct)
 						{
 							IsSprinting = true;
 						}
 					}
-					if (!DoDir)
+					if (!direct)
 					{
 						IsSprinting = false;
 					}
 					if (Dist <= 5f * Scale)
 					{
-						if (DoDir)
+						if (direct)
 						{
-							if (BittenInto == null || f != null)
+							if (BittenInto == null || food != null)
 							{
 								if (Action == null || !Action.gameObject.activeSelf)
 								{
 									// Small prey, passive floaters or food that can be sucked in
 									// is swallowed; anything else is bitten.
-									if ((TargetToEat.Scale < Scale * Fish.EAT_SCALE * EatModifier || TargetToEat is PassiveFloater || (f != null && ((JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode != Gameplay.Mode.Survival ? f.CanBeSuckedIn : f.CanBeSuckedInSurvival)))))
+									if ((TargetToEat.Scale < Scale * Fish.EAT_SCALE * EatModifier || TargetToEat is PassiveFloater || (food != null && ((JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode != Gameplay.Mode.Survival ? food.CanBeSuckedIn : food.CanBeSuckedInSurvival)))))
 									{
 										Cast(DamageAction, false);
 										Cast(ConsumeAction, true);
@@ -204,10 +204,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 		}
 
 		/// <summary>
-		/// Point relative to itself that lies f target scales behind the target, or to its side
+		/// Point relative to itself that lies offset target scales behind the target, or to its side
 		/// when the two face each other.
 		/// </summary>
-		private Vector3 GetAttackPosition(float f)
+		private Vector3 GetAttackPosition(float offset)
 		{
 			Vector3 attackPosition = Vector3.zero;
 			if (Vector3.Distance(Forward, TargetToEat.Forward) > Vector3.Distance(Forward, -TargetToEat.Forward))
@@ -215,11 +215,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 				Vector3 right = TargetToEat.transform.right;
 				if (Vector3.Distance(Forward, right) < Vector3.Distance(Forward, -right))
 				{
-					attackPosition = TargetToEat.Position - f * right * TargetToEat.Scale - Position;
+					attackPosition = TargetToEat.Position - offset * right * TargetToEat.Scale - Position;
 				}
 				else
 				{
-					attackPosition = TargetToEat.Position + f * right * TargetToEat.Scale - Position;
+					attackPosition = TargetToEat.Position + offset * right * TargetToEat.Scale - Position;
 				}
 			}
 			else
@@ -227,9 +227,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 				if (TargetToEat is LivingEntity)
 				{
 					// Aims at a point closer to the tail for faster prey.
-					f -= (TargetToEat as LivingEntity).Magnitude * 0.3f;
+					offset -= (TargetToEat as LivingEntity).Magnitude * 0.3f;
 				}
-				attackPosition = TargetToEat.Position - f * TargetToEat.Forward * TargetToEat.Scale - Position;
+				attackPosition = TargetToEat.Position - offset * TargetToEat.Forward * TargetToEat.Scale - Position;
 			}
 			return attackPosition;
 		}

@@ -84,18 +84,18 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     return;
                 }
 
-                foreach (LivingEntity t in Group.LivingEntityes)
+                foreach (LivingEntity friend in Group.LivingEntityes)
                 {
                     // A member already chasing living prey has a 30% chance to keep its own target
                     // instead of joining.
-                    if (t == null ||
-                        t == this ||
-                        (t.state == State.Killing && !(t.TargetToEat is Food) && Chance(30)))
+                    if (friend == null ||
+                        friend == this ||
+                        (friend.state == State.Killing && !(friend.TargetToEat is Food) && Chance(30)))
                     {
                         continue;
                     }
 
-                    t.StartHunting(Attacker);
+                    friend.StartHunting(Attacker);
                 }
             }
         }
@@ -110,12 +110,12 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 for (int i = 0; i < View.thingsIn.Count; i++)
                 {
-                    LivingEntity t = View.thingsIn[i] as LivingEntity;
+                    LivingEntity prey = View.thingsIn[i] as LivingEntity;
                     // Takes the first eatable living thing in view, so list order decides which
                     // one is chosen.
-                    if (CanEatThisTing(t))
+                    if (CanEatThisTing(prey))
                     {
-                        StartHunting(t);
+                        StartHunting(prey);
                         break;
                     }
                 }
@@ -156,10 +156,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         {
             if (state == State.SeekingFood)
             {
-                LivingEntity t = other as LivingEntity;
-                if (CanEatThisTing(t))
+                LivingEntity prey = other as LivingEntity;
+                if (CanEatThisTing(prey))
                 {
-                    StartHunting(t);
+                    StartHunting(prey);
 
                     return;
                 }

@@ -55,10 +55,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 for (int i = 0; i < View.thingsIn.Count; i++)
                 {
-                    LivingEntity t = View.thingsIn[i] as LivingEntity;
-                    if (CanEatThisTing(t))
+                    LivingEntity prey = View.thingsIn[i] as LivingEntity;
+                    if (CanEatThisTing(prey))
                     {
-                        StartHunting(t);
+                        StartHunting(prey);
                         break;
                     }
                 }
@@ -81,16 +81,16 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     IsSprinting = false;
                 }
 
-                Vector3 DeltaV = TargetToEat.Position - Position;
+                Vector3 toTarget = TargetToEat.Position - Position;
 
 
                 // Living prey is approached through an attack point rather than its centre; dead
                 // bodies are approached directly.
                 if (TargetToEat is LivingEntity && !(TargetToEat as LivingEntity).Dead)
                 {
-                    DeltaV = GetAttackPosition(0, TargetToEat);
+                    toTarget = GetAttackPosition(0, TargetToEat);
                 }
-                float DDV = DeltaV.magnitude;
+                float distance = toTarget.magnitude;
 
                 if (PlayerController.Instance != null && PlayerController.Instance.CurrentLivingEntity == TargetToEat)
                 {
@@ -114,59 +114,59 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     }
                 }
 
-                Food TARGETFOOD = TargetToEat as Food;
+                Food food = TargetToEat as Food;
 
                 // A blocked line on layer 8 ends the chase, checked on only 10% of calls to save
                 // raycasts.
-                if (Chance(10) && Physics.Raycast(new Ray(Position, DeltaV.normalized), out var hit, DDV, layerMask))
+                if (Chance(10) && Physics.Raycast(new Ray(Position, toTarget.normalized), out var hit, distance, layerMask))
                 {
                     StopHunting(TargetToEat);
                     return;
                 }
 
-                float f = Vector3.Angle(Forward, DeltaV);
+                float angle = Vector3.Angle(Forward, toTarget);
 
-                bool la = true;
+                bool direct = true;
 
                 // Large living prey (over 0.66 of this scale) that is still farther than twice its
                 // size is circled toward an attack point 2 behind it, without sprinting.
-                if (TARGETFOOD == null && TargetToEat.Scale > Scale * 0.66f && DDV > TargetToEat.Scale * 2)
+                if (food == null && TargetToEat.Scale > Scale * 0.66f && distance > TargetToEat.Scale * 2)
                 {
-                    DeltaV = GetAttackPosition(2f, TargetToEat);
-                    f = Vector3.Angle(Forward, TargetToEat.Forward);
-                    la = false;
+                    toTarget = GetAttackPosition(2f, TargetToEat);
+                    angle = Vector3.Angle(Forward, TargetToEat.Forward);
+                    direct = false;
                 }
 
-                TargetRotation = Quaternion.LookRotation(DeltaV, Vector3.up);
+                TargetRotation = Quaternion.LookRotation(toTarget, Vector3.up);
 
                 // Swims forward only while the target lies within 90 degrees of its heading.
-                IsSwimming = f < 90;
+                IsSwimming = angle < 90;
 
-                if (f < 15f || DDV < Scale * 1.5f)
+                if (angle < 15f || distance < Scale * 1.5f)
                 {
                     if (Energy > 0.5f)
                     {
-                        if (la)
+                        if (direct)
                         {
                             IsSprinting = true;
                         }
                     }
 
-                    if (!la)
+                    if (!direct)
                     {
                         IsSprinting = false;
                     }
 
-                    if (DDV <= 5f * Scale || TARGETFOOD != null)
+                    if (distance <= 5f * Scale || food != null)
                     {
-                        if (BittenInto == null || TARGETFOOD != null)
+                        if (BittenInto == null || food != null)
                         {
                             if (Action == null || !Action.gameObject.activeSelf)
                             {
                                 // Small prey, floaters and suckable food are swallowed; anything
                                 // else gets a damaging bite instead.
                                 if (TargetToEat.Scale < Scale * EAT_SCALE * EatModifier || TargetToEat is PassiveFloater ||
-                                        (TARGETFOOD != null && (Gameplay.Instance.GameMode == Gameplay.Mode.Survival ? TARGETFOOD.CanBeSuckedInSurvival : TARGETFOOD.CanBeSuckedIn)))
+                                        (food != null && (Gameplay.Instance.GameMode == Gameplay.Mode.Survival ? food.CanBeSuckedInSurvival : food.CanBeSuckedIn)))
                                 {
                                     Cast(DamageAction, false);
                                     Cast(ConsumeAction, true);
@@ -199,10 +199,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         }
 
         /// <summary>
-        /// Returns an offset from this position, not a world point; f above 0.1 picks a point
+        /// Returns an offset from this position, not a world point; distanceBehind above 0.1 picks a point
         /// behind the target.
         /// </summary>
-        protected virtual Vector3 GetAttackPosition(float f, ActiveThing targetToEat)
+        protected virtual Vector3 GetAttackPosition(float distanceBehind, ActiveThing targetToEat)
         {
             // Crabs and lobsters are attacked from below, placoderms from behind.
             if (targetToEat is Lobster || targetToEat is Crabs.Crab)
@@ -215,7 +215,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 return BezierTest.GetAttackPoint(transform, targetToEat.transform, Vector3.back, 0.3f, 180f, 1, 10) - Position;
             }
 
-            if (f > 0.1f)
+            if (distanceBehind > 0.1f)
             {
                 return BezierTest.GetAttackPoint(transform, targetToEat.transform, Vector3.back, 0.3f, 180f, 1, 10) - Position;
             }
