@@ -20,7 +20,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
 		private static Mosasaurus TheBoss;
 		static bool isShuttingDown;
-		float SAILDRAG = -1;
+		float sailDrag = -1;
 
 		Quaternion Rot = Quaternion.identity;
 
@@ -62,13 +62,13 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 				this.TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(Forward + Vector3.down, Vector3.up), 10 * Time.deltaTime);
 				if (Sail)
 				{
-					// SAILDRAG starts at -1 so the sail's own drag is captured once, before it is
+					// sailDrag starts at -1 so the sail's own drag is captured once, before it is
 					// first changed.
-					if (SAILDRAG < 0)
+					if (sailDrag < 0)
 					{
-						SAILDRAG = Sail.Drag;
+						sailDrag = Sail.Drag;
 					}
-					Sail.Drag = SAILDRAG / 2;
+					Sail.Drag = sailDrag / 2;
 				}
 				this.tailSwim.progress += Time.deltaTime * 3f;
 				base.RotateToTargetFree();
@@ -77,11 +77,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 			{
 				if (Sail)
 				{
-					if (SAILDRAG < 0)
+					if (sailDrag < 0)
 					{
-						SAILDRAG = Sail.Drag;
+						sailDrag = Sail.Drag;
 					}
-					Sail.Drag = SAILDRAG;
+					Sail.Drag = sailDrag;
 				}
 				base.RotateToTargetFree();
 			}
@@ -91,10 +91,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 		{
 			// Sprint multiplier scales with energy: at Energy 1 it is 1.8, at 0 it falls back to
 			// the 0.3 cruising factor.
-			float F2 = Fish.DragBoost * Fish.GlobalFishSpeed * CurrentSpeed * (IsSprinting ? 1.5f * Energy + 0.3f : 0.3f) * TotalSpeedModfier;
+			float force = Fish.DragBoost * Fish.GlobalFishSpeed * CurrentSpeed * (IsSprinting ? 1.5f * Energy + 0.3f : 0.3f) * TotalSpeedModfier;
 			if (IsSprinting)
 				Energy -= 0.3f * FixedDeltaTime();
-			rigidbody.AddRelativeForce((GoVector) * F2 * FixedDeltaTime() * 500 * (1 - Slow), ForceMode.VelocityChange);
+			rigidbody.AddRelativeForce((GoVector) * force * FixedDeltaTime() * 500 * (1 - Slow), ForceMode.VelocityChange);
 		}
 
 		protected override void UpdateSwimAnim()
@@ -132,11 +132,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 			}
 			TargetRotationAngle.z = -Angle;
 			TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(TargetRotationAngle), Time.deltaTime);
-			float num = Quaternion.Angle(this.TargetRotation, this.transform.rotation);
+			float offTarget = Quaternion.Angle(this.TargetRotation, this.transform.rotation);
 			// Keeps the target at most 150 degrees from the current rotation.
-			if (num > 150f)
+			if (offTarget > 150f)
 			{
-				this.TargetRotation = Quaternion.RotateTowards(this.TargetRotation, this.transform.rotation, num - 150f);
+				this.TargetRotation = Quaternion.RotateTowards(this.TargetRotation, this.transform.rotation, offTarget - 150f);
 			}
 
 			Quaternion targetRot = Quaternion.AngleAxis(Angle, Vector3.up);

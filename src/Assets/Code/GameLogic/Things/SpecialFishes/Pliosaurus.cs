@@ -44,9 +44,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 				Angle = -Angle;
 			}
 
-			float num = ((Magnitude / 3) + ((IsSwimming ? 1 * (IsSprinting ? 3 : 1) : -0.1f)));
-			float num2 = -Angle / 90;
-			float num3 = Angle / 90;
+			float strokeSpeed = ((Magnitude / 3) + ((IsSwimming ? 1 * (IsSprinting ? 3 : 1) : -0.1f)));
+			float rightTurn = -Angle / 90;
+			float leftTurn = Angle / 90;
 
 			// Wraps times into one clip length so the two clips can be aligned.
 			Animation["SwimRight"].time = Animation["SwimRight"].time % Animation["SwimRight"].length;
@@ -58,37 +58,37 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 			Animation["SwimLeft"].time = Mathf.MoveTowards(Animation["SwimLeft"].time, Animation["SwimRight"].time, Time.deltaTime / 2);
 
 			Animation.Blend("Idle", 1);
-			Animation.Blend("SwimRight", Mathf.Abs(Angle / 90) + num, (IsSwimming ? 0.3f : 1) * 2 * Scale);
-			Animation.Blend("SwimLeft", Mathf.Abs(Angle / 90) + num, (IsSwimming ? 0.3f : 1) * 2 * Scale);
+			Animation.Blend("SwimRight", Mathf.Abs(Angle / 90) + strokeSpeed, (IsSwimming ? 0.3f : 1) * 2 * Scale);
+			Animation.Blend("SwimLeft", Mathf.Abs(Angle / 90) + strokeSpeed, (IsSwimming ? 0.3f : 1) * 2 * Scale);
 			angles.z = -Angle;
 
 			TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(angles), Time.deltaTime);
-			float ff = Quaternion.Angle(this.TargetRotation, transform.rotation);
-			if (ff > 150f)
-				this.TargetRotation = Quaternion.RotateTowards(this.TargetRotation, transform.rotation, ff - 150f);
+			float offTarget = Quaternion.Angle(this.TargetRotation, transform.rotation);
+			if (offTarget > 150f)
+				this.TargetRotation = Quaternion.RotateTowards(this.TargetRotation, transform.rotation, offTarget - 150f);
 
 			// Turning speeds one side's clip and slows the other; larger bodies animate slower.
-			Animation["SwimRight"].speed = (num2 * 2 + num) * 3 / Scale;
-			Animation["SwimLeft"].speed = (num3 * 2 + num) * 3 / Scale;
+			Animation["SwimRight"].speed = (rightTurn * 2 + strokeSpeed) * 3 / Scale;
+			Animation["SwimLeft"].speed = (leftTurn * 2 + strokeSpeed) * 3 / Scale;
 		}
 
 		protected override void OnAttemptToSwim()
 		{
 			// Thrust follows the stroke phase: each cosine term is 0 to 1, so the sum squared
 			// ranges 0 to 4 times MovemSpeed.
-			float SLOWDOWN1 = Mathf.Abs(Mathf.Cos((45f * Mathf.Deg2Rad + Animation["SwimRight"].time / Animation["SwimRight"].length) * Mathf.PI * 2));
-			SLOWDOWN1 += Mathf.Abs(Mathf.Cos((45f * Mathf.Deg2Rad + Animation["SwimLeft"].time / Animation["SwimLeft"].length) * Mathf.PI * 2));
-			CurrentSpeed = MovemSpeed * (SLOWDOWN1 * SLOWDOWN1);
+			float stroke = Mathf.Abs(Mathf.Cos((45f * Mathf.Deg2Rad + Animation["SwimRight"].time / Animation["SwimRight"].length) * Mathf.PI * 2));
+			stroke += Mathf.Abs(Mathf.Cos((45f * Mathf.Deg2Rad + Animation["SwimLeft"].time / Animation["SwimLeft"].length) * Mathf.PI * 2));
+			CurrentSpeed = MovemSpeed * (stroke * stroke);
 			base.OnAttemptToSwim();
 		}
 
 		protected override void _doMovement()
 		{
-			float F2 = Fish.DragBoost * Fish.GlobalFishSpeed * CurrentSpeed * (IsSprinting ? 0.6f * Energy + 0.3f : 0.3f) * TotalSpeedModfier;
+			float force = Fish.DragBoost * Fish.GlobalFishSpeed * CurrentSpeed * (IsSprinting ? 0.6f * Energy + 0.3f : 0.3f) * TotalSpeedModfier;
 			if (IsSprinting)
 				Energy -= 0.3f * FixedDeltaTime() * CurrentSpeed;
 			// Force mode is Acceleration, so mass is ignored; hence the large 10000 factor.
-			rigidbody.AddRelativeForce((GoVector) * F2 * FixedDeltaTime() * 10000 * (1 - Slow), ForceMode.Acceleration);
+			rigidbody.AddRelativeForce((GoVector) * force * FixedDeltaTime() * 10000 * (1 - Slow), ForceMode.Acceleration);
 		}
 
 		protected override void LateUpdate()
