@@ -30,15 +30,15 @@ namespace Assets.Code.GameLogic.Things.Babies
             base.Update();
             if (IsSwimming)
             {
-                Vector3 ttt = TargetRotation.eulerAngles;
+                Vector3 euler = TargetRotation.eulerAngles;
                 if (!IsContolledExternaly)
-                    ttt.y += Mathf.Cos(Time.time * 5) * 200;
+                    euler.y += Mathf.Cos(Time.time * 5) * 200;
                 else
-                    ttt.y += Mathf.Cos(Time.time * 5) * 50;
+                    euler.y += Mathf.Cos(Time.time * 5) * 50;
                 // The sway of up to 200 degrees, or 50 when controlled externally, is applied only
                 // to non-player penguins so a player's heading is not disturbed.
                 if (!IsMyPlayer)
-                    TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(ttt), Time.deltaTime);
+                    TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(euler), Time.deltaTime);
             }
         }
         protected override void UpdateSwimAnim()
@@ -105,21 +105,21 @@ namespace Assets.Code.GameLogic.Things.Babies
             {
                 // Standing multiplies force by 3 * Scale instead of 2, and sprinting cost grows
                 // with energy and with scale clamped to 0.7 to 1.3.
-                float f = Fish.DragBoost * Fish.GlobalFishSpeed * CurrentSpeed * (!IsSprinting ? 1 : 2 * (0.5f + Energy) * (Mathf.Clamp(_scale, 0.7f, 1.3f))) * TotalSpeedModfier*(!Standing ? 2f : 3*Scale);
+                float force = Fish.DragBoost * Fish.GlobalFishSpeed * CurrentSpeed * (!IsSprinting ? 1 : 2 * (0.5f + Energy) * (Mathf.Clamp(_scale, 0.7f, 1.3f))) * TotalSpeedModfier*(!Standing ? 2f : 3*Scale);
                 if (IsSprinting)
-                    Energy -= f;
+                    Energy -= force;
                 // Swimming pushes along GoVector in local space; standing pushes along the model's
                 // facing so walking follows the slope.
                 if (!Standing)
-                    rigidbody.AddRelativeForce(GoVector * f * FixedDeltaTime() * 500 * (1 - Slow), ForceMode.Acceleration );
+                    rigidbody.AddRelativeForce(GoVector * force * FixedDeltaTime() * 500 * (1 - Slow), ForceMode.Acceleration );
                 if (Standing)
                 {
                     // Standing walk force is halved, and cut to 0.18 of the sprint value when not
                     // sprinting.
-                    f *= 0.5f;
+                    force *= 0.5f;
                     if (!IsSprinting)
-                        f *= 0.36f;
-                    rigidbody.AddForce(Animation.transform.rotation * -Vector3.right * f * FixedDeltaTime() * 500 * (1 - Slow), ForceMode.Acceleration);
+                        force *= 0.36f;
+                    rigidbody.AddForce(Animation.transform.rotation * -Vector3.right * force * FixedDeltaTime() * 500 * (1 - Slow), ForceMode.Acceleration);
 
                 }
             }else if(Standing)
@@ -133,9 +133,9 @@ namespace Assets.Code.GameLogic.Things.Babies
         protected override void SetupDrag()
         {
             // Drag is lower while swimming (0.75) than standing (1).
-            float v = !Standing ? 0.75f : 1f;
-            GetComponent<Rigidbody>().drag = v * Fish.DragBoost;
-            GetComponent<Rigidbody>().angularDrag = v * Fish.DragBoost;
+            float drag = !Standing ? 0.75f : 1f;
+            GetComponent<Rigidbody>().drag = drag * Fish.DragBoost;
+            GetComponent<Rigidbody>().angularDrag = drag * Fish.DragBoost;
         }
         protected override void ApplyGravity()
         {
@@ -163,7 +163,7 @@ namespace Assets.Code.GameLogic.Things.Babies
                 {
                     return;
                 }
-            bool oldStand = Standing;
+            bool wasStanding = Standing;
             Standing = false;
             if (IsAboveWaterLevel)
                 if (Physics.Raycast(transform.position+Vector3.up, Vector3.down, out hit, 1 + 1 * Scale,
@@ -179,7 +179,7 @@ namespace Assets.Code.GameLogic.Things.Babies
             }
             // The collider radius is halved on landing and doubled on leaving, so the two changes
             // must stay paired or the radius drifts.
-            if(oldStand!=Standing)
+            if(wasStanding!=Standing)
             {
                 if (Standing)
                 {
@@ -216,9 +216,9 @@ namespace Assets.Code.GameLogic.Things.Babies
             if (RigidControll)
                 return;
             rigidbody.angularVelocity = Vector3.zero;
-            Vector3 ttt = TargetRotation.eulerAngles;
+            Vector3 euler = TargetRotation.eulerAngles;
             // Slowly removes roll from the target while keeping pitch and yaw.
-            TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(ttt.x,ttt.y, 0)), 3 * Time.deltaTime * (!IsContolledExternaly ? 0.85f : 1f));
+            TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(euler.x,euler.y, 0)), 3 * Time.deltaTime * (!IsContolledExternaly ? 0.85f : 1f));
             rigidbody.MoveRotation(Quaternion.Lerp(rigidbody.rotation, TargetRotation, Time.deltaTime*5));
         }
         protected override void TorqueRigid()
@@ -232,10 +232,10 @@ namespace Assets.Code.GameLogic.Things.Babies
                 swimBoost *= Animation["Walk-Stand"].time % 0.4f*3;
             if (Standing)
             {
-                Vector3 oldeul = TargetRotation.eulerAngles;
-                Quaternion quaternion = Quaternion.FromToRotation(Vector3.up, hit.normal);
+                Vector3 euler = TargetRotation.eulerAngles;
+                Quaternion surfaceRotation = Quaternion.FromToRotation(Vector3.up, hit.normal);
                 // Keeps the heading about the ground normal and tilts onto the slope.
-                TargetRotation = Quaternion.AngleAxis(oldeul.y, hit.normal) * quaternion;
+                TargetRotation = Quaternion.AngleAxis(euler.y, hit.normal) * surfaceRotation;
             } else
             {
                 TargetRotation = Quaternion.Lerp(TargetRotation, transform.rotation, FixedDeltaTime() * 2);
@@ -256,13 +256,13 @@ namespace Assets.Code.GameLogic.Things.Babies
             base.RandomMovement(ACTION);
             if(!Standing&&Chance(10))
             {
-                Vector3 v = TargetRotation.eulerAngles;
+                Vector3 euler = TargetRotation.eulerAngles;
                 // Below 0.3 oxygen it points 80 degrees one way, above 0.9 the opposite way, when
                 // swimming and Chance(10) passes.
                 if (breathing.Oxygen < 0.3f)
-                    TargetRotation = Quaternion.Euler(-80, v.y, 0);
+                    TargetRotation = Quaternion.Euler(-80, euler.y, 0);
                 else if (breathing.Oxygen > 0.9f)
-                    TargetRotation = Quaternion.Euler(80, v.y, 0);
+                    TargetRotation = Quaternion.Euler(80, euler.y, 0);
             }
             if(Standing && Chance(20))
             {

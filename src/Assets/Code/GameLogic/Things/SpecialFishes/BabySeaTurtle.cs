@@ -27,9 +27,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         }
 
 
-        IEnumerator DelayAction(float f)
+        IEnumerator DelayAction(float delay)
         {
-            yield return new WaitForSeconds(f);
+            yield return new WaitForSeconds(delay);
             try
             {
                 SetupDrag();
@@ -42,13 +42,13 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             base.Update();
             if (IsSwimming)
             {
-                Vector3 ttt = TargetRotation.eulerAngles;
+                Vector3 euler = TargetRotation.eulerAngles;
                 if (!IsContolledExternaly)
-                    ttt.y += Mathf.Cos(Time.time * 5) * 200;
+                    euler.y += Mathf.Cos(Time.time * 5) * 200;
                 else
-                    ttt.y += Mathf.Cos(Time.time * 5) * 50;
+                    euler.y += Mathf.Cos(Time.time * 5) * 50;
                 if(!IsMyPlayer)
-                    TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(ttt),Time.deltaTime);
+                    TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(euler),Time.deltaTime);
             }
         }
         protected override void UpdateSwimAnim()
@@ -90,29 +90,29 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             if (IsSwimming)
             {
                 // Walking multiplies the force by 5 to counter the higher walking drag of 4.
-                float f = Fish.DragBoost * Fish.GlobalFishSpeed * CurrentSpeed *(!IsSprinting? 1 : 2 * (0.5f + Energy) * (Mathf.Clamp(_scale, 0.7f, 1.3f))) * TotalSpeedModfier*(!IsWalking?1: 5);
+                float force = Fish.DragBoost * Fish.GlobalFishSpeed * CurrentSpeed *(!IsSprinting? 1 : 2 * (0.5f + Energy) * (Mathf.Clamp(_scale, 0.7f, 1.3f))) * TotalSpeedModfier*(!IsWalking?1: 5);
                 if (IsSprinting)
-                    Energy -= f;
+                    Energy -= force;
                 if (!IsWalking)
                 {
                     // Force pulses with clip time; Walk is clamped to 0 to 1 so a step never
                     // exceeds full force.
-                    f *= Animation["Swim"].time % 3;
+                    force *= Animation["Swim"].time % 3;
                 }
                 if(IsWalking)
                 {
-                    f *= Mathf.Clamp01(Animation["Walk"].time%0.4f*3);
+                    force *= Mathf.Clamp01(Animation["Walk"].time%0.4f*3);
                 }
-                rigidbody.AddRelativeForce(GoVector * f * FixedDeltaTime() * 500 * (1 - Slow), ForceMode.Acceleration);
+                rigidbody.AddRelativeForce(GoVector * force * FixedDeltaTime() * 500 * (1 - Slow), ForceMode.Acceleration);
             }
         }
         protected override void SetupDrag()
         {
             // Walking drag of 4 versus 0.75 while swimming keeps the turtle from sliding on the
             // seabed.
-            float v = !IsWalking ? 0.75f : 4f;
-            GetComponent<Rigidbody>().drag = v * Fish.DragBoost;
-            GetComponent<Rigidbody>().angularDrag = v*Fish.DragBoost;
+            float drag = !IsWalking ? 0.75f : 4f;
+            GetComponent<Rigidbody>().drag = drag * Fish.DragBoost;
+            GetComponent<Rigidbody>().angularDrag = drag*Fish.DragBoost;
         }
         protected override void ApplyGravity()
         {
@@ -131,7 +131,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 {
                     return;
                 }
-            bool oldStand = IsWalking;
+            bool wasWalking = IsWalking;
             IsWalking = false;
             if (IsAboveWaterLevel)
                 if (Physics.Raycast(transform.position, Vector3.down, out hit, 1.7f * Scale,
@@ -146,7 +146,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 rigidbody.AddForce(Vector3.down,ForceMode.Acceleration);
             }
             // The radius halving and doubling must stay paired, as for the penguin.
-            if (oldStand != IsWalking)
+            if (wasWalking != IsWalking)
             {
                 if (IsWalking)
                 {
@@ -185,8 +185,8 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 return;
             {
                 rigidbody.angularVelocity = Vector3.zero;
-                Vector3 ttt = TargetRotation.eulerAngles;
-                TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(ttt.x, ttt.y,0)), 3 * Time.deltaTime * (!IsContolledExternaly ? 0.85f : 1f));
+                Vector3 euler = TargetRotation.eulerAngles;
+                TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(euler.x, euler.y,0)), 3 * Time.deltaTime * (!IsContolledExternaly ? 0.85f : 1f));
             }
             float swimBoost = 1;
             if (!IsWalking)
@@ -207,9 +207,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 swimBoost *= (Animation["Walk"].time % 0.4f) * 3;
             if (IsWalking)
             {
-                Vector3 oldeul = TargetRotation.eulerAngles;
-                Quaternion quaternion = Quaternion.FromToRotation(Vector3.up, hit.normal);
-                TargetRotation = Quaternion.AngleAxis(oldeul.y, hit.normal) * quaternion;
+                Vector3 euler = TargetRotation.eulerAngles;
+                Quaternion surfaceRotation = Quaternion.FromToRotation(Vector3.up, hit.normal);
+                TargetRotation = Quaternion.AngleAxis(euler.y, hit.normal) * surfaceRotation;
             }
             else
             {
