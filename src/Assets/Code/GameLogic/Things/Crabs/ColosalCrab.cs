@@ -11,13 +11,13 @@ namespace Assets.Code.GameLogic.Things.Crabs
         /// </summary>
         protected override void AddWalkForce()
         {
-            float m = 0.8f*CurrentSpeed;
+            float power = 0.8f*CurrentSpeed;
             if(Mathf.Abs(GoVector.x)>0.9)
             {
-                m *= 2.5f;
+                power *= 2.5f;
             }
-            LegTime += m;
-            rigidbody.AddRelativeForce(GoVector*m/2, ForceMode.Acceleration);
+            LegTime += power;
+            rigidbody.AddRelativeForce(GoVector*power/2, ForceMode.Acceleration);
 
         }
         private void UNetVersion()

@@ -374,10 +374,10 @@ namespace Assets.Code.GameLogic.Things.Crabs
                         Vector3.LerpUnclamped(Forward, -transform.up, Random.Range(0f, 1f))),
                     out hit, 1.5f * Scale + 1 + Magnitude, layerMask))
             {
-                Vector3 point = hit.normal;
-                TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(point, Vector3.up),
+                Vector3 normal = hit.normal;
+                TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(normal, Vector3.up),
                     2);
-                TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(point, Vector3.down),
+                TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(normal, Vector3.down),
                     2);
 
                 IsSprinting = true;
@@ -503,9 +503,8 @@ namespace Assets.Code.GameLogic.Things.Crabs
             if (Group != null)
             {
                 if (Attacker is LivingEntity && (Attacker as LivingEntity).IsBoss) return;
-                foreach (LivingEntity livingEntity in Group.LivingEntityes)
+                foreach (LivingEntity friend in Group.LivingEntityes)
                 {
-                    LivingEntity friend = livingEntity;
                     if (friend == null ||
                         (friend.state == State.Killing && !(friend.TargetToEat is Food)) || friend.IsContolledExternaly) continue;
                     if (Vector3.Distance(Attacker.Position, friend.Position) > 3) continue;

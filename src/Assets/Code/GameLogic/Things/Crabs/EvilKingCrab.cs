@@ -116,20 +116,20 @@ namespace Assets.Code.GameLogic.Things.Crabs
             base.Confront(other);
             if (other is EvilCrab)
             {
-                EvilCrab crab2 = other as EvilCrab;
-                if (crab2.Group == null)
+                EvilCrab evilCrab = other as EvilCrab;
+                if (evilCrab.Group == null)
                 {
                     if (Group == null)
                     {
                         // First recruit forms a new group led permanently by this king.
-                        LivingEntityGroup.CreateGroup(crab2, this);
+                        LivingEntityGroup.CreateGroup(evilCrab, this);
                         Group.PermanentLeader = true;
                         Group.DensityIntensity = 0.065f;
                         Group.Leader = this;
                     }
                     else
                     {
-                        Group.AddLivingEntity(crab2);
+                        Group.AddLivingEntity(evilCrab);
                     }
                 }
             }

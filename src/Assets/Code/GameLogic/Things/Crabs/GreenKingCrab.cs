@@ -48,19 +48,19 @@ namespace Assets.Code.GameLogic.Things.Crabs
             base.Confront(other);
             if (other is GreenCrab)
             {
-                GreenCrab crab2 = other as GreenCrab;
+                GreenCrab greenCrab = other as GreenCrab;
 
                 // Pulls the crab out of any other group first, so it can be added below.
-                if (crab2.Group != Group && crab2.Group != null)
+                if (greenCrab.Group != Group && greenCrab.Group != null)
                 {
-                    crab2.Group.RemoveLivingEntity(crab2);
+                    greenCrab.Group.RemoveLivingEntity(greenCrab);
                 }
 
-                if (crab2.Group == null)
+                if (greenCrab.Group == null)
                 {
                     if (Group == null)
                     {
-                        LivingEntityGroup.CreateGroup(crab2, this);
+                        LivingEntityGroup.CreateGroup(greenCrab, this);
                         Group.PermanentLeader = true;
                         // Fixed density for the new group.
                         Group.DensityIntensity = 0.75f;
@@ -68,7 +68,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
                     }
                     else
                     {
-                        Group.AddLivingEntity(crab2);
+                        Group.AddLivingEntity(greenCrab);
                         // Density grows with group size, e.g. 12 members give 1.2.
                         Group.Density = Group.LivingEntityes.Count * 0.1f;
                     }

@@ -14,8 +14,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
             // Any hit from the green king hands over the scepter, whatever the damage.
             if (attacker is GreenKingCrab)
             {
-                GreenKingCrab crab = attacker as GreenKingCrab;
-                crab.GiveScepter(this);
+                (attacker as GreenKingCrab).GiveScepter(this);
             }
         }
         

@@ -182,26 +182,26 @@ namespace Assets.Code.GameLogic.Things.Crabs
 
         protected override void AttackAnimation()
         {
-            bool event_active = (Action != null && Action.gameObject.activeSelf);
+            bool actionActive = (Action != null && Action.gameObject.activeSelf);
             if (Action is Eat || Action is Bite)
             {
 
                 // While the action is active the clip is frozen (speed 0) and scrubbed to half the
                 // mouth strength, so the pose follows the charge instead of playing.
-                Animation.Blend("OpenMouth", !event_active ? 0 : 1);
-                Animation["OpenMouth"].speed = event_active ? 0 : 1;
+                Animation.Blend("OpenMouth", !actionActive ? 0 : 1);
+                Animation["OpenMouth"].speed = actionActive ? 0 : 1;
 
-                if (event_active)
+                if (actionActive)
                 {
                     Animation["OpenMouth"].time = MouthStrenght / 2;
                 }
             }
             else if (Action is Swing)
             {
-                Animation.Blend("SwordSwing" + holdSwordId, !event_active ? 0 : 1);
-                Animation["SwordSwing" + holdSwordId].speed = event_active ? 0 : 1;
+                Animation.Blend("SwordSwing" + holdSwordId, !actionActive ? 0 : 1);
+                Animation["SwordSwing" + holdSwordId].speed = actionActive ? 0 : 1;
 
-                if (event_active)
+                if (actionActive)
                 {
                     Animation["SwordSwing" + holdSwordId].time = MouthStrenght / 2;
                 }

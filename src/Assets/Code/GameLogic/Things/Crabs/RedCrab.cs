@@ -59,17 +59,16 @@ namespace Assets.Code.GameLogic.Things.Crabs
                 {
                     return;
                 }
-                foreach (var linvingEntity in Group.LivingEntityes)
+                foreach (LivingEntity friend in Group.LivingEntityes)
                 {
-                    LivingEntity l = linvingEntity;
                     // Members already hunting something other than food keep their target, and
                     // externally controlled ones are left alone.
-                    if (l == null ||
-                        (l.state == State.Killing && !(l.TargetToEat is Food) || l.IsContolledExternaly))
+                    if (friend == null ||
+                        (friend.state == State.Killing && !(friend.TargetToEat is Food) || friend.IsContolledExternaly))
                         continue;
 
-                    l.state = State.Killing;
-                    l.TargetToEat = Attacker;
+                    friend.state = State.Killing;
+                    friend.TargetToEat = Attacker;
                 }
             }
         }

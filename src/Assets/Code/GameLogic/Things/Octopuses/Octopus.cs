@@ -45,10 +45,10 @@ namespace Assets.Code.GameLogic.Things.Octopuses
             {
                 if (HasOpenMouthAnimation)
                 {
-                    bool b = Action != null && Action.gameObject.activeSelf;
-                    Animation.Blend("OpenMouth", b ? 1 : 0);
-                    Animation["OpenMouth"].speed = b ? 0 : 1;
-                    if (b) Animation["OpenMouth"].time = MouthStrenght/2;
+                    bool attacking = Action != null && Action.gameObject.activeSelf;
+                    Animation.Blend("OpenMouth", attacking ? 1 : 0);
+                    Animation["OpenMouth"].speed = attacking ? 0 : 1;
+                    if (attacking) Animation["OpenMouth"].time = MouthStrenght/2;
                 }
             }
             if (IsMyPlayer && !Stunned && !Dead && Bitten.Count == 0)
@@ -100,17 +100,17 @@ namespace Assets.Code.GameLogic.Things.Octopuses
 
                     // AI roam holds a pitch of 10 degrees; external control keeps its own pitch.
                     TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(!IsContolledExternaly ? 10 : euler.x, euler.y, 0)), !IsContolledExternaly ? 0.85f : 1f);
-                    Vector3 inverted = transform.InverseTransformDirection(rigidbody.velocity);
-                    rigidbody.AddRelativeForce(new Vector3(-inverted.x, -inverted.y, Mathf.Abs(inverted.y) + Mathf.Abs(inverted.x))*0.1f, ForceMode.VelocityChange);
+                    Vector3 localVelocity = transform.InverseTransformDirection(rigidbody.velocity);
+                    rigidbody.AddRelativeForce(new Vector3(-localVelocity.x, -localVelocity.y, Mathf.Abs(localVelocity.y) + Mathf.Abs(localVelocity.x))*0.1f, ForceMode.VelocityChange);
                 }
             }
             if (IsSwimming && !Dead &&!IsAboveWaterLevel)
             {
                 // Example: sprinting at full energy gives 0.0035 × speed × 3; cruising uses 1.5,
                 // and energy is only spent while sprinting.
-                float s = 0.0035f*CurrentSpeed*(IsSprinting ? 3f*(0.5f + Energy/2f) : 1.5f);
-                if (IsSprinting) Energy -= s;
-                rigidbody.AddRelativeForce(Vector3.forward*s*15f, ForceMode.VelocityChange);
+                float push = 0.0035f*CurrentSpeed*(IsSprinting ? 3f*(0.5f + Energy/2f) : 1.5f);
+                if (IsSprinting) Energy -= push;
+                rigidbody.AddRelativeForce(Vector3.forward*push*15f, ForceMode.VelocityChange);
             }
         }
 
