@@ -47,11 +47,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
           {
             delay = UnityEngine.Random.Range(0f, 5f);
 
-            GameObject reflectionProbe =
+            GameObject breathEffect =
               Monosingleton<GFX>.Instance.Spawn1("BreathEffect1", Nose.position,
                 Vector3.forward);
-            reflectionProbe.transform.parent = entity.transform;
-            reflectionProbe.transform.localScale = Vector3.one;
+            breathEffect.transform.parent = entity.transform;
+            breathEffect.transform.localScale = Vector3.one;
           }
         }
       }

@@ -72,11 +72,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     else if (food.GetExpValue() >= Scale / 2f && !(food.Skin == SkinType.Plate && Mouth != MouthType.Beak))
                     {
                         var dir = food.Position - Position;
-                        var distancee = dir.magnitude;
+                        var distance = dir.magnitude;
                         RaycastHit hit;
                         // Any hit on layer mask 256 between here and the food counts as blocked,
                         // and the next item is tried.
-                        if (Physics.Raycast(new Ray(Position, dir.normalized), out hit, distancee, layerMask))
+                        if (Physics.Raycast(new Ray(Position, dir.normalized), out hit, distance, layerMask))
                             continue;
                         StartHunting(food);
                         break;

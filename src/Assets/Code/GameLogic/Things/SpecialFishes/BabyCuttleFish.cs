@@ -92,18 +92,18 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 // A sprint multiplies force by 3 * (0.33 + Energy) and by scale clamped to 0.7 to
                 // 1.3, so low energy weakens it.
-                float dragboost = DragBoost * GlobalFishSpeed * CurrentSpeed * (IsSprinting ? 3 * (0.33f + Energy) * Mathf.Clamp(_scale, 0.7f, 1.3f) : 1) * TotalSpeedModfier;
+                float force = DragBoost * GlobalFishSpeed * CurrentSpeed * (IsSprinting ? 3 * (0.33f + Energy) * Mathf.Clamp(_scale, 0.7f, 1.3f) : 1) * TotalSpeedModfier;
                 if (IsSprinting)
                 {
-                    Energy -= dragboost;
+                    Energy -= force;
                 }
                 if (PassiveValue > 0.5f)
                 {
                     // Energy is charged before this cut, so sprinting with a high passive costs
                     // full energy for a third of the push.
-                    dragboost *= 0.33f;
+                    force *= 0.33f;
                 }
-                rigidbody.AddRelativeForce((GoVector * dragboost) * FixedDeltaTime() * 500 * (1 - Slow), ForceMode.VelocityChange);
+                rigidbody.AddRelativeForce((GoVector * force) * FixedDeltaTime() * 500 * (1 - Slow), ForceMode.VelocityChange);
             }
         }
 

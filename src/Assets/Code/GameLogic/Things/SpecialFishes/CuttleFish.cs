@@ -60,13 +60,13 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 // Sprinting multiplies thrust by 3 × (0.33 + Energy) × scale clamped to 0.7..1.3,
                 // and this same amount is taken from Energy.
-                float tmpValue = Fish.DragBoost * Fish.GlobalFishSpeed * CurrentSpeed * (!IsSprinting ? 1f : 3f * (0.33f + Energy) * Mathf.Clamp(_scale,0.7f,1.3f)) * TotalSpeedModfier;
+                float force = Fish.DragBoost * Fish.GlobalFishSpeed * CurrentSpeed * (!IsSprinting ? 1f : 3f * (0.33f + Energy) * Mathf.Clamp(_scale,0.7f,1.3f)) * TotalSpeedModfier;
                 if (IsSprinting)
-                    Energy -= tmpValue;
+                    Energy -= force;
                 // Above PassiveValue 0.5 its thrust drops to a third.
                 if (PassiveValue > 0.5f)
-                    tmpValue *= 0.33f;
-                rigidbody.AddRelativeForce(GoVector * tmpValue * FixedDeltaTime() * 500f * (1 - Slow), ForceMode.VelocityChange);
+                    force *= 0.33f;
+                rigidbody.AddRelativeForce(GoVector * force * FixedDeltaTime() * 500f * (1 - Slow), ForceMode.VelocityChange);
             }
         }
         

@@ -18,10 +18,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 if (thing is LivingEntity)
                 {
-                    var entity = thing as LivingEntity;
                     // An absolute limit that holds on top of the base rule, whatever this fish's
                     // size.
-                    if (entity.Scale < 0.45f)
+                    if (thing.Scale < 0.45f)
                         return eat;
                     return false;
                 }

@@ -116,18 +116,18 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             // jellyfish has no group, so the merge branch below is never reached.
             if (this.MakeGroups && Assets.Code.GameLogic.UI.Settings.Gameplay.Instance.GameMode != Assets.Code.GameLogic.UI.Settings.Gameplay.Mode.Survival && other.GetType() == this.GetType() && this.Group == null)
             {
-                Jellyfish helpJ = other as Jellyfish;
+                Jellyfish jellyfish = other as Jellyfish;
 
                 if (Group == null)
                 {
                     // Groups are capped at 50 members; a full group just ignores the joiner.
-                    if (helpJ.Group == null)
-                        Assets.Code.GameLogic.Things.Group.LivingEntityGroup.CreateGroup(this, helpJ);
-                    else if(helpJ.Group.LivingEntityes.Count < 50)
-                        helpJ.Group.AddLivingEntity(this);
+                    if (jellyfish.Group == null)
+                        Assets.Code.GameLogic.Things.Group.LivingEntityGroup.CreateGroup(this, jellyfish);
+                    else if(jellyfish.Group.LivingEntityes.Count < 50)
+                        jellyfish.Group.AddLivingEntity(this);
                 }
-                else if (helpJ.Group != null && helpJ.Group.LivingEntityes.Count + Group.LivingEntityes.Count <= 50)
-                    Assets.Code.GameLogic.Things.Group.LivingEntityGroup.MergeGroups(Group, helpJ.Group);
+                else if (jellyfish.Group != null && jellyfish.Group.LivingEntityes.Count + Group.LivingEntityes.Count <= 50)
+                    Assets.Code.GameLogic.Things.Group.LivingEntityGroup.MergeGroups(Group, jellyfish.Group);
             }
         }
         #region UNET Serialization/Deserialization

@@ -31,14 +31,14 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             // 10 when externally controlled.
             if (IsSwimming && !IsAboveWaterLevel)
             {
-                Vector3 helpVec = TargetRotation.eulerAngles;
+                Vector3 euler = TargetRotation.eulerAngles;
 
                 if (!IsContolledExternaly)
-                    helpVec.y += Mathf.Cos(Time.time * 5f) * 50;
+                    euler.y += Mathf.Cos(Time.time * 5f) * 50;
                 else
-                    helpVec.y += Mathf.Cos(Time.time * 5f) * 10;
+                    euler.y += Mathf.Cos(Time.time * 5f) * 10;
 
-                TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(helpVec), Time.deltaTime);
+                TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(euler), Time.deltaTime);
             }
         }
 
@@ -61,14 +61,14 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 {
                     this.state = State.Idle;
 
-                    Vector3 helpVec = TargetRotation.eulerAngles;
-                    this.TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(-80, helpVec.y, 0), Time.deltaTime * 90);
+                    Vector3 euler = TargetRotation.eulerAngles;
+                    this.TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(-80, euler.y, 0), Time.deltaTime * 90);
                     this.IsSwimming = true;
                 }
                 else if (breathing.Oxygen > 0.9f)
                 {
-                    Vector3 helpVec = TargetRotation.eulerAngles;
-                    this.TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(5, helpVec.y, 0), Time.deltaTime * 5);
+                    Vector3 euler = TargetRotation.eulerAngles;
+                    this.TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(5, euler.y, 0), Time.deltaTime * 5);
                     this.IsSwimming = true;
                 }
             }

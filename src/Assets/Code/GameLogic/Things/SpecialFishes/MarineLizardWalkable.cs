@@ -135,9 +135,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 this.Animation.transform.localPosition = Vector3.Lerp(this.Animation.transform.localPosition, this.transform.InverseTransformPoint(point), Time.deltaTime * 8 * animationCoeficient);
 
                 Vector3 previousRotation = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z);
-                Quaternion verticalVector = Quaternion.AngleAxis(previousRotation.y, normal);
+                Quaternion yawRotation = Quaternion.AngleAxis(previousRotation.y, normal);
                 Quaternion fromToRot = Quaternion.FromToRotation(Vector3.up, normal);
-                Quaternion finalRot = verticalVector * fromToRot;
+                Quaternion finalRot = yawRotation * fromToRot;
                 this.Animation.transform.rotation = Quaternion.Lerp(this.Animation.transform.rotation, finalRot * Quaternion.Euler(0, 0, 0), Time.deltaTime * 8 * animationCoeficient);
             }
             else
@@ -177,10 +177,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
                     this.Animation.transform.localPosition = Vector3.Lerp(this.Animation.transform.localPosition, this.transform.InverseTransformPoint(point) + normal * this.Scale * 0.3f, Time.deltaTime);
 
-                    Quaternion verticalVector = Quaternion.AngleAxis(transform.eulerAngles.y, normal);
+                    Quaternion yawRotation = Quaternion.AngleAxis(transform.eulerAngles.y, normal);
                     Quaternion fromToRot = Quaternion.FromToRotation(Vector3.up, normal);
 
-                    Quaternion finalRot = verticalVector * fromToRot;
+                    Quaternion finalRot = yawRotation * fromToRot;
                     this.Animation.transform.rotation = Quaternion.Lerp(this.Animation.transform.rotation, finalRot, Time.deltaTime);
 
                     /*Walking slope*/

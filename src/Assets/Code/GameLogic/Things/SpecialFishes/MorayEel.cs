@@ -65,11 +65,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                         this.FoundFavorite = true;
                         this.Home = transform.position;
 
-                        Vector3 helpVector = transform.rotation.eulerAngles;
-                        helpVector.x += 180;
-                        helpVector.z = 180;
+                        Vector3 euler = transform.rotation.eulerAngles;
+                        euler.x += 180;
+                        euler.z = 180;
 
-                        this.FavoriteRotation = Quaternion.Euler(helpVector);
+                        this.FavoriteRotation = Quaternion.Euler(euler);
                     }
                 }
             }

@@ -29,10 +29,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 		{
 			// Idle-to-swim weight: 0.25 when barely moving, growing with speed over MovemSpeed
 			// squared.
-			float I = IsSwimming ? 0.25f + Magnitude / MovemSpeed / MovemSpeed : 0;
+			float target = IsSwimming ? 0.25f + Magnitude / MovemSpeed / MovemSpeed : 0;
 			
 			// Eases SwimSpeed toward the target at rate 5 per second to avoid snapping.
-			SwimSpeed += (I - SwimSpeed) * Time.deltaTime * 5;
+			SwimSpeed += (target - SwimSpeed) * Time.deltaTime * 5;
 			Animation.Blend("Idle", 1 - SwimSpeed, 3);
 			Animation.Blend("Swim", SwimSpeed, 3);
 			// Larger shells animate slower; sprinting adds 2 to the numerator.

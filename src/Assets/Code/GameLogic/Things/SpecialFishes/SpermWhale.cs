@@ -60,11 +60,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 // 1 per axis.
                 if (Physics.Raycast(new Ray(Position, Forward + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f))), out var hit, 2.5f * Scale + 1 + Magnitude, layerMask))
                 {
-                    Vector3 S = hit.normal;
+                    Vector3 normal = hit.normal;
                     // Turns up to 10 degrees toward the hit normal twice, with opposite up
                     // vectors, so both rolls are tried.
-                    TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(S, Vector3.up), 10);
-                    TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(S, Vector3.down), 10);
+                    TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(normal, Vector3.up), 10);
+                    TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(normal, Vector3.down), 10);
                 }
             }
         }
@@ -115,17 +115,17 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 string clip = RandomSound[Random.Range(0, RandomSound.Count)].name;
 
-                var asoe = Assets.Code.Generic.Monosingleton<Assets.Code.GameLogic.Audio.Audiomanager>.Instance.PlaySoundEffect(clip, Position, Random.Range(0.5f, 1f), false);
+                var sound = Assets.Code.Generic.Monosingleton<Assets.Code.GameLogic.Audio.Audiomanager>.Instance.PlaySoundEffect(clip, Position, Random.Range(0.5f, 1f), false);
 
-                asoe.Pitch = Random.Range(0.75f, 1f);
+                sound.Pitch = Random.Range(0.75f, 1f);
                 // Larger whales are heard from farther away: scale 2 gives 25 units.
-                asoe.maxDistance = 5 + 10 * Scale;
+                sound.maxDistance = 5 + 10 * Scale;
                 // Anger raises volume by up to half on top of the random 0.5..1.
-                asoe.volume = Random.Range(0.5f, 1f) + Anger * 0.5f;
+                sound.volume = Random.Range(0.5f, 1f) + Anger * 0.5f;
 
                 // The sound is parented to the whale so it follows it.
-                asoe.transform.parent = transform;
-                asoe.transform.localPosition = Vector3.zero;
+                sound.transform.parent = transform;
+                sound.transform.localPosition = Vector3.zero;
             }
         }
     }

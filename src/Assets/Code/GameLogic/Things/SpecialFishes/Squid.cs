@@ -219,9 +219,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         protected override void UpdateSwimAnim()
         {
             //Swim speed
-            float sspeed = IsSwimming ? 0.25f + Magnitude/MovemSpeed/MovemSpeed + (IsSprinting ? 0.5f : 0f) : 0;
+            float targetSpeed = IsSwimming ? 0.25f + Magnitude/MovemSpeed/MovemSpeed + (IsSprinting ? 0.5f : 0f) : 0;
 
-            SwimSpeed += (sspeed - SwimSpeed)*Time.deltaTime*5;
+            SwimSpeed += (targetSpeed - SwimSpeed)*Time.deltaTime*5;
 
             Animation.Blend("Idle", 1 - SwimSpeed);
             if (GoVector.z > 0f)

@@ -14,8 +14,8 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 			{
                 // ConsumeAction is shown while the sound is set up and then cleared again.
                 Cast(ConsumeAction, true);
-				string text = this.RandomSound[Random.Range(0, this.RandomSound.Count)].name;
-				AudioSoundEffect audioSoundEffect = Monosingleton<Audiomanager>.Instance.PlaySoundEffect(text, this.Position, Random.Range(0.4f, 0.6f), false);
+				string clip = this.RandomSound[Random.Range(0, this.RandomSound.Count)].name;
+				AudioSoundEffect audioSoundEffect = Monosingleton<Audiomanager>.Instance.PlaySoundEffect(clip, this.Position, Random.Range(0.4f, 0.6f), false);
 				audioSoundEffect.Pitch = Random.Range(0.75f, 1f);
 				audioSoundEffect.maxDistance = 5f + 10f * this.Scale;
 				// Anger raises the volume by up to half.
