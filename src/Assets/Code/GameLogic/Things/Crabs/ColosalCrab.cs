@@ -11,13 +11,13 @@ namespace Assets.Code.GameLogic.Things.Crabs
         /// </summary>
         protected override void AddWalkForce()
         {
-            float m = 0.8f*CurrentSpeed;
+            float power = 0.8f*CurrentSpeed;
             if(Mathf.Abs(GoVector.x)>0.9)
             {
-                m *= 2.5f;
+                power *= 2.5f;
             }
-            LegTime += m;
-            rigidbody.AddRelativeForce(GoVector*m/2, ForceMode.Acceleration);
+            LegTime += power;
+            rigidbody.AddRelativeForce(GoVector*power/2, ForceMode.Acceleration);
 
         }
         private void UNetVersion()
@@ -26,9 +26,9 @@ namespace Assets.Code.GameLogic.Things.Crabs
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            bool flag2 = base.OnSerialize(writer, forceAll);
-            return flag || flag2;
+            bool didWrite = false;
+            bool baseDidWrite = base.OnSerialize(writer, forceAll);
+            return didWrite || baseDidWrite;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -18,10 +18,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 if (thing is LivingEntity)
                 {
-                    var entity = thing as LivingEntity;
                     // An absolute limit that holds on top of the base rule, whatever this fish's
                     // size.
-                    if (entity.Scale < 0.45f)
+                    if (thing.Scale < 0.45f)
                         return eat;
                     return false;
                 }
@@ -34,22 +33,22 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         {
             if (Group.Leader == this)
                 return;
-            bool flag = false;
+            bool goBack = false;
             float distance = Vector3.Distance(Position, Group.Center);
 
             if (distance > 1f)
             {
-                flag = true;
+                goBack = true;
                 IsSwimming = true;
                 if (distance > 2f)
                     IsSprinting = true;
                 
             }
 
-            if (!flag && Vector3.Distance(Position, Center() + Group.Direction) > Vector3.Distance(Position, Center() - Group.Direction))
-                flag = true;
+            if (!goBack && Vector3.Distance(Position, Center() + Group.Direction) > Vector3.Distance(Position, Center() - Group.Direction))
+                goBack = true;
 
-            if (flag)
+            if (goBack)
             {
                 // Turns at most 15 degrees per call, so the school bends slowly.
                 TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(Center() + Group.Direction - Position), 15f);
@@ -62,9 +61,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            bool flag2 = base.OnSerialize(writer, forceAll);
-            return flag || flag2;
+            bool didWrite = false;
+            bool baseDidWrite = base.OnSerialize(writer, forceAll);
+            return didWrite || baseDidWrite;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -112,7 +112,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 {
                     // The probe starts ahead in the walking direction, so the feet follow terrain
                     // the lizard is about to step onto.
-                    if (Physics.Raycast(this.transform.position + Vector3.up * this.Scale + (IsSwimming ? 1 : 0) * (transform.rotation * GoVector * 0.2f), Vector3.down, out _helpHit, 2 * Scale, 256))
+                    if (Physics.Raycast(this.transform.position + Vector3.up * this.Scale + (IsSwimming ? 1 : 0) * (transform.rotation * GoVector * 0.2f), Vector3.down, out _helpHit, 2 * Scale, layerMask))
                     { /*Stepped on terrain*/
                         point = _helpHit.point;
                         normal = _helpHit.normal;
@@ -135,9 +135,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 this.Animation.transform.localPosition = Vector3.Lerp(this.Animation.transform.localPosition, this.transform.InverseTransformPoint(point), Time.deltaTime * 8 * animationCoeficient);
 
                 Vector3 previousRotation = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z);
-                Quaternion verticalVector = Quaternion.AngleAxis(previousRotation.y, normal);
+                Quaternion yawRotation = Quaternion.AngleAxis(previousRotation.y, normal);
                 Quaternion fromToRot = Quaternion.FromToRotation(Vector3.up, normal);
-                Quaternion finalRot = verticalVector * fromToRot;
+                Quaternion finalRot = yawRotation * fromToRot;
                 this.Animation.transform.rotation = Quaternion.Lerp(this.Animation.transform.rotation, finalRot * Quaternion.Euler(0, 0, 0), Time.deltaTime * 8 * animationCoeficient);
             }
             else
@@ -177,10 +177,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
                     this.Animation.transform.localPosition = Vector3.Lerp(this.Animation.transform.localPosition, this.transform.InverseTransformPoint(point) + normal * this.Scale * 0.3f, Time.deltaTime);
 
-                    Quaternion verticalVector = Quaternion.AngleAxis(transform.eulerAngles.y, normal);
+                    Quaternion yawRotation = Quaternion.AngleAxis(transform.eulerAngles.y, normal);
                     Quaternion fromToRot = Quaternion.FromToRotation(Vector3.up, normal);
 
-                    Quaternion finalRot = verticalVector * fromToRot;
+                    Quaternion finalRot = yawRotation * fromToRot;
                     this.Animation.transform.rotation = Quaternion.Lerp(this.Animation.transform.rotation, finalRot, Time.deltaTime);
 
                     /*Walking slope*/
@@ -276,7 +276,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
             // Standing needs oxygen above 0.3; on land the slope must also be under 35 degrees,
             // while underwater any slope counts.
-            if (breathing.Oxygen > 0.3f && Physics.Raycast(this.transform.position + Vector3.up * 0.2f * Scale, Vector3.down, out hit, 1 * Scale, 256))
+            if (breathing.Oxygen > 0.3f && Physics.Raycast(this.transform.position + Vector3.up * 0.2f * Scale, Vector3.down, out hit, 1 * Scale, layerMask))
             {
                 if (Vector3.Angle(Vector3.up, this.hit.normal) < 35 || !IsAboveWaterLevel)
                     this.Standing = true;

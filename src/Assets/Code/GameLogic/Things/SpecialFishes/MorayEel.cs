@@ -58,18 +58,18 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             // (layer 256). Its saved rotation is flipped 180 degrees in pitch with a roll of 180.
             if (!FoundFavorite)
             {
-                if (Physics.Raycast(Position, transform.up, 1, 256) || Physics.Raycast(Position, -transform.up, 1, 256))
+                if (Physics.Raycast(Position, transform.up, 1, layerMask) || Physics.Raycast(Position, -transform.up, 1, layerMask))
                 {
-                    if (Physics.Raycast(Position, transform.right, 1, 256) && Physics.Raycast(Position, -transform.right, 1, 256))
+                    if (Physics.Raycast(Position, transform.right, 1, layerMask) && Physics.Raycast(Position, -transform.right, 1, layerMask))
                     {
                         this.FoundFavorite = true;
                         this.Home = transform.position;
 
-                        Vector3 helpVector = transform.rotation.eulerAngles;
-                        helpVector.x += 180;
-                        helpVector.z = 180;
+                        Vector3 euler = transform.rotation.eulerAngles;
+                        euler.x += 180;
+                        euler.z = 180;
 
-                        this.FavoriteRotation = Quaternion.Euler(helpVector);
+                        this.FavoriteRotation = Quaternion.Euler(euler);
                     }
                 }
             }
