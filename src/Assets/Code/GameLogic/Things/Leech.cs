@@ -153,7 +153,7 @@ namespace Assets.Code.GameLogic.Things
 
             RaycastHit hit;
             // Layer mask 256 is layer 8 only; the probe reaches half the scale below the belly.
-            _grounded = Physics.Raycast(Position, this.transform.up * -1, out hit, Scale * 0.5f, 256);
+            _grounded = Physics.Raycast(Position, this.transform.up * -1, out hit, Scale * 0.5f, layerMask);
 
             if (_grounded)
             {
@@ -175,7 +175,7 @@ namespace Assets.Code.GameLogic.Things
                     }
                 }
             }
-            else if (Physics.Raycast(Position, this.transform.up * -1, out hit, Scale * 1.5f, 256))
+            else if (Physics.Raycast(Position, this.transform.up * -1, out hit, Scale * 1.5f, layerMask))
             {
                 rigidbody.AddForce(-hit.normal, ForceMode.VelocityChange);
             }
@@ -222,7 +222,7 @@ namespace Assets.Code.GameLogic.Things
             if (Chance(20f * Activity))
             {
                 RaycastHit hit;
-                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale * 0.75f, 256))
+                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale * 0.75f, layerMask))
                 {
                     // Near the ground, the heading eases toward a bounce off the surface so
                     // wandering follows the terrain.
@@ -249,7 +249,7 @@ namespace Assets.Code.GameLogic.Things
                 // Probes a random direction between forward and straight down; reach grows with
                 // scale and current speed.
                 var ray = new Ray(Position, Vector3.LerpUnclamped(Forward, -transform.up, Random.Range(0, 1f)));
-                if (Physics.Raycast(ray, out hit, 1.5f * Scale + 1f + Magnitude, 256))
+                if (Physics.Raycast(ray, out hit, 1.5f * Scale + 1f + Magnitude, layerMask))
                 {
 
                     var normal = hit.normal;
@@ -321,7 +321,7 @@ namespace Assets.Code.GameLogic.Things
 
                 if (TargetToEat != null)
                 {
-                    if (UI.Settings.Gameplay.Instance.Difficulty == 0 && Chance(3))
+                    if (UI.Settings.Gameplay.Instance.Difficulty == UI.Settings.Gameplay.Difficult.Easy && Chance(3))
                     { //пусть теперь поймет, что не съесть что можно ;)
                         TargetToEat = null;
                         return;
@@ -331,7 +331,7 @@ namespace Assets.Code.GameLogic.Things
                     RaycastHit hit;
 
                     // A 10% line-of-sight check: prey hidden behind layer 8 geometry is given up.
-                    if (Chance(10) && Physics.Raycast(Position, dir.normalized, out hit, distance, 256))
+                    if (Chance(10) && Physics.Raycast(Position, dir.normalized, out hit, distance, layerMask))
                     {
                         TargetToEat = null;
                         return;

@@ -176,7 +176,7 @@ namespace Assets.Code.GameLogic.Things
             RaycastHit raycastHit;
             // Layer mask 256 selects only layer 8 for every ground probe here. Grounded means that
             // layer lies within 0.3 × Scale straight below the body.
-            this._grounded = Physics.Raycast(base.Position, base.transform.up * -1f, out raycastHit, this.Scale * 0.3f, 256);
+            this._grounded = Physics.Raycast(base.Position, base.transform.up * -1f, out raycastHit, this.Scale * 0.3f, layerMask);
             if (this.IsSprinting)
             {
                 if (this.IsSwimming)
@@ -196,7 +196,7 @@ namespace Assets.Code.GameLogic.Things
                     this.rigidbody.AddRelativeForce(this.GoVector * num2 / 2f, ForceMode.VelocityChange);
                 }
             }
-            else if (Physics.Raycast(base.Position, base.transform.up * -1f, out raycastHit, this.Scale * 1.5f, 256))
+            else if (Physics.Raycast(base.Position, base.transform.up * -1f, out raycastHit, this.Scale * 1.5f, layerMask))
             {
                 this.rigidbody.AddForce(-raycastHit.normal, ForceMode.VelocityChange);
             }
@@ -238,7 +238,7 @@ namespace Assets.Code.GameLogic.Things
                 RaycastHit hit;
                 // When a floor is within 0.75 × Scale, heading is nudged toward its reflection off
                 // the floor so that it does not keep steering into the ground.
-                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale * 0.75f, 256))
+                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale * 0.75f, layerMask))
                 {
                     TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.LookRotation(Vector3.Reflect(TargetRotation * Vector3.forward, hit.normal)), 0.1f);
                 }
@@ -255,7 +255,7 @@ namespace Assets.Code.GameLogic.Things
             RaycastHit hit;
             // The probe direction is randomized between forward and straight down, and its range
             // grows with speed. At Scale 1 and Magnitude 2, it reaches 4.5.
-            if (Chance(10f) && Physics.Raycast(new Ray(Position, Vector3.LerpUnclamped(Forward, -transform.up, Random.Range(0f, 1f))), out hit, 1.5f * Scale + 1f + Magnitude, 256))
+            if (Chance(10f) && Physics.Raycast(new Ray(Position, Vector3.LerpUnclamped(Forward, -transform.up, Random.Range(0f, 1f))), out hit, 1.5f * Scale + 1f + Magnitude, layerMask))
             {
                 Vector3 normal = hit.normal;
                 // Two 2° turns toward the hit normal, with opposite up vectors, make the net turn
@@ -322,7 +322,7 @@ namespace Assets.Code.GameLogic.Things
                     RaycastHit hit;
                     // On 10% of calls the line of sight is checked; any layer-8 hit between
                     // lobster and target ends the hunt.
-                    if (Chance(10) && Physics.Raycast(new Ray(Position, direction.normalized), out hit, distance, 256))
+                    if (Chance(10) && Physics.Raycast(new Ray(Position, direction.normalized), out hit, distance, layerMask))
                     {
                         TargetToEat = null;
                         return;

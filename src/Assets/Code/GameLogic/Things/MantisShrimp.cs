@@ -227,7 +227,7 @@ namespace Assets.Code.GameLogic.Things
             }
             RaycastHit raycastHit;
             // The grounded probe reaches 0.5 × Scale, further than the lobster's 0.3.
-            this._grounded = Physics.Raycast(base.Position, base.transform.up * -1f, out raycastHit, this.Scale * 0.5f, 256);
+            this._grounded = Physics.Raycast(base.Position, base.transform.up * -1f, out raycastHit, this.Scale * 0.5f, layerMask);
             // This branch is not exclusive with the grounded branch below, so a grounded, swimming
             // sprinter gets both pushes. At CurrentSpeed 10, each push is 10 and Energy drops by
             // 0.04.
@@ -245,7 +245,7 @@ namespace Assets.Code.GameLogic.Things
                     this.rigidbody.AddRelativeForce(this.GoVector * num2 / 2f, ForceMode.VelocityChange);
                 }
             }
-            else if (Physics.Raycast(base.Position, base.transform.up * -1f, out raycastHit, this.Scale * 1.5f, 256))
+            else if (Physics.Raycast(base.Position, base.transform.up * -1f, out raycastHit, this.Scale * 1.5f, layerMask))
             {
                 // The surface pull is 0.6 of the lobster's.
                 this.rigidbody.AddForce(-raycastHit.normal * 0.6f, ForceMode.VelocityChange);
@@ -281,7 +281,7 @@ namespace Assets.Code.GameLogic.Things
             if (Chance(10f * Activity))
             {
                 RaycastHit hit;
-                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale * 0.75f, 256))
+                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale * 0.75f, layerMask))
                 {
                     TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.LookRotation(Vector3.Reflect(TargetRotation * Vector3.forward, hit.normal)), 0.1f);
                 }
@@ -296,7 +296,7 @@ namespace Assets.Code.GameLogic.Things
         protected override void DodgeObtacle()
         {
             RaycastHit hit;
-            if (Chance(10f) && Physics.Raycast(new Ray(Position, Vector3.LerpUnclamped(Forward, -transform.up, Random.Range(0f, 1f))), out hit, 1.5f * Scale + 1f + Magnitude, 256))
+            if (Chance(10f) && Physics.Raycast(new Ray(Position, Vector3.LerpUnclamped(Forward, -transform.up, Random.Range(0f, 1f))), out hit, 1.5f * Scale + 1f + Magnitude, layerMask))
             {
                 Vector3 normal = hit.normal;
                 TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(normal, Vector3.up), 2f);

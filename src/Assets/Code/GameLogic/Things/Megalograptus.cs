@@ -185,7 +185,7 @@ namespace Assets.Code.GameLogic.Things
 
             RaycastHit hit;
             // Layer mask 256 is layer 8 only; the ray reaches 0.35 of Scale below the body.
-            _grounded = Physics.Raycast(Position, transform.up*-1, out hit, Scale*0.35f, 256);
+            _grounded = Physics.Raycast(Position, transform.up*-1, out hit, Scale*0.35f, layerMask);
 
             if (IsSprinting && IsSwimming)
             {
@@ -207,7 +207,7 @@ namespace Assets.Code.GameLogic.Things
             {
                 // Within 1.5 Scale of a surface it is pulled onto it along the normal so it can
                 // cling to slopes.
-                if (Physics.Raycast(Position, transform.up*-1, out hit, Scale*1.5f, 256))
+                if (Physics.Raycast(Position, transform.up*-1, out hit, Scale*1.5f, layerMask))
                     rigidbody.AddForce(-hit.normal*0.6f, ForceMode.VelocityChange);
                 else
                 {
@@ -247,7 +247,7 @@ namespace Assets.Code.GameLogic.Things
                 RaycastHit hit;
                 // Near the ground the heading is reflected off the surface normal to keep it from
                 // walking into it.
-                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale*0.75f, 256))
+                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale*0.75f, layerMask))
                     TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.LookRotation(Vector3.Reflect(TargetRotation*Vector3.forward, hit.normal)), 0.1f);
                 Vector3 euler = TargetRotation.eulerAngles;
                 TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.Euler(new Vector3(euler.x + Random.Range(-25f, 25f), euler.y + Random.Range(-25f, 25f), euler.z)), 0.5f);
@@ -260,7 +260,7 @@ namespace Assets.Code.GameLogic.Things
             RaycastHit hit;
             // The probe ray is blended at random between forward and straight down, reaching
             // farther the faster it moves.
-            if (Chance(10)&&Physics.Raycast(new Ray(Position, Vector3.LerpUnclamped(Forward, -transform.up, Random.Range(0f, 1f))), out hit, 1.5f*Scale + 1 + Magnitude, 256))
+            if (Chance(10)&&Physics.Raycast(new Ray(Position, Vector3.LerpUnclamped(Forward, -transform.up, Random.Range(0f, 1f))), out hit, 1.5f*Scale + 1 + Magnitude, layerMask))
             {
                 Vector3 n = hit.normal;
                 // Turning toward the normal with both up vectors lets either roll win while it

@@ -171,7 +171,7 @@ namespace Assets.Code.GameLogic.Things
             Standing = false;
             // The ray starts 1 unit above the body and only tests layer 8; it runs only above the
             // water level.
-            if (IsAboveWaterLevel && Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hit, 1.5f * Scale, 1 << 8))
+            if (IsAboveWaterLevel && Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hit, 1.5f * Scale, layerMask))
             {
                 Standing = true;
             }
@@ -209,7 +209,7 @@ namespace Assets.Code.GameLogic.Things
             // The probe direction is jittered and cast 70% of the time; reach grows with scale and
             // speed.
             if (UnityEngine.Random.Range(0f, 100f) < 70f && Physics.Raycast(new Ray(this.Position, this.Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))),
-                    out forwardHit, 2.5f * Scale + 1 + Magnitude, 1 << 8))
+                    out forwardHit, 2.5f * Scale + 1 + Magnitude, layerMask))
             {
                 var reflect = forwardHit.normal;
 

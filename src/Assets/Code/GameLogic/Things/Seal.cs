@@ -180,7 +180,7 @@ namespace Assets.Code.GameLogic.Things
       Standing = false;
       // The ray starts 1 unit above the centre so the ground is found even when the body has sunk
       // into it.
-      if (IsAboveWaterLevel && Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hit, 1.5f * Scale, 256))
+      if (IsAboveWaterLevel && Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hit, 1.5f * Scale, layerMask))
       {
         Standing = true;
       }
@@ -211,7 +211,7 @@ namespace Assets.Code.GameLogic.Things
       RaycastHit hit;
 
       if (UnityEngine.Random.Range(0f, 100f) < 70f &&
-          Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))), out hit, 2.5f * Scale + 1 + Magnitude, 256))
+          Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))), out hit, 2.5f * Scale + 1 + Magnitude, layerMask))
       {
         Vector3 evasionDir = hit.normal;
 

@@ -164,7 +164,7 @@ namespace Assets.Code.GameLogic.Things
             RaycastHit hit;
             // The turtle counts as grounded when layer-8 ground lies within half its scale below
             // it.
-            _grounded = Physics.Raycast(Position, -transform.up, out hit, Scale * 0.5f, 1 << 8);
+            _grounded = Physics.Raycast(Position, -transform.up, out hit, Scale * 0.5f, layerMask);
 
             Vector3 temp = TargetRotation.eulerAngles;
 
@@ -195,7 +195,7 @@ namespace Assets.Code.GameLogic.Things
                 {
                     // Ground within 1.5 times the scale gets the body pulled onto it. With no
                     // ground in reach, pitch is flipped and the body is pushed down.
-                    if (Physics.Raycast(Position, -transform.up, out hit, Scale * 1.5f, 1 << 8))
+                    if (Physics.Raycast(Position, -transform.up, out hit, Scale * 1.5f, layerMask))
                     {
                         rigidbody.AddForce(-hit.normal, ForceMode.VelocityChange);
                     }
@@ -228,7 +228,7 @@ namespace Assets.Code.GameLogic.Things
             if (Chance(20))
             {
                 RaycastHit hit;
-                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale * 0.75f, 1 << 8))
+                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale * 0.75f, layerMask))
                 {
                     TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.LookRotation(Vector3.Reflect(TargetRotation * Vector3.forward, hit.normal)), 0.1f);
                 }
@@ -294,7 +294,7 @@ namespace Assets.Code.GameLogic.Things
                     RaycastHit rh;
                     // Occasionally a layer-8 hit between the turtle and its food gives up the
                     // target.
-                    if (Chance(10) && Physics.Raycast(ray, out rh, distance, 1 << 8))
+                    if (Chance(10) && Physics.Raycast(ray, out rh, distance, layerMask))
                     {
                         TargetToEat = null;
                         return;
