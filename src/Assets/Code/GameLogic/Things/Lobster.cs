@@ -40,13 +40,11 @@ namespace Assets.Code.GameLogic.Things
                 // exactly 90° away therefore gets no correction this step.
                 if (Mathf.Abs(Vector3.Dot(base.transform.forward, this.TargetRotation * Vector3.forward)) > 0.01f)
                 {
-                    Vector3 torque = Vector3.Cross(base.transform.forward, this.TargetRotation * Vector3.forward);
-                    this.rigidbody.AddTorque(torque * 60f, ForceMode.Acceleration);
+                    this.rigidbody.AddTorque(Vector3.Cross(base.transform.forward, this.TargetRotation * Vector3.forward) * 60f, ForceMode.Acceleration);
                 }
                 if (Mathf.Abs(Vector3.Dot(base.transform.up, this.TargetRotation * Vector3.up)) > 0.01f)
                 {
-                    Vector3 torque2 = Vector3.Cross(base.transform.up, this.TargetRotation * Vector3.up);
-                    this.rigidbody.AddTorque(torque2 * 40f, ForceMode.Acceleration);
+                    this.rigidbody.AddTorque(Vector3.Cross(base.transform.up, this.TargetRotation * Vector3.up) * 40f, ForceMode.Acceleration);
                 }
             }
         }
@@ -81,22 +79,18 @@ namespace Assets.Code.GameLogic.Things
                         this.Animation.Blend("Idle", 1f - this.SwimSpeed);
                         this.Animation.Blend("Swim", this.SwimSpeed);
                         this.Animation.Blend("Walk", 0f);
-                        AnimationState animationState = this.Animation["Swim"];
                         // Playback rate falls with size. At Scale 1 and SwimSpeed 1.7 while
                         // sprinting, it is 1 + 1.7/8 + 0.8 ≈ 2.01.
-                        float speed = 1f + this.SwimSpeed / (3f + Scale * 5f) + ((!this.IsSprinting) ? 0f : 0.8f);
-                        animationState.speed = speed;
+                        this.Animation["Swim"].speed = 1f + this.SwimSpeed / (3f + Scale * 5f) + ((!this.IsSprinting) ? 0f : 0.8f);
                     }
                     else
                     {
-                        float target2 = (!this.IsSwimming) ? 0f : (0.5f + this.Magnitude / this.MovemSpeed / this.MovemSpeed + ((!this.IsSprinting) ? 0f : 0.2f));
-                        this.SwimSpeed += (target2 - this.SwimSpeed) * Time.deltaTime * 5f;
+                        float target = (!this.IsSwimming) ? 0f : (0.5f + this.Magnitude / this.MovemSpeed / this.MovemSpeed + ((!this.IsSprinting) ? 0f : 0.2f));
+                        this.SwimSpeed += (target - this.SwimSpeed) * Time.deltaTime * 5f;
                         this.Animation.Blend("Idle", 1f - this.SwimSpeed);
                         this.Animation.Blend("Walk", this.SwimSpeed);
                         this.Animation.Blend("Swim", 0f);
-                        AnimationState animationState2 = this.Animation["Walk"];
-                        float speed2 = 1f + this.SwimSpeed / (3f + Scale * 5f) + ((!this.IsSprinting) ? 0f : 0.8f);
-                        animationState2.speed = speed2;
+                        this.Animation["Walk"].speed = 1f + this.SwimSpeed / (3f + Scale * 5f) + ((!this.IsSprinting) ? 0f : 0.8f);
                     }
                 }
                 this.updateTime = 0f;
@@ -106,20 +100,10 @@ namespace Assets.Code.GameLogic.Things
                 // While an Action object is active, the mouth clip is frozen (speed 0) and
                 // scrubbed by hand. The open pose then tracks MouthStrenght, with time =
                 // MouthStrenght / 3 seconds into the clip.
-                bool flag = this.Action != null && this.Action.gameObject.activeSelf;
-                this.Animation.Blend("OpenMouth", (!flag) ? 0f : 1f);
-                AnimationState animationState3 = this.Animation["OpenMouth"];
-                float speed3;
-                if (flag)
-                {
-                    speed3 = 0f;
-                }
-                else
-                {
-                    speed3 = 1f;
-                }
-                animationState3.speed = speed3;
-                if (flag)
+                bool acting = this.Action != null && this.Action.gameObject.activeSelf;
+                this.Animation.Blend("OpenMouth", (!acting) ? 0f : 1f);
+                this.Animation["OpenMouth"].speed = (!acting) ? 1f : 0f;
+                if (acting)
                 {
                     this.Animation["OpenMouth"].time = this.MouthStrenght / 3f;
                 }
@@ -142,13 +126,11 @@ namespace Assets.Code.GameLogic.Things
                 {
                     if (Mathf.Abs(Vector3.Dot(base.transform.forward, this.TargetRotation * Vector3.forward)) > 2f)
                     {
-                        Vector3 torque = Vector3.Cross(base.transform.forward, this.TargetRotation * Vector3.forward);
-                        this.rigidbody.AddTorque(torque * 40f, ForceMode.VelocityChange);
+                        this.rigidbody.AddTorque(Vector3.Cross(base.transform.forward, this.TargetRotation * Vector3.forward) * 40f, ForceMode.VelocityChange);
                     }
                     if (Mathf.Abs(Vector3.Dot(base.transform.up, this.TargetRotation * Vector3.up)) > 2f)
                     {
-                        Vector3 torque2 = Vector3.Cross(base.transform.up, this.TargetRotation * Vector3.up);
-                        this.rigidbody.AddTorque(torque2 * 10f, ForceMode.VelocityChange);
+                        this.rigidbody.AddTorque(Vector3.Cross(base.transform.up, this.TargetRotation * Vector3.up) * 10f, ForceMode.VelocityChange);
                     }
                 }
                 else
@@ -181,19 +163,19 @@ namespace Assets.Code.GameLogic.Things
             {
                 if (this.IsSwimming)
                 {
-                    // Sprint thrust costs energy. At CurrentSpeed 10, num is 7.5, so the push is
+                    // Sprint thrust costs energy. At CurrentSpeed 10, thrust is 7.5, so the push is
                     // 3.75 velocity change and Energy drops by about 0.107 per call.
-                    float num = 0.75f * this.CurrentSpeed;
-                    this.Energy -= num / 70f;
-                    this.rigidbody.AddRelativeForce(this.GoVector * num / 2f, ForceMode.VelocityChange);
+                    float thrust = 0.75f * this.CurrentSpeed;
+                    this.Energy -= thrust / 70f;
+                    this.rigidbody.AddRelativeForce(this.GoVector * thrust / 2f, ForceMode.VelocityChange);
                 }
             }
             else if (this._grounded)
             {
                 if (this.IsSwimming)
                 {
-                    float num2 = 0.5f * this.CurrentSpeed * ((!this.IsSprinting) ? 1f : (1.5f * (0.33f + this.Energy)));
-                    this.rigidbody.AddRelativeForce(this.GoVector * num2 / 2f, ForceMode.VelocityChange);
+                    float thrust = 0.5f * this.CurrentSpeed * ((!this.IsSprinting) ? 1f : (1.5f * (0.33f + this.Energy)));
+                    this.rigidbody.AddRelativeForce(this.GoVector * thrust / 2f, ForceMode.VelocityChange);
                 }
             }
             else if (Physics.Raycast(base.Position, base.transform.up * -1f, out raycastHit, this.Scale * 1.5f, layerMask))
@@ -333,11 +315,11 @@ namespace Assets.Code.GameLogic.Things
                         // otherwise the heading lags.
                         TargetRotation = Quaternion.LookRotation(direction, Vector3.up);
                     }
-                    float num5 = 35f;
-                    float TargetACos = Vector3.Angle(Forward, (TargetToEat.Position - Position));
+                    float mouthOpenAngle = 35f;
+                    float targetAngle = Vector3.Angle(Forward, (TargetToEat.Position - Position));
                     // The target is more than 35° off the nose here, so swimming toggles randomly
                     // while attacks are still cast.
-                    if (TargetACos > num5)
+                    if (targetAngle > mouthOpenAngle)
                     {
                         if (Chance(5f))
                         {
@@ -471,9 +453,8 @@ namespace Assets.Code.GameLogic.Things
         /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = default;
-            bool result = base.OnSerialize(writer, forceAll) || flag;
-            return result;
+            bool dirty = false;
+            return base.OnSerialize(writer, forceAll) || dirty;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -86,13 +86,11 @@ namespace Assets.Code.GameLogic.Things
             {
                 if (Mathf.Abs(Vector3.Dot(base.transform.forward, this.TargetRotation * Vector3.forward)) > 0.01f)
                 {
-                    Vector3 torque = Vector3.Cross(base.transform.forward, this.TargetRotation * Vector3.forward);
-                    this.rigidbody.AddTorque(torque * 60f, ForceMode.Acceleration);
+                    this.rigidbody.AddTorque(Vector3.Cross(base.transform.forward, this.TargetRotation * Vector3.forward) * 60f, ForceMode.Acceleration);
                 }
                 if (Mathf.Abs(Vector3.Dot(base.transform.up, this.TargetRotation * Vector3.up)) > 0.01f)
                 {
-                    Vector3 torque2 = Vector3.Cross(base.transform.up, this.TargetRotation * Vector3.up);
-                    this.rigidbody.AddTorque(torque2 * 40f, ForceMode.Acceleration);
+                    this.rigidbody.AddTorque(Vector3.Cross(base.transform.up, this.TargetRotation * Vector3.up) * 40f, ForceMode.Acceleration);
                 }
             }
         }
@@ -121,22 +119,18 @@ namespace Assets.Code.GameLogic.Things
                         // While sprinting, the leg walk clip runs at full weight next to the swim
                         // clip, with the flippers at full weight.
                         this.Animation.Blend("Walk2", 1);
-                        AnimationState animationState = this.Animation["Swim"];
-                        float speed = 1f + this.SwimSpeed / (3f + Scale * 5f) + ((!this.IsSprinting) ? 0f : 0.8f);
-                        animationState.speed = speed;
+                        this.Animation["Swim"].speed = 1f + this.SwimSpeed / (3f + Scale * 5f) + ((!this.IsSprinting) ? 0f : 0.8f);
                         this.Animation.Blend("Flipping", 1);
                     }
                     else
                     {
-                        float target2 = (!this.IsSwimming) ? 0f : (0.5f + this.Magnitude / this.MovemSpeed / this.MovemSpeed + ((!this.IsSprinting) ? 0f : 0.2f));
-                        this.SwimSpeed += (target2 - this.SwimSpeed) * Time.deltaTime * 5f;
+                        float target = (!this.IsSwimming) ? 0f : (0.5f + this.Magnitude / this.MovemSpeed / this.MovemSpeed + ((!this.IsSprinting) ? 0f : 0.2f));
+                        this.SwimSpeed += (target - this.SwimSpeed) * Time.deltaTime * 5f;
                         this.Animation.Blend("Idle", 1f - this.SwimSpeed);
                         this.Animation.Blend("Walk", this.SwimSpeed);
                         this.Animation.Blend("Walk2", 0);
                         this.Animation.Blend("Swim", 0f);
-                        AnimationState animationState2 = this.Animation["Walk"];
-                        float speed2 = 1f + this.SwimSpeed / (3f + Scale * 5f) + ((!this.IsSprinting) ? 0f : 0.8f);
-                        animationState2.speed = speed2;
+                        this.Animation["Walk"].speed = 1f + this.SwimSpeed / (3f + Scale * 5f) + ((!this.IsSprinting) ? 0f : 0.8f);
                         // When not sprinting, flipper motion follows the swim blend at half
                         // strength.
                         this.Animation.Blend("Flipping", 0.5f * SwimSpeed);
@@ -164,20 +158,10 @@ namespace Assets.Code.GameLogic.Things
             }
             if (base.MediumDetail)
             {
-                bool flag = this.Action != null && this.Action.gameObject.activeSelf;
-                this.Animation.Blend("Punch", (!flag) ? 0f : 1f);
-                AnimationState animationState3 = this.Animation["Punch"];
-                float speed3;
-                if (flag)
-                {
-                    speed3 = 0f;
-                }
-                else
-                {
-                    speed3 = 1f;
-                }
-                animationState3.speed = speed3;
-                if (flag)
+                bool acting = this.Action != null && this.Action.gameObject.activeSelf;
+                this.Animation.Blend("Punch", (!acting) ? 0f : 1f);
+                this.Animation["Punch"].speed = (!acting) ? 1f : 0f;
+                if (acting)
                 {
                     // The punch pose is scrubbed to MouthStrenght / 2 seconds while the Action is
                     // active.
@@ -204,13 +188,11 @@ namespace Assets.Code.GameLogic.Things
                 {
                     if (Mathf.Abs(Vector3.Dot(base.transform.forward, this.TargetRotation * Vector3.forward)) > 2f)
                     {
-                        Vector3 torque = Vector3.Cross(base.transform.forward, this.TargetRotation * Vector3.forward);
-                        this.rigidbody.AddTorque(torque * 40f, ForceMode.VelocityChange);
+                        this.rigidbody.AddTorque(Vector3.Cross(base.transform.forward, this.TargetRotation * Vector3.forward) * 40f, ForceMode.VelocityChange);
                     }
                     if (Mathf.Abs(Vector3.Dot(base.transform.up, this.TargetRotation * Vector3.up)) > 2f)
                     {
-                        Vector3 torque2 = Vector3.Cross(base.transform.up, this.TargetRotation * Vector3.up);
-                        this.rigidbody.AddTorque(torque2 * 10f, ForceMode.VelocityChange);
+                        this.rigidbody.AddTorque(Vector3.Cross(base.transform.up, this.TargetRotation * Vector3.up) * 10f, ForceMode.VelocityChange);
                     }
                 }
                 else
@@ -233,16 +215,16 @@ namespace Assets.Code.GameLogic.Things
             // 0.04.
             if (this.IsSprinting && this.IsSwimming)
             {
-                float num = 2f * this.CurrentSpeed;
-                this.Energy -= num / 500f;
-                this.rigidbody.AddRelativeForce(this.GoVector * num / 2f, ForceMode.VelocityChange);
+                float thrust = 2f * this.CurrentSpeed;
+                this.Energy -= thrust / 500f;
+                this.rigidbody.AddRelativeForce(this.GoVector * thrust / 2f, ForceMode.VelocityChange);
             }
             if (this._grounded)
             {
                 if (this.IsSwimming)
                 {
-                    float num2 = 2f * this.CurrentSpeed;
-                    this.rigidbody.AddRelativeForce(this.GoVector * num2 / 2f, ForceMode.VelocityChange);
+                    float thrust = 2f * this.CurrentSpeed;
+                    this.rigidbody.AddRelativeForce(this.GoVector * thrust / 2f, ForceMode.VelocityChange);
                 }
             }
             else if (Physics.Raycast(base.Position, base.transform.up * -1f, out raycastHit, this.Scale * 1.5f, layerMask))
@@ -401,9 +383,8 @@ namespace Assets.Code.GameLogic.Things
         }
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = default;
-            bool result = base.OnSerialize(writer, forceAll) || flag;
-            return result;
+            bool dirty = false;
+            return base.OnSerialize(writer, forceAll) || dirty;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
