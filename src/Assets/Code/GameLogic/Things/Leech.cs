@@ -144,10 +144,10 @@ namespace Assets.Code.GameLogic.Things
                     // leeches level out much more slowly.
                     TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(euler.x, euler.y, 0)), IsContolledExternaly ? 0.1f : 0.85f);
 
-                    var dir = transform.InverseTransformDirection(this.rigidbody.velocity);
+                    var localVelocity = transform.InverseTransformDirection(this.rigidbody.velocity);
                     // Cancels sideways and vertical drift and turns it into forward push, so the
                     // body slides along its facing like a crawler.
-                    rigidbody.AddRelativeForce(new Vector3(-dir.x, -dir.y, Mathf.Abs(dir.y) + Mathf.Abs(dir.x)) * 0.1f, ForceMode.VelocityChange);
+                    rigidbody.AddRelativeForce(new Vector3(-localVelocity.x, -localVelocity.y, Mathf.Abs(localVelocity.y) + Mathf.Abs(localVelocity.x)) * 0.1f, ForceMode.VelocityChange);
                 }
             }
 
@@ -337,11 +337,11 @@ namespace Assets.Code.GameLogic.Things
                         return;
                     }
                     if (Chance(33 * Skill)) TargetRotation = Quaternion.LookRotation(dir, Vector3.up);
-                    float atEat = 35;
+                    float mouthOpenAngle = 35;
                     float angle = Vector3.Angle(Forward, TargetToEat.Position - Position);
                     // Outside a 35 degree cone the leech still casts; small enough prey is
                     // consumed, otherwise damaged.
-                    if (angle > atEat)
+                    if (angle > mouthOpenAngle)
                     {
                         if (Chance(5))
                         {

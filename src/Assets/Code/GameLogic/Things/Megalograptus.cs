@@ -118,7 +118,7 @@ namespace Assets.Code.GameLogic.Things
 
             if (MediumDetail)
             {
-                bool b = Action != null && Action.gameObject.activeSelf;
+                bool acting = Action != null && Action.gameObject.activeSelf;
                 // While biting, the mouth is frozen open at 0.7 s and the claws ease off following
                 // their target.
                 if (BittenInto != null)
@@ -131,9 +131,9 @@ namespace Assets.Code.GameLogic.Things
                 }
                 else
                 {
-                    // b is true while the action object is shown; the claws follow only when there
+                    // acting is true while the action object is shown; the claws follow only when there
                     // is no action.
-                    if(!b)
+                    if(!acting)
                     {
                         ClawL.Intensity = Mathf.Lerp(ClawL.Intensity, 1, Time.deltaTime*3);
                         ClawR.Intensity = Mathf.Lerp(ClawR.Intensity, 1, Time.deltaTime*3);
@@ -144,11 +144,11 @@ namespace Assets.Code.GameLogic.Things
                         ClawL.Intensity = Mathf.Lerp(ClawL.Intensity, 0, Time.deltaTime*3);
                         ClawR.Intensity = Mathf.Lerp(ClawR.Intensity, 0, Time.deltaTime*3);
                     
-                        Animation.Blend("OpenMouth", b ? 1 : 0);
-                        Animation["OpenMouth"].speed = b ? 0 : 1;
+                        Animation.Blend("OpenMouth", acting ? 1 : 0);
+                        Animation["OpenMouth"].speed = acting ? 0 : 1;
                         // Mouth opening is driven by MouthStrenght with the clip paused, so
                         // halving it maps strength onto the clip time.
-                        if (b) Animation["OpenMouth"].time = MouthStrenght/2;
+                        if (acting) Animation["OpenMouth"].time = MouthStrenght/2;
                     }
                 }
 
@@ -176,10 +176,10 @@ namespace Assets.Code.GameLogic.Things
                     // Non-external control levels the roll by 0.85 degrees per call; external
                     // control allows only 0.1 so input is not fought.
                     TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(euler.x, euler.y, 0)), !IsContolledExternaly ? 0.85f : 0.1f);
-                    Vector3 inverted = transform.InverseTransformDirection(rigidbody.velocity);
+                    Vector3 localVelocity = transform.InverseTransformDirection(rigidbody.velocity);
                     // Sideways and vertical velocity are cancelled and their size is added
                     // forward, turning drift into forward motion.
-                    rigidbody.AddRelativeForce(new Vector3(-inverted.x, -inverted.y, Mathf.Abs(inverted.y) + Mathf.Abs(inverted.x))*0.1f, ForceMode.VelocityChange);
+                    rigidbody.AddRelativeForce(new Vector3(-localVelocity.x, -localVelocity.y, Mathf.Abs(localVelocity.y) + Mathf.Abs(localVelocity.x))*0.1f, ForceMode.VelocityChange);
                 }
             }
 
@@ -189,18 +189,18 @@ namespace Assets.Code.GameLogic.Things
 
             if (IsSprinting && IsSwimming)
             {
-                float d = 4*CurrentSpeed;
-                // Sprinting costs energy in proportion to the push: d/500 per call.
-                Energy -= d/500;
-                rigidbody.AddRelativeForce(GoVector*d/2, ForceMode.VelocityChange);
+                float thrust = 4*CurrentSpeed;
+                // Sprinting costs energy in proportion to the push: thrust/500 per call.
+                Energy -= thrust/500;
+                rigidbody.AddRelativeForce(GoVector*thrust/2, ForceMode.VelocityChange);
             }
 
             if (_grounded)
             {
                 if (IsSwimming)
                 {
-                    float d = 2*CurrentSpeed;
-                    rigidbody.AddRelativeForce(GoVector*d/2, ForceMode.VelocityChange);
+                    float thrust = 2*CurrentSpeed;
+                    rigidbody.AddRelativeForce(GoVector*thrust/2, ForceMode.VelocityChange);
                 }
             }
             else

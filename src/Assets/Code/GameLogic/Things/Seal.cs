@@ -176,7 +176,7 @@ namespace Assets.Code.GameLogic.Things
           return;
       }
 
-      bool tempWalking = Standing;
+      bool wasStanding = Standing;
       Standing = false;
       // The ray starts 1 unit above the centre so the ground is found even when the body has sunk
       // into it.
@@ -193,7 +193,7 @@ namespace Assets.Code.GameLogic.Things
 
       // The radius change is symmetric and happens only on a state change, so it keeps the
       // original size over a full cycle.
-      if (tempWalking != Standing)
+      if (wasStanding != Standing)
       {
         if (Standing)
           GetComponent<CapsuleCollider>().radius *= 0.5f;
@@ -226,8 +226,8 @@ namespace Assets.Code.GameLogic.Things
         return;
       rigidbody.angularVelocity = Vector3.zero;
 
-      Vector3 vecter = TargetRotation.eulerAngles;
-      TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(vecter.x, vecter.y, 0)), 3 * Time.deltaTime * (!IsContolledExternaly ? 0.85f : 1f));
+      Vector3 euler = TargetRotation.eulerAngles;
+      TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(euler.x, euler.y, 0)), 3 * Time.deltaTime * (!IsContolledExternaly ? 0.85f : 1f));
 
       rigidbody.MoveRotation(Quaternion.Lerp(rigidbody.rotation, TargetRotation, Time.deltaTime*5));
     }

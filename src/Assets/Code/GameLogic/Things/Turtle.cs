@@ -287,10 +287,10 @@ namespace Assets.Code.GameLogic.Things
                         return;
                     }
                     Food f = TargetToEat as Food;
-                    Vector3 vector3 = TargetToEat.Position - NeckLow.position;
+                    Vector3 direction = TargetToEat.Position - NeckLow.position;
 
-                    Ray ray = new Ray(Position, vector3.normalized);
-                    float distance = vector3.magnitude;
+                    Ray ray = new Ray(Position, direction.normalized);
+                    float distance = direction.magnitude;
                     RaycastHit rh;
                     // Occasionally a layer-8 hit between the turtle and its food gives up the
                     // target.
@@ -301,7 +301,7 @@ namespace Assets.Code.GameLogic.Things
                     }
                     if (Chance(33 * Skill))
                     {
-                        TargetRotation = Quaternion.LookRotation(vector3, Vector3.up);
+                        TargetRotation = Quaternion.LookRotation(direction, Vector3.up);
                     }
                     float MouthOpenAngel = 35;
                     float angle = Vector3.Angle(Forward, TargetToEat.Position - Position);
@@ -334,7 +334,7 @@ namespace Assets.Code.GameLogic.Things
                     {
                         // A far target with high energy, or one well above (direction y over 0.5),
                         // triggers a swimming sprint. Energy below 20 ends the sprint.
-                        if ((distance > 2 * Scale && Energy > 90) || vector3.normalized.y > 0.5f)
+                        if ((distance > 2 * Scale && Energy > 90) || direction.normalized.y > 0.5f)
                         {
                             IsSwimming = true;
                             IsSprinting = true;
