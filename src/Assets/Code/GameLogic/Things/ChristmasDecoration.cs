@@ -23,9 +23,9 @@ namespace Assets.Code.GameLogic.Things
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            bool flag2 = base.OnSerialize(writer, forceAll);
-            return flag || flag2;
+            bool dirty = false;
+            bool baseDirty = base.OnSerialize(writer, forceAll);
+            return dirty || baseDirty;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

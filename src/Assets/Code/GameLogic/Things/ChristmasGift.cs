@@ -18,8 +18,8 @@ namespace Assets.Code.GameLogic.Things
                 return;
             if (collision.rigidbody == null)
                 return;
-            PlayerController a = collision.rigidbody.GetComponent<PlayerController>();
-            if (a != null)
+            PlayerController player = collision.rigidbody.GetComponent<PlayerController>();
+            if (player != null)
             {
                 // Disabling makes every later touch return early, so it triggers once.
                 enabled = false;
@@ -36,14 +36,14 @@ namespace Assets.Code.GameLogic.Things
             }
         }
         /// <summary>
-        /// Runs the action after f seconds; any exception from it is swallowed.
+        /// Runs the action after delay seconds; any exception from it is swallowed.
         /// </summary>
-        public static System.Collections.IEnumerator DelayAction(float f, System.Action a)
+        public static System.Collections.IEnumerator DelayAction(float delay, System.Action action)
         {
-            yield return new WaitForSeconds(f);
+            yield return new WaitForSeconds(delay);
             try
             {
-                a();
+                action();
             }
             catch (System.Exception)
             {

@@ -69,9 +69,9 @@ namespace Assets.Code.GameLogic.Things
                 Instantiate(ToSpawn.gameObject, transform.position + new Vector3(Random.Range(-radius, radius), Random.Range(-radius, radius), Random.Range(-radius, radius)),
                     Quaternion.identity) as GameObject;
 
-            var component = go.GetComponent<Assets.Code.Things.Food>();
+            var food = go.GetComponent<Assets.Code.Things.Food>();
 
-            _spawned.Add(component);
+            _spawned.Add(food);
         }
     }
 }

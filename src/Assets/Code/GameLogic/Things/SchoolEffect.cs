@@ -18,7 +18,7 @@ namespace Assets.Code.GameLogic.Things
     public float Speed=1;
     [Range(0, 1)]
     public float RotationSpeed=1;
-    private Vector3 position;
+    private Vector3 targetPosition;
 
     private void FixedUpdate()
     {
@@ -26,9 +26,9 @@ namespace Assets.Code.GameLogic.Things
       // school drifts rather than jitters.
       if (Random.Range(0,100)>95)
       {
-        position = transform.position + new Vector3(Random.Range(-radius, radius), Random.Range(-radius, radius), Random.Range(-radius, radius));
+        targetPosition = transform.position + new Vector3(Random.Range(-radius, radius), Random.Range(-radius, radius), Random.Range(-radius, radius));
         // Keeps the target at or below the water surface so fish never steer into the air.
-        position.y = Mathf.Clamp(position.y, -99999, ActiveThing.WaterLevel);
+        targetPosition.y = Mathf.Clamp(targetPosition.y, -99999, ActiveThing.WaterLevel);
       }
 
       // Destroyed fish are removed first so the loop below only sees live references.
@@ -49,7 +49,7 @@ namespace Assets.Code.GameLogic.Things
         // With RotationSpeed 1 the fish turn about 2 × deltaTime of the way toward the target each
         // step.
         _spawned[i].rigidbody.MoveRotation(Quaternion.Lerp(_spawned[i].rigidbody.rotation,
-          Quaternion.LookRotation(position - _spawned[i].rigidbody.position), Time.deltaTime * 2 * RotationSpeed));
+          Quaternion.LookRotation(targetPosition - _spawned[i].rigidbody.position), Time.deltaTime * 2 * RotationSpeed));
       }
     }
 

@@ -114,7 +114,7 @@ namespace Assets.Code.GameLogic.Things.Extensions
             Quaternion rotation = ProjectorRotationUtility.ProjectorRotation(direction, Up);
             // l_SkinnedMeshRenderer must be set before the first call; it is read here ahead of
             // any check.
-            Mesh temp = l_SkinnedMeshRenderer.sharedMesh;
+            Mesh mesh = l_SkinnedMeshRenderer.sharedMesh;
             // Always abort if the added decals were already deleted.
             if (m_DecalsInstance == null || m_DecalsInstance.uvRectangles == null)
             {
@@ -133,10 +133,10 @@ namespace Assets.Code.GameLogic.Things.Extensions
                 m_DecalProjectors.Add(newSkinnedDecalProjectors);
                 // Update meshes.
                 m_DecalsMesh.AddProjector(newSkinnedDecalProjectors);
-                var worldMatrix = l_SkinnedMeshRenderer.transform.worldToLocalMatrix;
-                var localMatrix = l_SkinnedMeshRenderer.transform.localToWorldMatrix;
-                m_DecalsMesh.Add(temp, l_SkinnedMeshRenderer.bones,
-                    l_SkinnedMeshRenderer.quality, worldMatrix, localMatrix);
+                var worldToLocal = l_SkinnedMeshRenderer.transform.worldToLocalMatrix;
+                var localToWorld = l_SkinnedMeshRenderer.transform.localToWorldMatrix;
+                m_DecalsMesh.Add(mesh, l_SkinnedMeshRenderer.bones,
+                    l_SkinnedMeshRenderer.quality, worldToLocal, localToWorld);
                 // Cutting must follow Add, and the vertex offset must follow cutting, because each
                 // step works on the geometry the previous one produced.
                 m_DecalsMeshCutter.CutDecalsPlanes(m_DecalsMesh);

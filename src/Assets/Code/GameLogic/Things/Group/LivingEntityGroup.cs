@@ -118,27 +118,27 @@ namespace Assets.Code.GameLogic.Things.Group
 
             for (int i = 0; i < _LivingEntityes.Count; i++)
             {
-                LivingEntity LivingEntity = _LivingEntityes[i];
-                if (LivingEntity != null)
+                LivingEntity member = _LivingEntityes[i];
+                if (member != null)
                 {
                     // Members further than 50 from the leader are dropped unless DontLeaveBehind
                     // is set; the next member then moves to this index, and the averages leave
                     // the dropped one out.
                     if ((_leader != null) && (!DontLeaveBehind) &&
-                        Vector3.Distance(LivingEntity.Position, _leader.Position) > 50)
+                        Vector3.Distance(member.Position, _leader.Position) > 50)
                     {
-                        RemoveLivingEntity(LivingEntity);
+                        RemoveLivingEntity(member);
                         i--;
                         continue;
                     }
 
                     if (!PermanentLeader)
                     {
-                        Direction += LivingEntity.Forward;
-                        Center += LivingEntity.Position;
+                        Direction += member.Forward;
+                        Center += member.Position;
                     }
 
-                    if (LivingEntity.Dead)
+                    if (member.Dead)
                         hasDeads = true;
                 }
                 else
@@ -173,14 +173,14 @@ namespace Assets.Code.GameLogic.Things.Group
             {
                 if (!PermanentLeader)
                 {
-                    LivingEntity LivingEntity = _LivingEntityes[SingleTestPTR];
-                    if (LivingEntity != null)
+                    LivingEntity member = _LivingEntityes[SingleTestPTR];
+                    if (member != null)
                     {
-                        if ((Leader == null || (LivingEntity.Scale > Leader.Scale)))
+                        if ((Leader == null || (member.Scale > Leader.Scale)))
                         {
                             // The local player's creature is never made leader by this check.
-                            if (!LivingEntity.IsMyPlayer)
-                                Leader = LivingEntity;
+                            if (!member.IsMyPlayer)
+                                Leader = member;
                         }
                     }
                 }

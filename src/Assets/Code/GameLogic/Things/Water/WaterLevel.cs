@@ -35,24 +35,24 @@ namespace Assets.Code.GameLogic.Things.Water
         {
             if (other.attachedRigidbody != null)
             {
-                LivingEntity l = other.attachedRigidbody.GetComponent<LivingEntity>();
-                if (l != null)
+                LivingEntity entity = other.attachedRigidbody.GetComponent<LivingEntity>();
+                if (entity != null)
                 {
-                    Vector3 v = l.transform.position;
+                    Vector3 position = entity.transform.position;
 
                     // The splash is placed 0.1 above the surface and sized like the entity.
-                    GameObject g = Monosingleton<GFX>.Instance.Spawn("SplashEffect10", new Vector3(v.x, ActiveThing.WaterLevel + 0.1f, v.z), Quaternion.LookRotation(Vector3.up));
-                    g.transform.localScale = l.transform.localScale;
+                    GameObject splash = Monosingleton<GFX>.Instance.Spawn("SplashEffect10", new Vector3(position.x, ActiveThing.WaterLevel + 0.1f, position.z), Quaternion.LookRotation(Vector3.up));
+                    splash.transform.localScale = entity.transform.localScale;
 
                     // A downward crossing also attaches a "Downfall" effect to the entity, so it
                     // follows it under water.
                     if (other.attachedRigidbody.velocity.y < 0)
                     {
-                        GameObject g2 = Monosingleton<GFX>.Instance.Spawn("Downfall", new Vector3(v.x, ActiveThing.WaterLevel, v.z), Quaternion.LookRotation(Vector3.up));
-                        g2.transform.parent = l.transform;
+                        GameObject downfall = Monosingleton<GFX>.Instance.Spawn("Downfall", new Vector3(position.x, ActiveThing.WaterLevel, position.z), Quaternion.LookRotation(Vector3.up));
+                        downfall.transform.parent = entity.transform;
 
-                        g2.transform.localScale = Vector3.one;
-                        g2.transform.localRotation = Quaternion.identity;
+                        downfall.transform.localScale = Vector3.one;
+                        downfall.transform.localRotation = Quaternion.identity;
                     }
 
 
@@ -61,9 +61,9 @@ namespace Assets.Code.GameLogic.Things.Water
                     // The sound name is built as Enter/Exit + "Water" + DOWN/UP, depending on
                     // whether the camera is above the surface. Volume is mass / 4 clamped to
                     // 0.33..0.5, so mass 1 plays at 0.33.
-                    string s = (other.attachedRigidbody.velocity.y > 0) ? "Exit" : "Enter";
-                    string s2 = (Monosingleton<InGameCamera>.Instance.transform.position.y > transform.position.y) ? "DOWN" : "UP";
-                    Generic.Monosingleton<Audiomanager>.Instance.PlaySoundEffect(s + "Water" + s2, v, Mathf.Clamp(other.attachedRigidbody.mass / 4, 0.33f, 0.5f),false);
+                    string crossing = (other.attachedRigidbody.velocity.y > 0) ? "Exit" : "Enter";
+                    string side = (Monosingleton<InGameCamera>.Instance.transform.position.y > transform.position.y) ? "DOWN" : "UP";
+                    Generic.Monosingleton<Audiomanager>.Instance.PlaySoundEffect(crossing + "Water" + side, position, Mathf.Clamp(other.attachedRigidbody.mass / 4, 0.33f, 0.5f),false);
                 }
             }
         }
