@@ -17,8 +17,8 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Actives
         {
             base.Activate(e);
 
-            var redpalm = e as Fugu;
-            redpalm.OnActiveCast();
+            var fugu = e as Fugu;
+            fugu.OnActiveCast();
             // Each cast adds 1 to PassiveValue with no cap here.
             e.PassiveValue += 1;
         }

@@ -17,9 +17,9 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Actives
         {
             base.Activate(e);
 
-            var ms = e as Megalograptus;
+            var megalograptus = e as Megalograptus;
 
-            ms.OnActiveCast();
+            megalograptus.OnActiveCast();
         }
     }
 }

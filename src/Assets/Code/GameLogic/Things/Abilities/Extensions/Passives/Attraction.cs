@@ -40,7 +40,7 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
                 e.PassiveValue = 0;
             };
 
-            e.OnTakeDamage += (thing, f, dd) =>
+            e.OnTakeDamage += (f, thing, dd) =>
             {
                 e.PassiveValue = 0;
             };

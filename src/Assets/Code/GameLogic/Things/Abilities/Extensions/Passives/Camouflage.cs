@@ -26,12 +26,12 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
 			var materialsCreated = false;
 			var renderers = e.GetDetailRenderers;
 			
-			e.OnDealDamage += (f, thing, dd) =>
+			e.OnDealDamage += (thing, f, dd) =>
 			{
 				e.PassiveValue = 0;
 			};
 			
-			e.OnTakeDamage += (thing, f, dd) =>
+			e.OnTakeDamage += (f, thing, dd) =>
 			{
 				e.PassiveValue = 0;
 			};

@@ -16,15 +16,15 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
 			var baseDamage = e.DamageStat;
 			var baseAttackSpeed = e.AttackSpeed;
 			
-			e.OnDealDamage += (f, t, dd) =>
+			e.OnDealDamage += (thing, f, dd) =>
 			{
-				if (f is LivingEntity)
+				if (thing is LivingEntity)
 				{
 					e.PassiveValue += 0.2f;
 				}
 			};
 			
-			e.OnTakeDamage += (f, t, dd) =>
+			e.OnTakeDamage += (f, thing, dd) =>
 			{
 				e.PassiveValue += 0.2f;
 			};
