@@ -31,7 +31,7 @@ namespace Assets.Code.GameLogic.Things.Actions
         /// entry, and the bite is released after ten seconds unless an externally controlled squid
         /// holds food or a dead thing.
         /// </summary>
-        public static void CreateTentacleJoint(Squid bitter, ActiveThing bittenThing, Assets.Code.Things.Extensions.Eater _eater, List<ActiveThing> Bitten, out Joint _joint, bool mediumDetail, ref Vector3[] vector3s)
+        public static void CreateTentacleJoint(Squid bitter, ActiveThing bittenThing, Assets.Code.Things.Extensions.Eater _eater, List<ActiveThing> Bitten, out Joint _joint, bool mediumDetail, ref Vector3[] randomVectors)
         {
             float minimalStrenght = 0.2f;
 
@@ -122,7 +122,7 @@ namespace Assets.Code.GameLogic.Things.Actions
             float bittenTime = 3f + bitter.BonusBiteHold;
             // Random.Range with ints excludes the upper bound, so this picks Hit_1 to Hit_4.
             var biteSound = "Hit_" + Random.Range(1, 5);
-            var sound = 0.5f;
+            var volume = 0.5f;
 
             if (bitter.Mouth == ActiveThing.MouthType.Empty)
             {
@@ -130,7 +130,7 @@ namespace Assets.Code.GameLogic.Things.Actions
             }
             if (bitter.Mouth == ActiveThing.MouthType.Teeth && bittenThing.Skin == ActiveThing.SkinType.Leather)
             {
-                sound += 0.3f;
+                volume += 0.3f;
             }
 
             if (bitter.Mouth == ActiveThing.MouthType.Beak)
@@ -138,17 +138,17 @@ namespace Assets.Code.GameLogic.Things.Actions
                 bittenTime *= 0.15f;
                 if (bittenThing.Skin == ActiveThing.SkinType.Plate)
                 {
-                    sound += 0.3f;
+                    volume += 0.3f;
                 }
                 if (mediumDetail)
                 {
-                    var s = Audiomanager.Instance.PlaySoundEffect("HitEmpty", bittenThing.Position, 0.5f);
-                    s.maxDistance = 4 + bitter.Scale * 5f;
+                    var emptyHit = Audiomanager.Instance.PlaySoundEffect("HitEmpty", bittenThing.Position, 0.5f);
+                    emptyHit.maxDistance = 4 + bitter.Scale * 5f;
                     // Pitch rises with attack speed and falls as the target grows relative to the
                     // biter. Example: speed 1 and equal scales give 1.0, and the result is clamped
                     // to 0.8 to 2.
-                    s.Pitch = Mathf.Clamp((0.5f + bitter.AttackSpeed * 0.5f) / (bittenThing.Scale / bitter.Scale), 0.8f, 2f);
-                    s.transform.parent = bittenThing.transform;
+                    emptyHit.Pitch = Mathf.Clamp((0.5f + bitter.AttackSpeed * 0.5f) / (bittenThing.Scale / bitter.Scale), 0.8f, 2f);
+                    emptyHit.transform.parent = bittenThing.transform;
                 }
             }
 
@@ -201,13 +201,11 @@ namespace Assets.Code.GameLogic.Things.Actions
             AudioSoundEffect audio;
             if (mediumDetail)
             {
-                audio = Audiomanager.Instance.PlaySoundEffect(biteSound, bittenThing.Position, sound);
+                audio = Audiomanager.Instance.PlaySoundEffect(biteSound, bittenThing.Position, volume);
                 audio.maxDistance = 4 + bitter.Scale * 5f;
                 audio.Pitch = Mathf.Clamp((0.5f + bitter.AttackSpeed * 0.5f) / (bittenThing.Scale / bitter.Scale), 0.8f, 2f);
                 audio.transform.parent = bitter.transform;
             }
-
-            System.Action func;
 
             if (bittenThing is LivingEntity)
             {
@@ -215,7 +213,7 @@ namespace Assets.Code.GameLogic.Things.Actions
                 {
                     // Blood is spawned only when the joint is destroyed, so the closure rechecks
                     // both ends because either may be gone by then.
-                    func = () =>
+                    bitter.OnDestroyJoint = () =>
                     {
                         if (bittenThing == null || bitter == null)
                             return;
@@ -231,7 +229,6 @@ namespace Assets.Code.GameLogic.Things.Actions
                         blood.transform.localScale = Vector3.one * (1 + bitter.Scale / bittenThing.Scale * 0.5f);
                         blood.transform.rotation = Quaternion.LookRotation(bitter.transform.position + result.anchor - (bittenThing.transform.position + result.connectedAnchor));                        
                     };
-                    bitter.OnDestroyJoint = func;
                 }
             }
 

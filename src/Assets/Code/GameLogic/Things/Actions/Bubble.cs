@@ -17,21 +17,21 @@ namespace Assets.Code.GameLogic.Things.Actions
             }
             set
             {
-                var text2 = value;
+                var shown = value;
                 
                 // Text of 29 or more characters is cut to its first 29 characters plus an
                 // ellipsis, 32 in total.
-                if(text2.Length >= 29)
+                if(shown.Length >= 29)
                 {
-                    text2 = value.Substring(0,29) + "...";
+                    shown = value.Substring(0,29) + "...";
                 }
                 
-                text.text = text2;
+                text.text = shown;
                 // Width grows from 1 at 3 characters to 4 at 10 characters and above. Height uses
                 // integer tens: 0 to 9 characters give 1, and 30 or more give 2.
-                var num = Mathf.Lerp(1, 4, ((float)text2.Length - 3) / 7);
-                var num2 = Mathf.Lerp(1, 2f, (text2.Length / 10) / 3f);
-                SlicedSprite.scale = new Vector3(num, num2);
+                var width = Mathf.Lerp(1, 4, ((float)shown.Length - 3) / 7);
+                var height = Mathf.Lerp(1, 2f, (shown.Length / 10) / 3f);
+                SlicedSprite.scale = new Vector3(width, height);
             }
         }
 

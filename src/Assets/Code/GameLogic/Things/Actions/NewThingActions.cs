@@ -17,7 +17,7 @@ namespace Assets.Code.GameLogic.Things.Actions
     public static class ThingActions
     {
 
-        private static Dictionary<ThingAction.Type, ThingAction> dic;
+        private static Dictionary<ThingAction.Type, ThingAction> prefabs;
 
         /// <summary>
         /// Every ThingAction prefab under Resources/ThingActions is loaded once. Two prefabs with
@@ -25,11 +25,11 @@ namespace Assets.Code.GameLogic.Things.Actions
         /// </summary>
         static ThingActions()
         {
-            dic = new Dictionary<ThingAction.Type, ThingAction>();
+            prefabs = new Dictionary<ThingAction.Type, ThingAction>();
 
-            foreach (var i in Resources.LoadAll<ThingAction>("ThingActions"))
+            foreach (var prefab in Resources.LoadAll<ThingAction>("ThingActions"))
             {
-                dic.Add(i._Type, i);
+                prefabs.Add(prefab._Type, prefab);
             }
         }
 
@@ -39,7 +39,7 @@ namespace Assets.Code.GameLogic.Things.Actions
         /// </summary>
         public static ThingAction Spawn(ThingAction.Type t)
         {
-            return GameObject.Instantiate(dic[t].gameObject).GetComponent<ThingAction>();
+            return GameObject.Instantiate(prefabs[t].gameObject).GetComponent<ThingAction>();
         }
         
     }
@@ -239,17 +239,17 @@ namespace Assets.Code.GameLogic.Things.Actions
             // rising at a fixed 1.8 per second while the action continues.
             Thing.OpenMouth = Thing.MouthStrenght < 0.5;
 
-            var num = Time.deltaTime * Thing.AttackSpeed;
+            var step = Time.deltaTime * Thing.AttackSpeed;
             // The Snap passive adds PassiveValue * 10 times the base opening rate.
             if (Thing.Passive is Snap)
             {
-                num += Time.deltaTime * Thing.AttackSpeed * Thing.PassiveValue * 10;
+                step += Time.deltaTime * Thing.AttackSpeed * Thing.PassiveValue * 10;
             }
 
             if (Thing.OpenMouth)
             {
-                Progress += num;
-                Thing.MouthStrenght += num;
+                Progress += step;
+                Thing.MouthStrenght += step;
                 Thing.Anger = Mathf.Clamp01(Thing.Anger + 0.5f);
                 Thing.Focus -= Time.deltaTime * 10;
             }
