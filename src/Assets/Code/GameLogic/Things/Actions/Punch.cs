@@ -143,10 +143,10 @@ namespace Assets.Code.GameLogic.Things.Actions
 
 			// Everything in view is told it is being confronted as soon as the action is attached.
 			foreach (var thing in Thing.View.thingsIn) {
-				var eater = thing as LivingEntity;
+				var other = thing as LivingEntity;
 
-				if (eater != null)
-					eater.Confront(Thing);
+				if (other != null)
+					other.Confront(Thing);
 			}
 		}
 

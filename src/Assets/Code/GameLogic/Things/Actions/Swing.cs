@@ -129,10 +129,10 @@ namespace Assets.Code.GameLogic.Things.Actions
 			base.Setup();
 
 			foreach (var thing in Thing.View.thingsIn) {
-				var eater = thing as LivingEntity;
+				var other = thing as LivingEntity;
 
-				if (eater != null)
-					eater.Confront(Thing);
+				if (other != null)
+					other.Confront(Thing);
 			}
 		}
 
