@@ -126,13 +126,13 @@ namespace Assets.Code.GameLogic.Things.Extensions
                 {
                     uvID = Random.Range(0, m_DecalsInstance.uvRectangles.Length);
                 }
-                SkinnedDecalProjector newSkinnedDecalProjectors = new SkinnedDecalProjector(offsetPosition, rotation,
+                SkinnedDecalProjector projector = new SkinnedDecalProjector(offsetPosition, rotation,
                     new Vector3(scale.x, scale.y + 20f, scale.z),
                     m_CullingAngle, m_MeshOffset, uvID, uvID, Color.white, 0f);
                 // Update the decals.
-                m_DecalProjectors.Add(newSkinnedDecalProjectors);
+                m_DecalProjectors.Add(projector);
                 // Update meshes.
-                m_DecalsMesh.AddProjector(newSkinnedDecalProjectors);
+                m_DecalsMesh.AddProjector(projector);
                 var worldToLocal = l_SkinnedMeshRenderer.transform.worldToLocalMatrix;
                 var localToWorld = l_SkinnedMeshRenderer.transform.localToWorldMatrix;
                 m_DecalsMesh.Add(mesh, l_SkinnedMeshRenderer.bones,
