@@ -176,11 +176,11 @@ namespace Assets.Code.GameLogic.Things
           return;
       }
 
-      bool tempWalking = Standing;
+      bool wasStanding = Standing;
       Standing = false;
       // The ray starts 1 unit above the centre so the ground is found even when the body has sunk
       // into it.
-      if (IsAboveWaterLevel && Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hit, 1.5f * Scale, 256))
+      if (IsAboveWaterLevel && Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hit, 1.5f * Scale, layerMask))
       {
         Standing = true;
       }
@@ -193,7 +193,7 @@ namespace Assets.Code.GameLogic.Things
 
       // The radius change is symmetric and happens only on a state change, so it keeps the
       // original size over a full cycle.
-      if (tempWalking != Standing)
+      if (wasStanding != Standing)
       {
         if (Standing)
           GetComponent<CapsuleCollider>().radius *= 0.5f;
@@ -211,7 +211,7 @@ namespace Assets.Code.GameLogic.Things
       RaycastHit hit;
 
       if (UnityEngine.Random.Range(0f, 100f) < 70f &&
-          Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))), out hit, 2.5f * Scale + 1 + Magnitude, 256))
+          Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))), out hit, 2.5f * Scale + 1 + Magnitude, layerMask))
       {
         Vector3 evasionDir = hit.normal;
 
@@ -226,8 +226,8 @@ namespace Assets.Code.GameLogic.Things
         return;
       rigidbody.angularVelocity = Vector3.zero;
 
-      Vector3 vecter = TargetRotation.eulerAngles;
-      TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(vecter.x, vecter.y, 0)), 3 * Time.deltaTime * (!IsContolledExternaly ? 0.85f : 1f));
+      Vector3 euler = TargetRotation.eulerAngles;
+      TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.Euler(new Vector3(euler.x, euler.y, 0)), 3 * Time.deltaTime * (!IsContolledExternaly ? 0.85f : 1f));
 
       rigidbody.MoveRotation(Quaternion.Lerp(rigidbody.rotation, TargetRotation, Time.deltaTime*5));
     }

@@ -164,7 +164,7 @@ namespace Assets.Code.GameLogic.Things
             RaycastHit hit;
             // The turtle counts as grounded when layer-8 ground lies within half its scale below
             // it.
-            _grounded = Physics.Raycast(Position, -transform.up, out hit, Scale * 0.5f, 1 << 8);
+            _grounded = Physics.Raycast(Position, -transform.up, out hit, Scale * 0.5f, layerMask);
 
             Vector3 temp = TargetRotation.eulerAngles;
 
@@ -195,7 +195,7 @@ namespace Assets.Code.GameLogic.Things
                 {
                     // Ground within 1.5 times the scale gets the body pulled onto it. With no
                     // ground in reach, pitch is flipped and the body is pushed down.
-                    if (Physics.Raycast(Position, -transform.up, out hit, Scale * 1.5f, 1 << 8))
+                    if (Physics.Raycast(Position, -transform.up, out hit, Scale * 1.5f, layerMask))
                     {
                         rigidbody.AddForce(-hit.normal, ForceMode.VelocityChange);
                     }
@@ -228,7 +228,7 @@ namespace Assets.Code.GameLogic.Things
             if (Chance(20))
             {
                 RaycastHit hit;
-                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale * 0.75f, 1 << 8))
+                if (!IsContolledExternaly && Physics.Raycast(Position, Vector3.down, out hit, Scale * 0.75f, layerMask))
                 {
                     TargetRotation = Quaternion.Lerp(TargetRotation, Quaternion.LookRotation(Vector3.Reflect(TargetRotation * Vector3.forward, hit.normal)), 0.1f);
                 }
@@ -287,21 +287,21 @@ namespace Assets.Code.GameLogic.Things
                         return;
                     }
                     Food f = TargetToEat as Food;
-                    Vector3 vector3 = TargetToEat.Position - NeckLow.position;
+                    Vector3 direction = TargetToEat.Position - NeckLow.position;
 
-                    Ray ray = new Ray(Position, vector3.normalized);
-                    float distance = vector3.magnitude;
+                    Ray ray = new Ray(Position, direction.normalized);
+                    float distance = direction.magnitude;
                     RaycastHit rh;
                     // Occasionally a layer-8 hit between the turtle and its food gives up the
                     // target.
-                    if (Chance(10) && Physics.Raycast(ray, out rh, distance, 1 << 8))
+                    if (Chance(10) && Physics.Raycast(ray, out rh, distance, layerMask))
                     {
                         TargetToEat = null;
                         return;
                     }
                     if (Chance(33 * Skill))
                     {
-                        TargetRotation = Quaternion.LookRotation(vector3, Vector3.up);
+                        TargetRotation = Quaternion.LookRotation(direction, Vector3.up);
                     }
                     float MouthOpenAngel = 35;
                     float angle = Vector3.Angle(Forward, TargetToEat.Position - Position);
@@ -334,7 +334,7 @@ namespace Assets.Code.GameLogic.Things
                     {
                         // A far target with high energy, or one well above (direction y over 0.5),
                         // triggers a swimming sprint. Energy below 20 ends the sprint.
-                        if ((distance > 2 * Scale && Energy > 90) || vector3.normalized.y > 0.5f)
+                        if ((distance > 2 * Scale && Energy > 90) || direction.normalized.y > 0.5f)
                         {
                             IsSwimming = true;
                             IsSprinting = true;
