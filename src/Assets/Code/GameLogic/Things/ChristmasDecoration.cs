@@ -23,9 +23,7 @@ namespace Assets.Code.GameLogic.Things
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool dirty = false;
-            bool baseDirty = base.OnSerialize(writer, forceAll);
-            return dirty || baseDirty;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

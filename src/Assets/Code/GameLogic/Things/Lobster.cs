@@ -453,8 +453,7 @@ namespace Assets.Code.GameLogic.Things
         /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool dirty = false;
-            return base.OnSerialize(writer, forceAll) || dirty;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -61,9 +61,7 @@ namespace Assets.Code.GameLogic.Things
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool dirty = false;
-            if (base.OnSerialize(writer, forceAll)) dirty = true;
-            return dirty;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -482,9 +482,7 @@ namespace Assets.Code.GameLogic.Things
         /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool wrote = false;
-            wrote |= base.OnSerialize(writer, forceAll);
-            return wrote;
+            return base.OnSerialize(writer, forceAll);
         }
         public override void OnDeserialize(NetworkReader reader, bool initialState)
         {

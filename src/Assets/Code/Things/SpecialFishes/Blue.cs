@@ -18,20 +18,20 @@ namespace Assets.Code.Things.SpecialFishes
         {
             if (Group.Leader == this || state == State.None)
                 return;
-            bool steerToGroup = false;
+            bool goBack = false;
             float distance = Vector3.Distance(Position, Group.Center);
 
             if (distance > 1f)
             {
-                steerToGroup = true;
+                goBack = true;
                 IsSwimming = true;
             }
 
-            if (!steerToGroup && Vector3.Distance(Position, Group.Center + Group.Direction) > Vector3.Distance(Position, Group.Center - Group.Direction))
-                steerToGroup = true;
+            if (!goBack && Vector3.Distance(Position, Group.Center + Group.Direction) > Vector3.Distance(Position, Group.Center - Group.Direction))
+                goBack = true;
 
             // It corrects on only 30% of calls, but then by up to 120 degrees at once.
-            if (steerToGroup && Chance(30f))
+            if (goBack && Chance(30f))
             {
                 TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation(Group.Center + Group.Direction - Position), 120f);
             }

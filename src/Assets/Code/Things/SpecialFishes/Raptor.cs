@@ -26,14 +26,14 @@ namespace Assets.Code.Things.SpecialFishes
                 return;
             }
 
-            bool steerToGroup = false;
+            bool goBack = false;
 
             float distance = Vector3.Distance(Position, Group.Center);
 
             // Swims once more than 2 units from the group centre and sprints beyond 5.
             if (distance > 2)
             {
-                steerToGroup = true;
+                goBack = true;
                 IsSwimming = true;
                 if (distance > 5)
                 {
@@ -47,12 +47,12 @@ namespace Assets.Code.Things.SpecialFishes
 
             // Also turns back when it is closer to the point behind the leader than the one ahead,
             // i.e. it has fallen behind.
-            if (!steerToGroup && Vector3.Distance(Position, Group.Leader.Position + Group.Leader.Forward) > Vector3.Distance(Position, Group.Leader.Position - Group.Leader.Forward))
+            if (!goBack && Vector3.Distance(Position, Group.Leader.Position + Group.Leader.Forward) > Vector3.Distance(Position, Group.Leader.Position - Group.Leader.Forward))
             {
-                steerToGroup = true;
+                goBack = true;
             }
 
-            if (steerToGroup)
+            if (goBack)
             {
                 // Turns at most 30 degrees per call toward a point ahead of the group centre.
                 TargetRotation = Quaternion.RotateTowards(TargetRotation, Quaternion.LookRotation((Group.Center + Group.Direction) - Position), 30f);

@@ -14,9 +14,7 @@ namespace Assets.Code.GameLogic.Things.Babies
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            var cached_dirty = false;
-            bool baseWriterResult = base.OnSerialize(writer, forceAll);
-            return cached_dirty || baseWriterResult;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -122,9 +122,7 @@ namespace Assets.Code.GameLogic.Things.Crabs
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool didWrite = false;
-            didWrite |= base.OnSerialize(writer, forceAll);
-            return didWrite;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

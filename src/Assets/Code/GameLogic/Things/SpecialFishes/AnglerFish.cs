@@ -132,9 +132,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool didWrite = false;
-            bool baseDidWrite = base.OnSerialize(writer, forceAll);
-            return didWrite || baseDidWrite;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -419,9 +419,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         {
             // This class adds no synced fields of its own; the dirty result comes from the base
             // class alone.
-            var cached_dirty = false;
-            bool baseWriterResult = base.OnSerialize(writer, forceAll);
-            return cached_dirty || baseWriterResult;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -442,9 +440,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            var cached_dirty = false;
-            bool baseWriterResult = base.OnSerialize(writer, forceAll);
-            return cached_dirty || baseWriterResult;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

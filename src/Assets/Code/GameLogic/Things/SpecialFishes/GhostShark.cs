@@ -41,10 +41,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool retVal = false;
-
-            retVal = retVal || base.OnSerialize(writer, forceAll);
-            return retVal;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

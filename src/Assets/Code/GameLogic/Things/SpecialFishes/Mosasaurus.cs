@@ -192,9 +192,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 		/// Adds no fields of its own; only the base state is sent.
 		/// </summary>
 		public override bool OnSerialize(NetworkWriter writer, bool forceAll) {
-			bool retVal = false;
-			bool retVal2 = base.OnSerialize(writer, forceAll);
-			return retVal || retVal2;
+			return base.OnSerialize(writer, forceAll);
 		}
 
 		public override void OnDeserialize(NetworkReader reader, bool initialState) {
