@@ -79,7 +79,7 @@ public class BonusROOT : MonoBehaviour
             {
                 // Projects the attacker into main-camera screen space, then back into UI-camera
                 // world space.
-                Vector2 screemPos = Monosingleton<UICamera>.Instance.Camera.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(attacker.transform.position));
+                Vector2 screemPos = UICamera.Instance.Camera.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(attacker.transform.position));
                 // An outward label starts at the origin and flies to the attacker. Otherwise it
                 // starts at the attacker and keeps the template's z.
                 var label = ((GameObject) Instantiate(Label.gameObject,

@@ -4,8 +4,6 @@ using Assets.Code;
 using Assets.Code.GameLogic.UI.Dialogues;
 using Assets.Code.GameLogic.UI.Server;
 using static Assets.Code.GameLogic.UI.Settings.Gameplay;
-using Assets.Code.Generic;
-using Assets.Code.Libaries.Generic;
 using Assets.Code.Maps;
 using Assets.Code.UI;
 using Assets.Code.UI.Extensions;
@@ -330,7 +328,7 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
 		client.RegisterHandler(PlayerTableMessage.OPCODE, (NetworkMessage msg) =>
 		{
 			PlayerTableMessage packet = msg.ReadMessage<PlayerTableMessage>();
-			Monosingleton<MultiplayerTable>.Instance.Packet = packet;
+			MultiplayerTable.Instance.Packet = packet;
 		});
 		client.RegisterHandler(ServerMessage.OPCODE, (NetworkMessage msg) =>
 		{

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Code;
 using Assets.Code.GameLogic;
-using Assets.Code.Generic;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.UI;
 using Assets.Code.Things.Extensions;
@@ -172,7 +171,7 @@ public class EggSphere : ActiveThing
             GetComponent<Rigidbody>().AddForce(new Vector3(Random.Range(-1f, 1f), -0.5f, Random.Range(-1f, 1f)) * Random.Range(2, 3), ForceMode.Acceleration);
             if (Random.Range(0, 100) > 50 || IsPlayer)
             {
-                Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Hit_The_Ground", transform.position, 1.5f, false);
+                Audiomanager.Instance.PlaySoundEffect("Hit_The_Ground", transform.position, 1.5f, false);
             }
         }
     }

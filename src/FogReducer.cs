@@ -14,11 +14,11 @@ public class FogReducer : MonoBehaviour
         {
             // Uses the axis-aligned bounds, so rotated or non-box colliders cover more space than
             // their shape.
-            if (GetComponent<Collider>().bounds.Contains(Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.transform.position))
+            if (GetComponent<Collider>().bounds.Contains(Assets.Code.GameLogic.InGameCamera.Instance.transform.position))
             {
-                Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.FogReduce =
+                Assets.Code.GameLogic.InGameCamera.Instance.FogReduce =
 
-                    Mathf.Lerp(Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.FogReduce, FogReduce,
+                    Mathf.Lerp(Assets.Code.GameLogic.InGameCamera.Instance.FogReduce, FogReduce,
                         Time.fixedDeltaTime * 2);
 
                 Debug.Log("Reducing");
@@ -27,7 +27,7 @@ public class FogReducer : MonoBehaviour
             {
                 // Every reducer the camera is outside of pulls toward 0, so overlapping reducers
                 // work against each other.
-                Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.FogReduce = Mathf.Lerp(Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.FogReduce, 0,
+                Assets.Code.GameLogic.InGameCamera.Instance.FogReduce = Mathf.Lerp(Assets.Code.GameLogic.InGameCamera.Instance.FogReduce, 0,
                     Time.fixedDeltaTime * 2);
             }
         }
@@ -37,6 +37,6 @@ public class FogReducer : MonoBehaviour
     {
         // Resets the shared value at once, even if another zone still holds the camera.
         if (Monosingleton<Assets.Code.GameLogic.InGameCamera>.Exists)
-            Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.FogReduce = 0;
+            Assets.Code.GameLogic.InGameCamera.Instance.FogReduce = 0;
     }
 }

@@ -33,7 +33,7 @@ public class MyActive : MonoBehaviour
         {
             var entity = PlayerController.Instance.CurrentLivingEntity;
             // Shows the key bound to Action2 as the hotkey label.
-            HotKey.text = ((KeyCode)Assets.Code.Generic.Monosingleton<Assets.Code.UI.Settings.Controls>.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Action2)).ToString();
+            HotKey.text = ((KeyCode)Assets.Code.UI.Settings.Controls.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Action2)).ToString();
             if (entity != null && entity.Active != null)
             {
                 icon.Texture = entity.Active.Icon;

@@ -14,7 +14,7 @@ public class NeoFurFix : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if ( Monosingleton<InGameCamera>.Exists ) {
-			furAsset.data.sceneCamera = Monosingleton<InGameCamera>.Instance.camera;
+			furAsset.data.sceneCamera = InGameCamera.Instance.camera;
 			// Hooks up the camera once it exists, then removes itself to stop polling.
 			Destroy( this );
 		}

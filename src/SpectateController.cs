@@ -47,17 +47,17 @@ public class SpectateController : MonoBehaviour {
         targetRotation = Quaternion.Lerp(targetRotation, Quaternion.Euler(euler), Time.unscaledDeltaTime);
         transform.rotation = Quaternion.Lerp(lastRot, targetRotation,Time.unscaledDeltaTime * 3);
 
-        if (Input.GetKey((KeyCode)Assets.Code.Generic.Monosingleton<Assets.Code.UI.Settings.Controls>.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Forward))) {
+        if (Input.GetKey((KeyCode)Assets.Code.UI.Settings.Controls.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Forward))) {
             // Sprint triples speed for forward and strafe. Backward has no sprint factor.
-            targetPosiion += transform.forward * Time.unscaledDeltaTime * (Input.GetKey((KeyCode)Assets.Code.Generic.Monosingleton<Assets.Code.UI.Settings.Controls>.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Sprint)) ? 3 : 1) * speed;
+            targetPosiion += transform.forward * Time.unscaledDeltaTime * (Input.GetKey((KeyCode)Assets.Code.UI.Settings.Controls.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Sprint)) ? 3 : 1) * speed;
         }
         if (Input.GetKey(KeyCode.A)) {
-            targetPosiion += transform.right * Time.unscaledDeltaTime * (Input.GetKey((KeyCode)Assets.Code.Generic.Monosingleton<Assets.Code.UI.Settings.Controls>.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Sprint)) ? 3 : 1) * -speed;
+            targetPosiion += transform.right * Time.unscaledDeltaTime * (Input.GetKey((KeyCode)Assets.Code.UI.Settings.Controls.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Sprint)) ? 3 : 1) * -speed;
         }
         if (Input.GetKey(KeyCode.D)) {
-            targetPosiion += transform.right * Time.unscaledDeltaTime * (Input.GetKey((KeyCode)Assets.Code.Generic.Monosingleton<Assets.Code.UI.Settings.Controls>.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Sprint)) ? 3 : 1) * speed;
+            targetPosiion += transform.right * Time.unscaledDeltaTime * (Input.GetKey((KeyCode)Assets.Code.UI.Settings.Controls.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Sprint)) ? 3 : 1) * speed;
         }
-        if(Input.GetKey((KeyCode)Assets.Code.Generic.Monosingleton<Assets.Code.UI.Settings.Controls>.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Backward))) {
+        if(Input.GetKey((KeyCode)Assets.Code.UI.Settings.Controls.Instance.Get(Assets.Code.UI.Settings.Controls.Setting.Backward))) {
             targetPosiion += transform.forward * -1 * Time.unscaledDeltaTime * speed;
         }
         Camera cam = GetComponent<Camera>();

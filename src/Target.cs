@@ -55,9 +55,9 @@ public class Target : MonoBehaviour {
 
     private void Update()
     {
-        if (Assets.Code.Generic.Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance != null)
+        if (Assets.Code.GameLogic.InGameCamera.Instance != null)
         {
-            transform.LookAt(Assets.Code.Generic.Monosingleton<Assets.Code.GameLogic.InGameCamera>.Instance.transform);
+            transform.LookAt(Assets.Code.GameLogic.InGameCamera.Instance.transform);
         }
 
         if (Thing != null)

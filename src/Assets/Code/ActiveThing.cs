@@ -5,10 +5,8 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.GameLogic.Things.Referencing;
-using Assets.Code.Generic;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Libaries.Generic;
 using Assets.Code.Maps;
 using Assets.Code.Things;
 using Random = UnityEngine.Random;
@@ -239,7 +237,7 @@ namespace Assets.Code
             if (_brokenIntoMeat)
                 return;
             _brokenIntoMeat = true;
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Halloween)
+            if (Gameplay.Instance.GameMode == Gameplay.Mode.Halloween)
             {
                 Remove();
                 return;
@@ -282,11 +280,11 @@ namespace Assets.Code
         public virtual float GetExpValue()
         {
             float difficultyFactor = 1f * EXTRAFOODVALUE;
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficult.Normal)
+            if (Gameplay.Instance.Difficulty == Gameplay.Difficult.Normal)
             {
                 difficultyFactor += 0.25f;
             }
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficult.Hard)
+            if (Gameplay.Instance.Difficulty == Gameplay.Difficult.Hard)
             {
                 difficultyFactor += 0.5f;
             }

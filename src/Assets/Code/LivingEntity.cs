@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Assets.Code.Generic;
 using Assets.Code.Things;
 using Assets.Code.Things.Extensions;
 using Assets.Code.GameLogic.Things.Actions;
@@ -21,7 +20,6 @@ using Assets.Code.GameLogic.UI.Dialogues.Chat;
 using UnityEngine.Networking;
 using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.GameLogic.UI;
-using Assets.Code.Libaries.Generic;
 using Graphics = Assets.Code.GameLogic.UI.Settings.Graphics;
 namespace Assets.Code
 {
@@ -1243,7 +1241,7 @@ namespace Assets.Code
 
 			if (force || _distanceRecalcTime > (1f + 1f / (1f + Scale / 2f)))
 			{
-				DistanceToCamera = Vector3.Distance(Assets.Code.Generic.Monosingleton<InGameCamera>.Instance.transform.position, Position) * (1.5f - Graphics.LODDistance);
+				DistanceToCamera = Vector3.Distance(InGameCamera.Instance.transform.position, Position) * (1.5f - Graphics.LODDistance);
 				MediumDetail = DistanceToCamera < (15f + 30f * Scale);
 				HighDetail = DistanceToCamera < (5f + 5f * Scale);
 				_distanceRecalcTime = 0;

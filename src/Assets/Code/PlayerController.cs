@@ -11,7 +11,6 @@ using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.UI.Dialogues.Chat;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Generic;
-using Assets.Code.Libaries.Generic;
 using Assets.Code.Maps;
 using Assets.Code.Things;
 using Assets.Code.UI;
@@ -138,14 +137,14 @@ namespace Assets.Code
                         GameLogic.UI.MyQuest.Instance.SetState(GameLogic.UI.MyQuest.SurvivalQuestState.None);
                     }
 
-                    Monosingleton<Audiomanager>.Instance.Music.Play("Menu", 4, true);
+                    Audiomanager.Instance.Music.Play("Menu", 4, true);
                     // Unity's == reports a destroyed component as null. Once this object is gone,
                     // the effects that need its transform and camera are skipped.
                     if (this == null)
                     {
                         return;
                     }
-                    Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Dead", transform.position, 1, false);
+                    Audiomanager.Instance.PlaySoundEffect("Dead", transform.position, 1, false);
                     Camera.GetComponent<Animation>().Play("CameraDeathAnimation");
                 };
                 CurrentLivingEntity.OnGrow += Grow;
@@ -181,14 +180,14 @@ namespace Assets.Code
                     // magnitude 3, so slow drifting across it stays silent.
                     if (CurrentLivingEntity.Magnitude > 3)
                     {
-                        Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Water_In", 1, false);
+                        Audiomanager.Instance.PlaySoundEffect("Water_In", 1, false);
                     }
                 };
                 CurrentLivingEntity.OnExitWater += () =>
                 {
                     if (CurrentLivingEntity.Magnitude > 3)
                     {
-                        Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Water_Out", 1, false);
+                        Audiomanager.Instance.PlaySoundEffect("Water_Out", 1, false);
                     }
                 };
             }
@@ -233,7 +232,7 @@ namespace Assets.Code
                 if (ExploreDelay < 0)
                 {
                     ExploreDelay = 20000;
-                    Monosingleton<Audiomanager>.Instance.Music.Play(CurrentLivingEntity.GetClass() + " - Explore", 4, true);
+                    Audiomanager.Instance.Music.Play(CurrentLivingEntity.GetClass() + " - Explore", 4, true);
                 }
 
                 if (CurrentLivingEntity is PirateCrab)
@@ -300,7 +299,7 @@ namespace Assets.Code
                 CameraLookAtPoint = Vector3.Lerp(CameraLookAtPoint, 
                     transform.position + wrongRotationHeight +
                     Quaternion.Lerp(CurrentLivingEntity.TargetRotation, transform.localRotation,
-                        0.25f + (Monosingleton<Controls>.Instance.CameraDynamics * 0.5f)) *
+                        0.25f + (Controls.Instance.CameraDynamics * 0.5f)) *
                         Vector3.forward,
                     Time.deltaTime*5f);
                 newCameraPosition =
@@ -559,15 +558,15 @@ namespace Assets.Code
                 diff = Quaternion.Euler(
                     new Vector3(
                         (Graphics.Get(Graphics.Setting.INVERT_Y) <= 0.5f ? -1f : 1f)
-                        * Input.GetAxis("Mouse Y") * (0.5f + Monosingleton<Controls>.Instance.MouseIntensity),
-                        Input.GetAxis("Mouse X") * (0.5f + Monosingleton<Controls>.Instance.MouseIntensity)));
+                        * Input.GetAxis("Mouse Y") * (0.5f + Controls.Instance.MouseIntensity),
+                        Input.GetAxis("Mouse X") * (0.5f + Controls.Instance.MouseIntensity)));
                 if (CurrentLivingEntity != null)
                 {
-                    if (Input.GetKeyDown((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint)))
+                    if (Input.GetKeyDown((KeyCode)Controls.Instance.Get(Controls.Setting.Sprint)))
                     {
                         CurrentLivingEntity.IsSprinting = true;
                     }
-                    if (Input.GetKeyUp((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint)))
+                    if (Input.GetKeyUp((KeyCode)Controls.Instance.Get(Controls.Setting.Sprint)))
                     {
                         CurrentLivingEntity.IsSprinting = false;
                     }
@@ -583,7 +582,7 @@ namespace Assets.Code
                     Quaternion.RotateTowards(
                         customLookAroundRotation,
                         customLookAroundRotation * diff,
-                        Time.deltaTime * (0.5f + Monosingleton<Controls>.Instance.MouseIntensity) *
+                        Time.deltaTime * (0.5f + Controls.Instance.MouseIntensity) *
                         1000);
 
                 if (CurrentEgg == null)
@@ -668,12 +667,12 @@ namespace Assets.Code
                 if (CurrentLivingEntity != null)
                 {
                     CurrentLivingEntity.Cast(CurrentLivingEntity.ConsumeAction,
-                        Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Action0)));
+                        Input.GetKey((KeyCode)Controls.Instance.Get(Controls.Setting.Action0)));
                     CurrentLivingEntity.Cast(CurrentLivingEntity.DamageAction,
-                        Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Action1)));
+                        Input.GetKey((KeyCode)Controls.Instance.Get(Controls.Setting.Action1)));
 
                     if (CurrentLivingEntity.Active != null && CurrentLivingEntity.ActiveCooldown <= 0.1f &&
-                        Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Action2)))
+                        Input.GetKey((KeyCode)Controls.Instance.Get(Controls.Setting.Action2)))
                     {
                         CurrentLivingEntity.Active.Activate(CurrentLivingEntity);
                     }
@@ -698,7 +697,7 @@ namespace Assets.Code
                 }
                 else
                 {
-                    if (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Forward)))
+                    if (Input.GetKey((KeyCode)Controls.Instance.Get(Controls.Setting.Forward)))
                     {
                         CurrentLivingEntity.IsSwimming = true;
                         CurrentLivingEntity.GoVector = Vector3.forward;
@@ -709,7 +708,7 @@ namespace Assets.Code
                     }
 
                     // Backward is checked after Forward, so holding both swims backward.
-                    if (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Backward)))
+                    if (Input.GetKey((KeyCode)Controls.Instance.Get(Controls.Setting.Backward)))
                     {
                         CurrentLivingEntity.IsSwimming = true;
                         CurrentLivingEntity.GoVector = Vector3.back;
@@ -1056,7 +1055,7 @@ namespace Assets.Code
             }
             if (Monosingleton<Audiomanager>.Exists)
             {
-                Monosingleton<Audiomanager>.Instance.Music.Play("Menu", 1, true);
+                Audiomanager.Instance.Music.Play("Menu", 1, true);
             }
         }
 

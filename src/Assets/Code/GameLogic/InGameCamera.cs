@@ -3,7 +3,6 @@ namespace Assets.Code.GameLogic
     using Assets.Code.GameLogic.Audio;
     using Assets.Code.GameLogic.UI.Settings;
     using Assets.Code.GameLogic.Things.Water;
-    using Assets.Code.Libaries.Generic;
     using Assets.Code.Maps;
     using Assets.Code.Shaders;
     using Assets.Code.UI;
@@ -108,7 +107,7 @@ namespace Assets.Code.GameLogic
             this.gameObject.SetActive(InGameCamera.Enabled);
             this.RefreshSettings();
 
-            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Halloween)
+            if (Gameplay.Instance.GameMode == Gameplay.Mode.Halloween)
                 RenderSettings.skybox = AutoSerializedAsset<MaterialManager>.Instance.NightSkybox;
 
             this.camera = GetComponent<UnityEngine.Camera>();
@@ -221,7 +220,7 @@ namespace Assets.Code.GameLogic
                 }
 
                 // The camera stops rendering while the server runs with PowerHosting.
-                GetComponent<Camera>().enabled = !JsonMonoSingleton<ServerSettings, ServerSettings.B, ServerSettings.S, ServerSettings.I, ServerSettings.F>.Instance[ServerSettings.B.PowerHosting];
+                GetComponent<Camera>().enabled = !ServerSettings.Instance[ServerSettings.B.PowerHosting];
 
                 // Event invokers
                 if (WaterLevel.Instance != null)

@@ -3,7 +3,6 @@ namespace Assets.Code.GameLogic
     using System;
     using Assets.Code.GameLogic.Audio;
     using Assets.Code.GameLogic.UI.Settings;
-    using Assets.Code.Libaries.Generic;
     using Assets.Code.UI;
     using Generic;
     using UnityEngine;
@@ -25,7 +24,7 @@ namespace Assets.Code.GameLogic
             foreach (string arg in Environment.GetCommandLineArgs())
                 if (arg.StartsWith("-server"))
                 {
-                    sceneName = JsonMonoSingleton<ServerSettings, ServerSettings.B, ServerSettings.S, ServerSettings.I, ServerSettings.F>.Instance[ServerSettings.S.Map];
+                    sceneName = ServerSettings.Instance[ServerSettings.S.Map];
                     CustomNetworkManager.Instance.CustomHost(ServerSettings.Instance[ServerSettings.S.ServerName].Replace('#', ' '), (uint)(ServerSettings.Instance[ServerSettings.F.MaxPlayers] * 32f), sceneName, GLUISettings.Instance.GameMode, ServerSettings.Instance[ServerSettings.S.Password]);
                     onLoad = () =>
                     {
@@ -52,7 +51,7 @@ namespace Assets.Code.GameLogic
                 Graphics.Set(Graphics.Setting.BLOOM, 1);
                 Graphics.Set(Graphics.Setting.OCCULUSION, 1);
 
-                Generic.Monosingleton<Settings>.Instance.Set(Settings.Setting.Action2, KeyCode.E);
+                Settings.Instance.Set(Settings.Setting.Action2, KeyCode.E);
 
                 Graphics.SaveSettings();
             }
@@ -61,8 +60,8 @@ namespace Assets.Code.GameLogic
                 PlayerPrefs.SetInt("patch-5.0", 1);
                 PlayerPrefs.Save();
 
-                JsonMonoSingleton<GLUISettings, GLUISettings.B, GLUISettings.S, GLUISettings.I, GLUISettings.F>.Instance.GameMode = GLUISettings.Mode.Deathmatch;
-                JsonMonoSingleton<GLUISettings, GLUISettings.B, GLUISettings.S, GLUISettings.I, GLUISettings.F>.Instance.Difficulty = GLUISettings.Difficult.Normal;
+                GLUISettings.Instance.GameMode = GLUISettings.Mode.Deathmatch;
+                GLUISettings.Instance.Difficulty = GLUISettings.Difficult.Normal;
             }
             if (PlayerPrefs.GetInt("patch-6.0") == 0)
             {

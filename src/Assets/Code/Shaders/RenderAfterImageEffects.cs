@@ -1,5 +1,4 @@
 using Assets.Code.GameLogic;
-using Assets.Code.Generic;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +14,7 @@ namespace Assets.Code.Shaders {
 			// A fresh object key gives every instance its own entry, which OnDestroy removes.
 			Alls.Add( key, this );
 			
-			if ( Monosingleton<InGameCamera>.Instance == null ) {
+			if ( InGameCamera.Instance == null ) {
 				// With no camera yet, the draw and the subscription to water entries are retried
 				// after 15 seconds.
 				StartCoroutine( Later(15) );
@@ -34,13 +33,13 @@ namespace Assets.Code.Shaders {
 		}
 
 		void	OnEnable() {
-			if ( Monosingleton<InGameCamera>.Instance != null )
-				Monosingleton<InGameCamera>.Instance.OnEnterWater += OnEnterWater;
+			if ( InGameCamera.Instance != null )
+				InGameCamera.Instance.OnEnterWater += OnEnterWater;
 		}
 		
 		void	OnDisable() {
-			if ( Monosingleton<InGameCamera>.Instance != null )
-				Monosingleton<InGameCamera>.Instance.OnEnterWater -= OnEnterWater;
+			if ( InGameCamera.Instance != null )
+				InGameCamera.Instance.OnEnterWater -= OnEnterWater;
 		}
 		
 		void	OnDestroy() {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Assets.Code.Generic;
 using Assets.Code.GameLogic.Things.Group;
-using Assets.Code.Libaries.Generic;
 using Assets.Code.Maps;
 using UnityEngine;
 using UnityEngine.Experimental.UIElements.StyleEnums;
@@ -78,7 +76,7 @@ namespace Assets.Code.Things
         protected override void Start()
         {
             // This static is written by every fish's Start: 0.003 in Survival, else 0.0043.
-            GlobalFishSpeed = JsonMonoSingleton<Assets.Code.GameLogic.UI.Settings.Gameplay, Assets.Code.GameLogic.UI.Settings.Gameplay.B, Assets.Code.GameLogic.UI.Settings.Gameplay.S, Assets.Code.GameLogic.UI.Settings.Gameplay.I, Assets.Code.GameLogic.UI.Settings.Gameplay.F>.Instance.GameMode == Assets.Code.GameLogic.UI.Settings.Gameplay.Mode.Survival ? 0.003f : 0.0043f;
+            GlobalFishSpeed = Assets.Code.GameLogic.UI.Settings.Gameplay.Instance.GameMode == Assets.Code.GameLogic.UI.Settings.Gameplay.Mode.Survival ? 0.003f : 0.0043f;
 
             // Drag is set before base.Start, and SetSail calls this again to swap to the Sail
             // values.
@@ -160,13 +158,13 @@ namespace Assets.Code.Things
             max = 1f;
             TotalSpeedModfier = 0.8f;
 
-            if (JsonMonoSingleton<Assets.Code.GameLogic.UI.Settings.Gameplay, Assets.Code.GameLogic.UI.Settings.Gameplay.B, Assets.Code.GameLogic.UI.Settings.Gameplay.S, Assets.Code.GameLogic.UI.Settings.Gameplay.I, Assets.Code.GameLogic.UI.Settings.Gameplay.F>.Instance.Difficulty == Assets.Code.GameLogic.UI.Settings.Gameplay.Difficult.Harmonic)
+            if (Assets.Code.GameLogic.UI.Settings.Gameplay.Instance.Difficulty == Assets.Code.GameLogic.UI.Settings.Gameplay.Difficult.Harmonic)
             {
                 min = 0.1f;
                 max = 0.7f;
                 TotalSpeedModfier = 0.5f;
             }
-            if (JsonMonoSingleton<Assets.Code.GameLogic.UI.Settings.Gameplay, Assets.Code.GameLogic.UI.Settings.Gameplay.B, Assets.Code.GameLogic.UI.Settings.Gameplay.S, Assets.Code.GameLogic.UI.Settings.Gameplay.I, Assets.Code.GameLogic.UI.Settings.Gameplay.F>.Instance.Difficulty == Assets.Code.GameLogic.UI.Settings.Gameplay.Difficult.Normal)
+            if (Assets.Code.GameLogic.UI.Settings.Gameplay.Instance.Difficulty == Assets.Code.GameLogic.UI.Settings.Gameplay.Difficult.Normal)
             {
                 min = 0.2f;
                 max = 1f;
@@ -175,7 +173,7 @@ namespace Assets.Code.Things
 
             // Checks run in order, so any difficulty at or above Health overrides the earlier
             // branches; this relies on the enum being ordered.
-            if (JsonMonoSingleton<Assets.Code.GameLogic.UI.Settings.Gameplay, Assets.Code.GameLogic.UI.Settings.Gameplay.B, Assets.Code.GameLogic.UI.Settings.Gameplay.S, Assets.Code.GameLogic.UI.Settings.Gameplay.I, Assets.Code.GameLogic.UI.Settings.Gameplay.F>.Instance.Difficulty >=
+            if (Assets.Code.GameLogic.UI.Settings.Gameplay.Instance.Difficulty >=
                 Assets.Code.GameLogic.UI.Settings.Gameplay.Difficult.Health)
             {
                 min = 0.4f;
@@ -297,7 +295,7 @@ namespace Assets.Code.Things
         {
             // Only about 3% of calls try to form a group, and never in Survival or on corridor
             // maps.
-            if (!Map.Instance.IsKoridor && MakeGroups && JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode != Gameplay.Mode.Survival && Random.Range(0f, 100f) > 97f)
+            if (!Map.Instance.IsKoridor && MakeGroups && Gameplay.Instance.GameMode != Gameplay.Mode.Survival && Random.Range(0f, 100f) > 97f)
             {
                 if (Group == null)
                     if (Branch != null)
@@ -442,7 +440,7 @@ namespace Assets.Code.Things
 
                         if (HighDetail && BittenInto as LivingEntity != null && UnityEngine.Random.Range(0, 100) > 70)
                         {
-                            var blood = Monosingleton<GFX>.Instance.Spawn("BloodOP2", BittenInto.transform.position, Quaternion.identity);
+                            var blood = GFX.Instance.Spawn("BloodOP2", BittenInto.transform.position, Quaternion.identity);
                             blood.transform.parent = BittenInto.transform;
                         }
                     }
@@ -601,7 +599,7 @@ namespace Assets.Code.Things
                 // Impacts above 3 m/s play a sound whose volume rises with speed, so 8 m/s gives
                 // volume 1.
                 if (collision.relativeVelocity.magnitude > 3)
-                    Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Hit_The_Ground", transform.position, (collision.relativeVelocity.magnitude - 3) / 5, false);
+                    Audiomanager.Instance.PlaySoundEffect("Hit_The_Ground", transform.position, (collision.relativeVelocity.magnitude - 3) / 5, false);
             }
         }
 

@@ -1,6 +1,5 @@
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Libaries.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -294,7 +293,7 @@ namespace Assets.Code.GameLogic.Things
                 {
                     // Random.Range with ints excludes its upper bound, so > 97 hits only 98 or 99.
                     // On easy difficulty, the target is dropped on 2% of calls.
-                    if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficult.Easy && Random.Range(0, 100) > 97)
+                    if (Gameplay.Instance.Difficulty == Gameplay.Difficult.Easy && Random.Range(0, 100) > 97)
                     {
                         TargetToEat = null;
                         return;

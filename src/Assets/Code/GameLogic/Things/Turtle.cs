@@ -2,8 +2,6 @@ using UnityEngine;
 using Assets.Code;
 using Assets.Code.Things;
 using Assets.Code.Libaries;
-using Assets.Code.Libaries.Generic;
-using Assets.Code.Generic;
 using UnityEngine.Networking;
 using System.Linq;
 using Assets.Code.GameLogic.UI.Settings;
@@ -281,7 +279,7 @@ namespace Assets.Code.GameLogic.Things
                 if (TargetToEat != null)
                 {
                     // In Sandbox mode the target is sometimes dropped at random.
-                    if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Sandbox && Chance(3))
+                    if (Gameplay.Instance.GameMode == Gameplay.Mode.Sandbox && Chance(3))
                     {
                         TargetToEat = null;
                         return;
@@ -319,7 +317,7 @@ namespace Assets.Code.GameLogic.Things
                             IsSwimming = false;
                         }
                         // Survival mode checks a separate suck-in flag on food.
-                        if (TargetToEat.Scale < Scale * EAT_SCALE * EatModifier || (f != null && (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival ? f.CanBeSuckedInSurvival : f.CanBeSuckedIn)))
+                        if (TargetToEat.Scale < Scale * EAT_SCALE * EatModifier || (f != null && (Gameplay.Instance.GameMode == Gameplay.Mode.Survival ? f.CanBeSuckedInSurvival : f.CanBeSuckedIn)))
                         {
                             Cast(DamageAction, false);
                             Cast(ConsumeAction, true);
@@ -347,7 +345,7 @@ namespace Assets.Code.GameLogic.Things
                         {
                             if ((Action == null || !Action.gameObject.activeSelf) && Chance(10))
                             {
-                                if (TargetToEat.Scale < Scale * EAT_SCALE * EatModifier || (f != null && (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival ? f.CanBeSuckedInSurvival : f.CanBeSuckedIn)))
+                                if (TargetToEat.Scale < Scale * EAT_SCALE * EatModifier || (f != null && (Gameplay.Instance.GameMode == Gameplay.Mode.Survival ? f.CanBeSuckedInSurvival : f.CanBeSuckedIn)))
                                 {
                                     Cast(DamageAction, false);
                                     Cast(ConsumeAction, true);

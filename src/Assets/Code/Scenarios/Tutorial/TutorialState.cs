@@ -85,7 +85,7 @@ namespace Assets.Code.Scenarios.Tutorial
         private static string Key(Controls.Setting setting)
         {
             return Monosingleton<Controls>.Exists
-                ? ((KeyCode)Monosingleton<Controls>.Instance.Get(setting)).ToString()
+                ? ((KeyCode)Controls.Instance.Get(setting)).ToString()
                 : setting.ToString();
         }
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.UI;
 using Settings = Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Libaries.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
 
@@ -101,7 +100,7 @@ namespace Assets.Code.Things.Extensions
 				        transform.localScale = NormalScale ();
 				    };
 				}
-				if (JsonMonoSingleton<Settings.Gameplay, Settings.Gameplay.B, Settings.Gameplay.S, Settings.Gameplay.I, Settings.Gameplay.F>.Instance.GameMode == Settings.Gameplay.Mode.Halloween && !(Main is Zombie))
+				if (Settings.Gameplay.Instance.GameMode == Settings.Gameplay.Mode.Halloween && !(Main is Zombie))
 				{
 					DefaultMaterial = AutoSerializedAsset<MaterialManager>.Instance.ZombieEyeMaterial;
 				}

@@ -1,5 +1,4 @@
 using Assets.Code.GameLogic.Audio;
-using Assets.Code.Generic;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -16,7 +15,7 @@ namespace Assets.Code.Things.Foods
 
             OnDeath += delegate
             {
-                AudioSoundEffect effect = Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Breaking_Meat",
+                AudioSoundEffect effect = Audiomanager.Instance.PlaySoundEffect("Breaking_Meat",
                     transform.position, 0.5f, false);
 
                 // Hearing range grows with size, e.g. Scale 1 gives 10.

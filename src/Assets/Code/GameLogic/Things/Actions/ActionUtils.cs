@@ -3,7 +3,6 @@ using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Generic;
 using Assets.Code.Maps;
 using Assets.Code.Things;
 using UnityEngine;
@@ -218,7 +217,7 @@ namespace Assets.Code.GameLogic.Things.Actions
                         if (bittenThing == null || bitter == null)
                             return;
 
-                        var blood = Monosingleton<GFX>.Instance.Spawn("BloodOP", bittenThing.transform.position + result.connectedAnchor, Quaternion.identity);
+                        var blood = GFX.Instance.Spawn("BloodOP", bittenThing.transform.position + result.connectedAnchor, Quaternion.identity);
                         blood.transform.parent = bittenThing.transform;
                         if (result.niceHit == true)
                             blood.transform.localPosition = result.connectedAnchor;

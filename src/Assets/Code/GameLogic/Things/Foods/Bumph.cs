@@ -1,4 +1,3 @@
-using Assets.Code.Generic;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.Things;
 using UnityEngine;
@@ -39,7 +38,7 @@ namespace Assets.Code.GameLogic.Things.Foods
             Amount++;
             OnDeath += delegate
             {
-                AudioSoundEffect effect = Monosingleton<Audiomanager>.Instance.PlaySoundEffect("BumphBreak",
+                AudioSoundEffect effect = Audiomanager.Instance.PlaySoundEffect("BumphBreak",
                     transform.position,
                     1, false);
 

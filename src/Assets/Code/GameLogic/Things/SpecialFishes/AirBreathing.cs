@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.Code.Generic;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic.Things.SpecialFishes
@@ -48,7 +47,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             delay = UnityEngine.Random.Range(0f, 5f);
 
             GameObject breathEffect =
-              Monosingleton<GFX>.Instance.Spawn1("BreathEffect1", Nose.position,
+              GFX.Instance.Spawn1("BreathEffect1", Nose.position,
                 Vector3.forward);
             breathEffect.transform.parent = entity.transform;
             breathEffect.transform.localScale = Vector3.one;

@@ -1,8 +1,6 @@
 using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.Things.Group;
-using Assets.Code.Libaries.Generic;
-using Assets.Code.Generic;
 using Assets.Code.Maps;
 using Assets.Code.Things;
 using Assets.Code.Things.Extensions;
@@ -145,7 +143,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 {
                     // Random.Range with int bounds excludes the upper one, so this picks
                     // "BabyEat0" or "BabyEat1".
-                    AudioSoundEffect sfx = Monosingleton<Audiomanager>.Instance.PlaySoundEffect("BabyEat" + UnityEngine.Random.Range(0, 2), Position);
+                    AudioSoundEffect sfx = Audiomanager.Instance.PlaySoundEffect("BabyEat" + UnityEngine.Random.Range(0, 2), Position);
                     sfx.transform.parent = transform;
                     sfx.transform.localPosition = Vector3.zero;
                 };
@@ -183,7 +181,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         public override void Grow(float damage)
         {
             // In Survival mode babies grow half again as fast from the same damage.
-            if(JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Survival)
+            if(Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
                 base.Grow(damage*1.5f);
             else
                 base.Grow(damage);
@@ -246,7 +244,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 {
                     // MaxHealth / Health rises as health drops, so a hurt baby cries louder and
                     // higher, clamped to 0.5 to 2.
-                    AudioSoundEffect sfx = Monosingleton<Audiomanager>.Instance.PlaySoundEffect("BabyCry" + UnityEngine.Random.Range(0, 3), Position, Mathf.Clamp(MaxHealth / Health, 0.5f, 2f));
+                    AudioSoundEffect sfx = Audiomanager.Instance.PlaySoundEffect("BabyCry" + UnityEngine.Random.Range(0, 3), Position, Mathf.Clamp(MaxHealth / Health, 0.5f, 2f));
                     sfx.Pitch = Mathf.Clamp(MaxHealth / Health, 0.5f, 2f);
                     sfx.transform.parent = transform;
                     sfx.transform.localPosition = Vector3.zero;
@@ -266,7 +264,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     {
                         name = ScaredSound[UnityEngine.Random.Range(0, ScaredSound.Count)].name;
                     }
-                    AudioSoundEffect sfx = Monosingleton<Audiomanager>.Instance.PlaySoundEffect(name, Position);
+                    AudioSoundEffect sfx = Audiomanager.Instance.PlaySoundEffect(name, Position);
                     // Here the ratio is inverted, so pitch falls as health drops; below half
                     // health it stays at 0.5.
                     sfx.Pitch = Mathf.Clamp(Health / MaxHealth, 0.5f, 2f);
@@ -359,7 +357,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             base.TakeDamage(damage, Attacker, type);
             if (!Dead)
             {
-                AudioSoundEffect sfx = Monosingleton<Audiomanager>.Instance.PlaySoundEffect("BabyHelp0",
+                AudioSoundEffect sfx = Audiomanager.Instance.PlaySoundEffect("BabyHelp0",
                     Position, Mathf.Clamp(Health / MaxHealth, 0.5f, 2f));
                 sfx.Pitch = Mathf.Clamp(Health / MaxHealth, 0.5f, 2f);
                 sfx.transform.parent = transform;

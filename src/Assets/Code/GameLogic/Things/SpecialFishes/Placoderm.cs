@@ -1,5 +1,4 @@
 using Assets.Code;
-using Assets.Code.Libaries.Generic;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Things;
@@ -120,12 +119,12 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 				// When hunting the local player it may give up at random: 5% per call up to
 				// Medium, 3% on Hard.
 				if (PlayerController.Instance != null && PlayerController.Instance.CurrentLivingEntity == TargetToEat) {
-					if(JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty <= Gameplay.Difficult.Medium){
+					if(Gameplay.Instance.Difficulty <= Gameplay.Difficult.Medium){
 						if(Chance(5f)){
 							StopHunting(TargetToEat);
 							return;
 						}
-					} else if(JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficult.Hard && Chance(3f)) {
+					} else if(Gameplay.Instance.Difficulty == Gameplay.Difficult.Hard && Chance(3f)) {
 						StopHunting(TargetToEat);
 						return;
 					}
@@ -175,7 +174,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 								{
 									// Small prey, passive floaters or food that can be sucked in
 									// is swallowed; anything else is bitten.
-									if ((TargetToEat.Scale < Scale * Fish.EAT_SCALE * EatModifier || TargetToEat is PassiveFloater || (food != null && ((JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode != Gameplay.Mode.Survival ? food.CanBeSuckedIn : food.CanBeSuckedInSurvival)))))
+									if ((TargetToEat.Scale < Scale * Fish.EAT_SCALE * EatModifier || TargetToEat is PassiveFloater || (food != null && ((Gameplay.Instance.GameMode != Gameplay.Mode.Survival ? food.CanBeSuckedIn : food.CanBeSuckedInSurvival)))))
 									{
 										Cast(DamageAction, false);
 										Cast(ConsumeAction, true);

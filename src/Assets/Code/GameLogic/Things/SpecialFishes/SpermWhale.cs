@@ -115,7 +115,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 string clip = RandomSound[Random.Range(0, RandomSound.Count)].name;
 
-                var sound = Assets.Code.Generic.Monosingleton<Assets.Code.GameLogic.Audio.Audiomanager>.Instance.PlaySoundEffect(clip, Position, Random.Range(0.5f, 1f), false);
+                var sound = Assets.Code.GameLogic.Audio.Audiomanager.Instance.PlaySoundEffect(clip, Position, Random.Range(0.5f, 1f), false);
 
                 sound.Pitch = Random.Range(0.75f, 1f);
                 // Larger whales are heard from farther away: scale 2 gives 25 units.

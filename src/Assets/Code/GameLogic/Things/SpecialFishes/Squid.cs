@@ -1,5 +1,4 @@
 using System;
-using Assets.Code.Libaries.Generic;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.GameLogic.UI.Settings;
@@ -303,7 +302,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     TargetRotation = Quaternion.LookRotation(dir, Vector3.up);
                     if (TargetToEat.Scale < Scale*EAT_SCALE*EatModifier || TargetToEat is PassiveFloater ||
                         (food != null && (
-                            JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode != Gameplay.Mode.Survival
+                            Gameplay.Instance.GameMode != Gameplay.Mode.Survival
                                 ? food.CanBeSuckedIn
                                 : food.CanBeSuckedInSurvival)))
                     {
@@ -324,7 +323,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     TargetRotation = Quaternion.LookRotation(dir, Vector3.up);
                     if (TargetToEat.Scale < Scale*EAT_SCALE*EatModifier || TargetToEat is PassiveFloater ||
                         (food != null && (
-                            JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode != Gameplay.Mode.Survival
+                            Gameplay.Instance.GameMode != Gameplay.Mode.Survival
                                 ? food.CanBeSuckedIn
                                 : food.CanBeSuckedInSurvival)))
                     {
@@ -348,7 +347,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
                     if (TargetToEat.Scale < Scale*EAT_SCALE*EatModifier || TargetToEat is PassiveFloater ||
                         (food != null && (
-                            JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode != Gameplay.Mode.Survival
+                            Gameplay.Instance.GameMode != Gameplay.Mode.Survival
                                 ? food.CanBeSuckedIn
                                 : food.CanBeSuckedInSurvival)))
                     {
@@ -382,7 +381,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                             {
                                 if (TargetToEat.Scale < Scale*EAT_SCALE*EatModifier || TargetToEat is PassiveFloater ||
                                     (food != null && (
-                                        JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode != Gameplay.Mode.Survival
+                                        Gameplay.Instance.GameMode != Gameplay.Mode.Survival
                                             ? food.CanBeSuckedIn
                                             : food.CanBeSuckedInSurvival)))
                                 {

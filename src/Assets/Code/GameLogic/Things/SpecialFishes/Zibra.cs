@@ -1,5 +1,4 @@
 using Assets.Code.GameLogic.Audio;
-using Assets.Code.Generic;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic.Things.SpecialFishes
@@ -15,7 +14,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 // ConsumeAction is shown while the sound is set up and then cleared again.
                 Cast(ConsumeAction, true);
 				string clip = this.RandomSound[Random.Range(0, this.RandomSound.Count)].name;
-				AudioSoundEffect audioSoundEffect = Monosingleton<Audiomanager>.Instance.PlaySoundEffect(clip, this.Position, Random.Range(0.4f, 0.6f), false);
+				AudioSoundEffect audioSoundEffect = Audiomanager.Instance.PlaySoundEffect(clip, this.Position, Random.Range(0.4f, 0.6f), false);
 				audioSoundEffect.Pitch = Random.Range(0.75f, 1f);
 				audioSoundEffect.maxDistance = 5f + 10f * this.Scale;
 				// Anger raises the volume by up to half.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.UI.Settings;
-using Assets.Code.Generic;
 using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.Audio;
 namespace Assets.Code.GameLogic.Things.Water
@@ -41,14 +40,14 @@ namespace Assets.Code.GameLogic.Things.Water
                     Vector3 position = entity.transform.position;
 
                     // The splash is placed 0.1 above the surface and sized like the entity.
-                    GameObject splash = Monosingleton<GFX>.Instance.Spawn("SplashEffect10", new Vector3(position.x, ActiveThing.WaterLevel + 0.1f, position.z), Quaternion.LookRotation(Vector3.up));
+                    GameObject splash = GFX.Instance.Spawn("SplashEffect10", new Vector3(position.x, ActiveThing.WaterLevel + 0.1f, position.z), Quaternion.LookRotation(Vector3.up));
                     splash.transform.localScale = entity.transform.localScale;
 
                     // A downward crossing also attaches a "Downfall" effect to the entity, so it
                     // follows it under water.
                     if (other.attachedRigidbody.velocity.y < 0)
                     {
-                        GameObject downfall = Monosingleton<GFX>.Instance.Spawn("Downfall", new Vector3(position.x, ActiveThing.WaterLevel, position.z), Quaternion.LookRotation(Vector3.up));
+                        GameObject downfall = GFX.Instance.Spawn("Downfall", new Vector3(position.x, ActiveThing.WaterLevel, position.z), Quaternion.LookRotation(Vector3.up));
                         downfall.transform.parent = entity.transform;
 
                         downfall.transform.localScale = Vector3.one;
@@ -62,8 +61,8 @@ namespace Assets.Code.GameLogic.Things.Water
                     // whether the camera is above the surface. Volume is mass / 4 clamped to
                     // 0.33..0.5, so mass 1 plays at 0.33.
                     string crossing = (other.attachedRigidbody.velocity.y > 0) ? "Exit" : "Enter";
-                    string side = (Monosingleton<InGameCamera>.Instance.transform.position.y > transform.position.y) ? "DOWN" : "UP";
-                    Generic.Monosingleton<Audiomanager>.Instance.PlaySoundEffect(crossing + "Water" + side, position, Mathf.Clamp(other.attachedRigidbody.mass / 4, 0.33f, 0.5f),false);
+                    string side = (InGameCamera.Instance.transform.position.y > transform.position.y) ? "DOWN" : "UP";
+                    Audiomanager.Instance.PlaySoundEffect(crossing + "Water" + side, position, Mathf.Clamp(other.attachedRigidbody.mass / 4, 0.33f, 0.5f),false);
                 }
             }
         }
