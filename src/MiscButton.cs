@@ -7,7 +7,6 @@ using Assets.Code.Scenarios.Tutorial;
 using Assets.Code.UI;
 using UnityEngine;
 using UnityEngine.Networking;
-using Settings = Assets.Code.GameLogic.UI.Server.ServerSettings;
 using GameplaySettings = Assets.Code.GameLogic.UI.Settings.Gameplay;
 using PlayerController = Assets.Code.PlayerController;
 
@@ -66,7 +65,7 @@ public class MiscButton : MonoBehaviour
         var natHelper = ServerSettings.Instance.GetComponentInChildren<NATTraversal.NATHelper>();
         if (!natHelper.isConnectedToFacilitator)
         {
-            Settings.Instance.StartCoroutine(Delay(() => { IsConnectedToFacilitatorCheck(after); }, 0.1f));
+            ServerSettings.Instance.StartCoroutine(Delay(() => { IsConnectedToFacilitatorCheck(after); }, 0.1f));
         }
         else
         {
@@ -87,7 +86,7 @@ public class MiscButton : MonoBehaviour
     {
         // Saving happens before notifying the network manager so the change is picked up from the
         // saved settings.
-        Settings.Instance.SaveToFile();
+        ServerSettings.Instance.SaveToFile();
         CustomNetworkManager.Instance.OnChangeServerSentings();
         Dialogue.CloseAll();
     }
@@ -132,12 +131,12 @@ public class MiscButton : MonoBehaviour
     {
         Dialogue.CloseAll();
        
-        Settings.Instance.SaveToFile();
+        ServerSettings.Instance.SaveToFile();
         // MaxPlayers is stored as a fraction scaled by 32, so 0.5 gives 16 players. '#' is
         // replaced in the server name before hosting.
-        CustomNetworkManager.Instance.CustomHost(Settings.Instance[Settings.S.ServerName].Replace('#', ' '), (uint)(Settings.Instance[Settings.F.MaxPlayers]*32f), Settings.Instance[Settings.S.Map], GameplaySettings.Instance.GameMode, Settings.Instance[Settings.S.Password]);
+        CustomNetworkManager.Instance.CustomHost(ServerSettings.Instance[ServerSettings.S.ServerName].Replace('#', ' '), (uint)(ServerSettings.Instance[ServerSettings.F.MaxPlayers]*32f), ServerSettings.Instance[ServerSettings.S.Map], GameplaySettings.Instance.GameMode, ServerSettings.Instance[ServerSettings.S.Password]);
 
-        LoadingScreen.Load(Settings.Instance[Settings.S.Map], () =>
+        LoadingScreen.Load(ServerSettings.Instance[ServerSettings.S.Map], () =>
         {
             // Removes the UI camera's listener after loading, since Unity warns when more than one
             // AudioListener is active.
@@ -158,8 +157,8 @@ public class MiscButton : MonoBehaviour
     {
         Dialogue.CloseAll();
 
-        Settings.Instance.SaveToFile();
-        LoadingScreen.Load(Settings.Instance[Settings.S.Map], () =>
+        ServerSettings.Instance.SaveToFile();
+        LoadingScreen.Load(ServerSettings.Instance[ServerSettings.S.Map], () =>
         {
             if (UICamera.Instance.GetComponent<AudioListener>() != null)
             {

@@ -6,8 +6,7 @@ namespace Assets.Code.GameLogic
     using Assets.Code.UI;
     using Generic;
     using UnityEngine;
-    using GLUISettings = Assets.Code.GameLogic.UI.Settings.Gameplay;
-    using Settings = Assets.Code.UI.Settings.Controls;
+    using Controls = Assets.Code.UI.Settings.Controls;
     using Graphics = Assets.Code.GameLogic.UI.Settings.Graphics;
     using UI;
     using UI.Server;
@@ -25,7 +24,7 @@ namespace Assets.Code.GameLogic
                 if (arg.StartsWith("-server"))
                 {
                     sceneName = ServerSettings.Instance[ServerSettings.S.Map];
-                    CustomNetworkManager.Instance.CustomHost(ServerSettings.Instance[ServerSettings.S.ServerName].Replace('#', ' '), (uint)(ServerSettings.Instance[ServerSettings.F.MaxPlayers] * 32f), sceneName, GLUISettings.Instance.GameMode, ServerSettings.Instance[ServerSettings.S.Password]);
+                    CustomNetworkManager.Instance.CustomHost(ServerSettings.Instance[ServerSettings.S.ServerName].Replace('#', ' '), (uint)(ServerSettings.Instance[ServerSettings.F.MaxPlayers] * 32f), sceneName, Gameplay.Instance.GameMode, ServerSettings.Instance[ServerSettings.S.Password]);
                     onLoad = () =>
                     {
                         // The UI camera's listener is removed so it does not compete with the
@@ -51,7 +50,7 @@ namespace Assets.Code.GameLogic
                 Graphics.Set(Graphics.Setting.BLOOM, 1);
                 Graphics.Set(Graphics.Setting.OCCULUSION, 1);
 
-                Settings.Instance.Set(Settings.Setting.Action2, KeyCode.E);
+                Controls.Instance.Set(Controls.Setting.Action2, KeyCode.E);
 
                 Graphics.SaveSettings();
             }
@@ -60,8 +59,8 @@ namespace Assets.Code.GameLogic
                 PlayerPrefs.SetInt("patch-5.0", 1);
                 PlayerPrefs.Save();
 
-                GLUISettings.Instance.GameMode = GLUISettings.Mode.Deathmatch;
-                GLUISettings.Instance.Difficulty = GLUISettings.Difficult.Normal;
+                Gameplay.Instance.GameMode = Gameplay.Mode.Deathmatch;
+                Gameplay.Instance.Difficulty = Gameplay.Difficult.Normal;
             }
             if (PlayerPrefs.GetInt("patch-6.0") == 0)
             {
