@@ -99,10 +99,10 @@ namespace Assets.Code.GameLogic.Things
                 // While an Action object is active, the mouth clip is frozen (speed 0) and
                 // scrubbed by hand. The open pose then tracks MouthStrenght, with time =
                 // MouthStrenght / 3 seconds into the clip.
-                bool acting = this.Action != null && this.Action.gameObject.activeSelf;
-                this.Animation.Blend("OpenMouth", (!acting) ? 0f : 1f);
-                this.Animation["OpenMouth"].speed = (!acting) ? 1f : 0f;
-                if (acting)
+                bool actionActive = this.Action != null && this.Action.gameObject.activeSelf;
+                this.Animation.Blend("OpenMouth", (!actionActive) ? 0f : 1f);
+                this.Animation["OpenMouth"].speed = (!actionActive) ? 1f : 0f;
+                if (actionActive)
                 {
                     this.Animation["OpenMouth"].time = this.MouthStrenght / 3f;
                 }

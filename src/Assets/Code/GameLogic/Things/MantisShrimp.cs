@@ -158,10 +158,10 @@ namespace Assets.Code.GameLogic.Things
             }
             if (base.MediumDetail)
             {
-                bool acting = this.Action != null && this.Action.gameObject.activeSelf;
-                this.Animation.Blend("Punch", (!acting) ? 0f : 1f);
-                this.Animation["Punch"].speed = (!acting) ? 1f : 0f;
-                if (acting)
+                bool actionActive = this.Action != null && this.Action.gameObject.activeSelf;
+                this.Animation.Blend("Punch", (!actionActive) ? 0f : 1f);
+                this.Animation["Punch"].speed = (!actionActive) ? 1f : 0f;
+                if (actionActive)
                 {
                     // The punch pose is scrubbed to MouthStrenght / 2 seconds while the Action is
                     // active.

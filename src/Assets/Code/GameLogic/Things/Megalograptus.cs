@@ -118,7 +118,7 @@ namespace Assets.Code.GameLogic.Things
 
             if (MediumDetail)
             {
-                bool acting = Action != null && Action.gameObject.activeSelf;
+                bool actionActive = Action != null && Action.gameObject.activeSelf;
                 // While biting, the mouth is frozen open at 0.7 s and the claws ease off following
                 // their target.
                 if (BittenInto != null)
@@ -131,9 +131,9 @@ namespace Assets.Code.GameLogic.Things
                 }
                 else
                 {
-                    // acting is true while the action object is shown; the claws follow only when there
+                    // actionActive is true while the action object is shown; the claws follow only when there
                     // is no action.
-                    if(!acting)
+                    if(!actionActive)
                     {
                         ClawL.Intensity = Mathf.Lerp(ClawL.Intensity, 1, Time.deltaTime*3);
                         ClawR.Intensity = Mathf.Lerp(ClawR.Intensity, 1, Time.deltaTime*3);
@@ -144,11 +144,11 @@ namespace Assets.Code.GameLogic.Things
                         ClawL.Intensity = Mathf.Lerp(ClawL.Intensity, 0, Time.deltaTime*3);
                         ClawR.Intensity = Mathf.Lerp(ClawR.Intensity, 0, Time.deltaTime*3);
                     
-                        Animation.Blend("OpenMouth", acting ? 1 : 0);
-                        Animation["OpenMouth"].speed = acting ? 0 : 1;
+                        Animation.Blend("OpenMouth", actionActive ? 1 : 0);
+                        Animation["OpenMouth"].speed = actionActive ? 0 : 1;
                         // Mouth opening is driven by MouthStrenght with the clip paused, so
                         // halving it maps strength onto the clip time.
-                        if (acting) Animation["OpenMouth"].time = MouthStrenght/2;
+                        if (actionActive) Animation["OpenMouth"].time = MouthStrenght/2;
                     }
                 }
 
