@@ -178,6 +178,14 @@ namespace Example
             { typeof(Megalograptus), new[] { typeof(Sting) } }, { typeof(Trilobite), new[] { typeof(SandHide) } }
         };
 
+        /// <summary>The species that walk on the floor and the shore: their code finds the ground by
+        /// a ray from their middle that reaches 0.3 (a lobster) to 0.5 of their size below it.</summary>
+        private static readonly Type[] Walkers =
+        {
+            typeof(Crab), typeof(Lobster), typeof(MantisShrimp), typeof(Megalograptus), typeof(Leech), typeof(Turtle),
+            typeof(Tomcofish), typeof(Penguin), typeof(Seal)
+        };
+
         /// <summary>The damage actions of the species whose code names one other than a bite.</summary>
         private static readonly Dictionary<Type, ThingAction.Type> DamageActions = new Dictionary<Type, ThingAction.Type>
         {
@@ -211,6 +219,10 @@ namespace Example
             // drag that the swimmers' scripts replace with their own.
             entity.rarity = 1;
             entity.GetComponent<Rigidbody>().drag = 1f;
+            // A walker's body is a quarter of its size across the middle, so that standing on the
+            // floor it is within its ground ray's reach.
+            if (Walkers.Any(w => w.IsAssignableFrom(type)))
+                entity.GetComponent<SphereCollider>().radius = 0.25f;
             // Every species may be played; in Survival it starts from an egg, a shark live-born.
             typeof(LivingEntity).GetField("_isPlayable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(entity, true);
             entity.SpawnType = entity is Shark ? LivingEntity.SurvivalSpawnType.LiveBirth : LivingEntity.SurvivalSpawnType.Egg;

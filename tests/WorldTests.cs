@@ -620,6 +620,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACrabSetOnTheFloorStaysOnItAndEatsTheBumphBeforeIt()
+        {
+            Map();
+            // The floor's top; the crab's body and a small bumph rest on it, the bumph ahead.
+            float floor = -Maps.Depth + 0.5f;
+            RedCrab crab = Spawn<RedCrab>(100, floor + 0.25f, 100);
+            Bumph bumph = Place(Resources.Load<Bumph>("Food/Bumph"), new Vector3(100, floor + 0.1f, 101.5f));
+            bumph.Scale = 0.2f;
+            Engine.Step();
+            crab.StartHunting(bumph);
+
+            // It walks the floor, never sinking under it, to the bumph and swallows it.
+            Func<bool> onFloor = () => crab.Position.y > floor;
+            Assert.True(Engine.RunUntil(() => !onFloor() || bumph == null, 300));
+            Assert.True(onFloor());
+            Assert.True(crab.Experience > 0f);
+            Assert.False(Engine.RunUntil(() => !onFloor(), 300));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void SeekersTakeTheFoodTheyMayEatAndFleeFromWhatMayEatThem()
         {
             Map();
@@ -839,9 +860,12 @@ namespace Game.Tests
                 // over it: it stood last step, so its torque step tilts its aim onto the slope.
                 water.position = Vector3.zero;
                 LivingEntity walker = NpcGenerator.SpawnFinal(prefab, new Vector3(106, 1.7f, 100), false, 1f);
-                // Steered by its player; on land its body is a capsule, which it halves.
+                // Steered by its player; on land its body is a capsule lying along it, as thick as
+                // its body, which it halves.
                 walker.IsContolledExternaly = true;
-                walker.gameObject.AddComponent<CapsuleCollider>();
+                CapsuleCollider body = walker.gameObject.AddComponent<CapsuleCollider>();
+                body.direction = 2;
+                body.radius = 0.25f;
                 Engine.Run(3);
                 walker.Bitten.Add(held);
                 walker.TargetRotation = Quaternion.Euler(0, 90, 0);

@@ -2,7 +2,11 @@
 // and sends OnCollisionEnter/Stay/Exit and OnTriggerEnter/Stay/Exit to both sides, and to each
 // side's Rigidbody GameObject when the collider sits on a child. Unity's rules: trigger messages
 // need a Rigidbody on either side, collision messages a non-kinematic one; colliders of one body,
-// ignored pairs and bodies joined without enableCollision get none.
+// ignored pairs and bodies joined without enableCollision get none. After the messages, an awake
+// non-kinematic body whose solid collider overlaps a solid collider that has no body (the floor,
+// terrain, rocks) is moved out of it along the contact normal, to a skin's depth so that the
+// contact stays, and loses the part of its velocity that goes into it; a sleeping body (one at
+// rest, see Rigidbody.IsSleeping) stays where it lies. Bodies are not pushed out of each other.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,6 +14,9 @@ namespace UnityEngine
 {
     internal static class Contacts
     {
+        /// <summary>How deep a resting body is left in what holds it, so that it keeps touching.</summary>
+        private const float Skin = 0.005f;
+
         private sealed class Pair
         {
             public Collider A;
@@ -64,6 +71,7 @@ namespace UnityEngine
 
             List<KeyValuePair<Pair, string>> messages = new List<KeyValuePair<Pair, string>>();
             HashSet<(int, int, bool)> touching = new HashSet<(int, int, bool)>();
+            List<KeyValuePair<Collider, Collider>> held = new List<KeyValuePair<Collider, Collider>>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
@@ -83,6 +91,8 @@ namespace UnityEngine
                     (int, int) ids = Key(a, b);
                     var key = (ids.Item1, ids.Item2, trigger);
                     touching.Add(key);
+                    if (!trigger && (ra == null || rb == null))
+                        held.Add(ra == null ? new KeyValuePair<Collider, Collider>(b, a) : new KeyValuePair<Collider, Collider>(a, b));
                     if (!_current.TryGetValue(key, out Pair pair))
                     {
                         pair = new Pair { A = a, B = b, Trigger = trigger };
@@ -107,6 +117,26 @@ namespace UnityEngine
                 Deliver(m.Key.A, m.Key.B, name, m.Key);
                 Deliver(m.Key.B, m.Key.A, name, m.Key);
             }
+            foreach (KeyValuePair<Collider, Collider> pair in held)
+                Depenetrate(pair.Key, pair.Value);
+        }
+
+        /// <summary>Moves the collider's body out of the obstacle (which has no body) and takes
+        /// from its velocity what goes into it.</summary>
+        private static void Depenetrate(Collider collider, Collider obstacle)
+        {
+            Rigidbody body = collider == null || obstacle == null ? null : collider.attachedRigidbody;
+            if (body == null || body.isKinematic || body.IsSleeping() || !collider.enabled || !obstacle.enabled)
+                return;
+            Shape shape = collider.WorldShape(), other = obstacle.WorldShape();
+            if (!Shape.Overlap(shape, other, out Vector3 _))
+                return;
+            float depth = Shape.Separation(shape, other, out Vector3 normal) - Skin;
+            if (depth > 0f)
+                body.transform.position += normal * depth;
+            float into = Vector3.Dot(body.velocity, normal);
+            if (into < 0f)
+                body.velocity -= normal * into;
         }
 
         /// <summary>Sends the message to self's GameObject and its Rigidbody's, if alive and active.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Physics (Unity engine): ray and sphere queries against the colliders'
-// world shapes, with layer masks and the trigger rule, and the fixed step that moves rigidbodies
-// and sends contact messages (see Contacts). No solver.
+// world shapes, with layer masks and the trigger rule, and the fixed step that moves rigidbodies,
+// sends contact messages and keeps awake bodies out of colliders that have no body (see Contacts).
+// No solver between bodies.
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Rigidbody (Unity engine): velocity, forces, drag and gravity integrated
-// by Physics.Simulate each fixed step, moving the transform. No solver: bodies pass through each
-// other. The inertia tensor is taken as the mass on every axis.
+// by Physics.Simulate each fixed step, moving the transform. Bodies pass through each other; only
+// colliders that have no body hold them (see Contacts). The inertia tensor is taken as the mass
+// on every axis.
 using System;
 
 namespace UnityEngine

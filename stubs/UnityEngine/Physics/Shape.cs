@@ -1,7 +1,8 @@
 // Part of the physics stand-in (not Unity API): a collider's world shape, either an oriented box
 // or a capsule (a segment with a radius; a sphere when the segment is a point), with the ray,
-// closest-point and bounds tests that queries and contacts use.
+// closest-point, bounds and separation tests that queries and contacts use.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -169,6 +170,66 @@ namespace UnityEngine
                 distance = t;
                 normal = (m + dir * t) / r;
             }
+        }
+
+        /// <summary>The farthest the shape reaches along the unit direction n.</summary>
+        private float Extent(Vector3 n)
+        {
+            if (!_isBox)
+                return Math.Max(Vector3.Dot(_a, n), Vector3.Dot(_b, n)) + _radius;
+            float reach = Vector3.Dot(_center, n);
+            for (int i = 0; i < 3; i++)
+            {
+                Vector3 axis = Vector3.zero;
+                axis[i] = _half[i];
+                reach += Math.Abs(Vector3.Dot(_rotation * axis, n));
+            }
+            return reach;
+        }
+
+        /// <summary>The point of the shape's core nearest to p: of the box (p itself when inside),
+        /// or of the capsule's segment.</summary>
+        private Vector3 Core(Vector3 p)
+        {
+            return _isBox ? Closest(p) : OnSegment(p);
+        }
+
+        /// <summary>The shortest move found that takes body out of obstacle: its unit direction
+        /// (normal) and length. Tried along the line between their nearest core points, the line
+        /// between their centres, up, and the boxes' face normals; along each, the move is the
+        /// overlap of the two shapes' reaches.</summary>
+        internal static float Separation(Shape body, Shape obstacle, out Vector3 normal)
+        {
+            Vector3 x = body._center, y = obstacle._center;
+            for (int i = 0; i < 8; i++)
+            {
+                x = body.Core(y);
+                y = obstacle.Core(x);
+            }
+            List<Vector3> directions = new List<Vector3> { x - y, body._center - obstacle._center, Vector3.up };
+            foreach (Shape box in new[] { body, obstacle })
+                for (int i = 0; box._isBox && i < 3; i++)
+                {
+                    Vector3 axis = Vector3.zero;
+                    axis[i] = 1f;
+                    directions.Add(box._rotation * axis);
+                    directions.Add(box._rotation * -axis);
+                }
+            normal = Vector3.up;
+            float shortest = float.PositiveInfinity;
+            foreach (Vector3 direction in directions)
+            {
+                if (direction.sqrMagnitude < 1e-8f)
+                    continue;
+                Vector3 n = direction.normalized;
+                float move = obstacle.Extent(n) + body.Extent(-n);
+                if (move < shortest)
+                {
+                    shortest = move;
+                    normal = n;
+                }
+            }
+            return shortest;
         }
 
         /// <summary>Whether two shapes overlap, by alternating closest points (both are convex);
